@@ -1,0 +1,23 @@
+using System.Linq;
+using System.Collections.Generic;
+
+namespace ZenroLin.Mobile.Controls {
+
+    public static class ParcelExtensionMethods {
+
+        /// <summary>
+        /// A null or empty sequence gives 0. Enumerable.Sum is checked arithmetic, so a total past
+        /// int.MaxValue throws OverflowException.
+        /// </summary>
+        public static int CountQuantityCollected(this IEnumerable<CollectionProduct> parcels) {
+            if(parcels == null) return 0;
+            int retval = parcels.Sum(p => p.TotalCollected);
+            return retval;
+        }
+
+        public static int CountQuantityOrdered(this IEnumerable<CollectionProduct> parcels) {
+            if(parcels == null) return 0;
+            return parcels.Sum(p => p.QuantityOrdered);
+        }
+    }
+}
