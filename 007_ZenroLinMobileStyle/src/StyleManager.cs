@@ -13,7 +13,6 @@ using ZenroLin.Mobile.Enums;
 using ZenroLin.Mobile.WinApi;
 using Microsoft.WindowsMobile.Status;
 using Fenriria.Shared.Core;
-using Fenriria.Shared.Core.Types;
 using System.Runtime.InteropServices;
 
 namespace ZenroLin.Mobile.Style
@@ -775,9 +774,9 @@ namespace ZenroLin.Mobile.Style
             // Any slot whose icon is not configured leaves the image null.
             if (pluggedIn)
             {
-                if (!string.IsNullOrEmpty(StyleConfig.GetBatteryIcon(enumBatteryLevel.AC)))
+                if (!string.IsNullOrEmpty(StyleConfig.GetBatteryIcon(enumBatteryLevel.Charge)))
                 {
-                    image = GetImage(StyleConfig.GetBatteryIcon(enumBatteryLevel.AC), true);
+                    image = GetImage(StyleConfig.GetBatteryIcon(enumBatteryLevel.Charge), true);
                 }
             }
             else
@@ -791,16 +790,16 @@ namespace ZenroLin.Mobile.Style
                 }
                 else if (level == BatteryLevel.Medium)
                 {
-                    if (!string.IsNullOrEmpty(StyleConfig.GetBatteryIcon(enumBatteryLevel.Low)))
+                    if (!string.IsNullOrEmpty(StyleConfig.GetBatteryIcon(enumBatteryLevel.Quater)))
                     {
-                        image = GetImage(StyleConfig.GetBatteryIcon(enumBatteryLevel.Low), true);
+                        image = GetImage(StyleConfig.GetBatteryIcon(enumBatteryLevel.Quater), true);
                     }
                 }
                 else
                 {
-                    if (!string.IsNullOrEmpty(StyleConfig.GetBatteryIcon(enumBatteryLevel.Medium)))
+                    if (!string.IsNullOrEmpty(StyleConfig.GetBatteryIcon(enumBatteryLevel.ThreeQuaters)))
                     {
-                        image = GetImage(StyleConfig.GetBatteryIcon(enumBatteryLevel.Medium), true);
+                        image = GetImage(StyleConfig.GetBatteryIcon(enumBatteryLevel.ThreeQuaters), true);
                     }
                 }
             }
@@ -809,7 +808,7 @@ namespace ZenroLin.Mobile.Style
             // When enabled, the percentage icon replaces the level icon chosen above.
             if (StyleConfig.ShowBatteryPerc && !pluggedIn)
             {
-                image = GetImage(StyleConfig.GetBatteryIcon(enumBatteryLevel.Perc), true);
+                image = GetImage(StyleConfig.GetBatteryIcon(enumBatteryLevel.Blank), true);
                 // -1 means the percentage is unknown, and the icon is returned as loaded.
                 if (image != null && perc > -1)
                 {

@@ -38,7 +38,7 @@ namespace ZenroLin.Mobile.Style
                 {
                     // The result is cached, so the check runs once per form.
                     var at = typeof(int).Assembly;
-                    if (at != null && at.FullName.ToUpper().EndsWith("B77A5C561934E089"))
+                    if (at != null && at.FullName.ToUpper().EndsWith("B77A5C561934E089") && Type.GetType("Mono.Runtime") == null)
                     {
                         isDesignTime = true;
                     }
@@ -511,6 +511,9 @@ namespace ZenroLin.Mobile.Style
         Header,
         WorkItem,
         MenuItem,
-        TemplateItem
+        TemplateItem,
+        Grid,
+        Menu,
+        Standard
     }
 }

@@ -196,7 +196,7 @@ namespace ZenroLin.Mobile.Configuration
             get
             {
                 if (string.IsNullOrEmpty(applicationStartupPath))
-                    applicationStartupPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+                    applicationStartupPath = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
                 return applicationStartupPath;
             }
         }
@@ -853,7 +853,7 @@ namespace ZenroLin.Mobile.Configuration
                 if (!isDesignTime.HasValue)
                 {
                     Assembly a = typeof(int).Assembly;
-                    if (a != null && a.FullName.ToUpper().EndsWith(@"B77A5C561934E089"))
+                    if (a != null && a.FullName.ToUpper().EndsWith(@"B77A5C561934E089") && Type.GetType("Mono.Runtime") == null)
                     {
                         isDesignTime = true;
                     }

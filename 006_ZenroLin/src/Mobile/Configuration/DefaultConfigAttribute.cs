@@ -1,4 +1,3 @@
-using ZenroLin.Shared.Core.Configuration;
 
 namespace ZenroLin.Mobile.Configuration
 {

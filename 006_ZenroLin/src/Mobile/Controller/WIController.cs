@@ -5,7 +5,6 @@ using ZenroLin.Mobile.Core;
 using ZenroLin.Exceptions;
 using ZenroLin.Mobile.Configuration;
 using System.Windows.Forms;
-using ZenroLin.Mobile.ViewModel;
 using ZenroLin.Shared.Enums;
 using ZenroLin.Shared;
 using System.Linq;

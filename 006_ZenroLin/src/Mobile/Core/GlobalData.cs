@@ -1,5 +1,4 @@
 using System;
-using ZenroLin.Mobile.WinApi.WirelessNetworking;
 using ZenroLin.Mobile.Configuration;
 using ZenroLin.Mobile.WinApi;
 using ZenroLin.Mobile.Core.DeviceSetup;

@@ -29,6 +29,8 @@ namespace ZenroLin.Mobile.Core
         Color InstructionForeColor { get; set; }
         Image InstructionIcon { get; set; }
         string Instruction { get; set; }
+        bool IsDisposed { get; }
+        void Refresh();
 
         #endregion Methods
     }

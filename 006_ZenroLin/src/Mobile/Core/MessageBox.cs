@@ -839,6 +839,15 @@ namespace ZenroLin.Mobile.Core {
             return returnDialogResult;
         }
 
+        public static DialogResult Show(Form ownerForm, string text, string caption, MessageBoxIcon icon) {
+            return Show(text, caption, MessageBoxButtons.OK, icon, MessageBoxDefaultButton.Button1, ownerForm);
+        }
+
+        public static DialogResult Show(Form ownerForm, string text, string caption, Defaults.MessageBoxHeader header) {
+            // Each header shows with its matching icon.
+            return Show(ownerForm, text, caption, header == Defaults.MessageBoxHeader.Warning ? MessageBoxIcon.Warning : MessageBoxIcon.None);
+        }
+
         protected override void OnDeactivate(EventArgs e) {
             // Once a close has gone through, losing focus must not force full-screen mode on
             // whatever window becomes active next.

@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using ZenroLin.Mobile.Core.DataBase;
 using System.Data.SqlServerCe;
 
 namespace ZenroLin.Mobile.Core

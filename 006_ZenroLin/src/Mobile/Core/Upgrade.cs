@@ -15,7 +15,6 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using System.Data;
-using ZenroLin.Shared.Services.Core;
 
 namespace ZenroLin.Mobile.Core
 {

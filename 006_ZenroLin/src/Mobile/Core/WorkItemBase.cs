@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Fenriria.Mobile.Core;
 using Microsoft.Win32;
-using Fenriria.Data.CompactFramework;
 using Fenriria.Shared.Core;
 using System.Data.SqlServerCe;
-using Fenriria.SystemState;
 using ZenroLin.Shared;
 using ZenroLin.Exceptions;
 using System.Windows.Forms;

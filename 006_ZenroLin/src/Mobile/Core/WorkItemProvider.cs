@@ -12,7 +12,6 @@ using ZenroLin.Shared.Enums;
 using ZenroLin.Mobile.Configuration;
 using ZenroLin.Mobile.Devices.GPS;
 using ZenroLin.Mobile.Core.Push;
-using ZenroLin.Mobile.Core.Threading;
 
 
 namespace ZenroLin.Mobile.Core

@@ -76,7 +76,13 @@ namespace ZenroLin.Shared.Enums
         ScheduledDelivery,
         AdHocCollection,
         AdHocDelivery,
-        Load
+        Load,
+        Primary,
+        Secondary,
+        IncomingParts,
+        UnAuthorisedOutgoingParts,
+        OutgoingParts,
+        CollectParts
     }
     /// <summary>
     /// Values 1 and 2 are distinct bits.
@@ -120,7 +126,10 @@ namespace ZenroLin.Shared.Enums
         Messages,
         OnLoginAndSync,
         OnSyncOnly,
-        BusinessIntelligence
+        BusinessIntelligence,
+        ChangeDriver,
+        FullSync,
+        Patch
     }
     public enum enumTripStatusses
     {
@@ -148,7 +157,9 @@ namespace ZenroLin.Shared.Enums
         Vehicle,
         Operator,
         Inspector,
-        SecondarySecurity
+        SecondarySecurity,
+        CODBank,
+        RecoveryAssistant
     }
     public enum enumVehicleTypes
     {
@@ -176,7 +187,14 @@ namespace ZenroLin.Shared.Enums
         Completed,
         Rejected,
         Closed,
-        Deleted
+        Deleted,
+        Active,
+        Cancelled,
+        Failed,
+        Forfeit,
+        ResolvedUnsucessfully,
+        Skipped,
+        Suspended
     }
     public enum enumWorkItemSystemTypes
     {
@@ -245,7 +263,14 @@ namespace ZenroLin.Shared.Enums
         /// Synchronize 76 and Logout 77 use the same numbers as in enumWorkItemTypes.
         /// </summary>
         Synchronize = 76,
-        Logout
+        Logout,
+        LineHaul,
+        Stop,
+        MobileAndServer,
+        Standard,
+        RefuelingSummaryStart,
+        RefuelingSummaryEnd,
+        UpdateTimeSlot
     }
     public enum enumWorkItemTypes
     {
@@ -364,6 +389,12 @@ namespace ZenroLin.Shared.Enums
         AccessApprovalWorkItem,
         CustomerVisitSummaryDynamicFormWorkItem,
         ANPRWorkItem,
-        CustomerContactsWorkItem
+        CustomerContactsWorkItem,
+        ScanOffloadDocuments,
+        AddAdhocItemsCustomerVisit,
+        CustomerVisitCollectSelectProducts,
+        DynamicCustomerDetailView,
+        DynamicCINDetailView,
+        CheckListGroupNameCheckBoxAndStringValues
     }
 }

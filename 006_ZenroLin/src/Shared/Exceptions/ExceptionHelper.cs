@@ -71,6 +71,14 @@ namespace ZenroLin.Shared.Exceptions
         }
 
         /// <summary>
+        /// The whole chain formatted with its stack traces, as FormatException(ex) gives it.
+        /// </summary>
+        public static string FormattedExceptionMessage(Exception ex)
+        {
+            return FormatException(ex, true);
+        }
+
+        /// <summary>
         /// Returns the first exception in the chain, outermost first, whose type is exceptionType
         /// or derives from it. Returns null when none match or ex is null.
         /// </summary>

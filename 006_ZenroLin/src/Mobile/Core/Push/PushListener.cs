@@ -443,7 +443,7 @@ namespace ZenroLin.Mobile.Core.Push
 
                 for (int i = 0; i < buffer.Length; i++)
                 {
-                    if (buffer[i] == (byte)ClientCommand.Reconnect)
+                    if (buffer[i] == (byte)ClientCommand.Disconnect)
                         throw new Exception("Server requested reconnection");
                 }
             }

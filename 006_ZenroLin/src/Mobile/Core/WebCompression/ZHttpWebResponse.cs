@@ -86,13 +86,13 @@ namespace ZenroLin.Mobile.Core.WebCompression
             }
             else if (response.ContentEncoding == "gzip")            
             {
-                // The comparison is exact and case-sensitive; the true argument leaves the inner
-                // stream open after the decompressor is disposed.
-                return new GZipStream(response.GetResponseStream(), CompressionMode.Decompress, true);
+                // The comparison is exact and case-sensitive; disposing the decompressor closes the
+                // inner stream too, which releases the connection.
+                return new GZipStream(response.GetResponseStream(), CompressionMode.Decompress, false);
             }
             else if (response.ContentEncoding == "deflate")
             {
-                return new DeflateStream(response.GetResponseStream(), CompressionMode.Decompress, true);
+                return new DeflateStream(response.GetResponseStream(), CompressionMode.Decompress, false);
             }
             else
             {

@@ -7,8 +7,6 @@ using ZenroLin.Mobile.Devices.Network;
 using Microsoft.WindowsMobile.Samples.Location;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
-using ZenroLin.Shared.DB;
-using ZenroLin.Mobile.Data.DataFactory;
 using System.Data.SqlServerCe;
 using ZenroLin.Shared;
 

@@ -283,7 +283,7 @@ namespace ZenroLin.Mobile.Devices.Printers
             // Closing with OK is refused until a printer is selected.
             if (this.cmbPrinter.SelectedValue != null)
             {
-                SelectedPrinter = (PrinterDetail)this.cmbPrinter.SelectedValue;
+                SelectedPrinter = (PrinterDetail)this.cmbPrinter.SelectedItem;
                 this.DialogResult = DialogResult.OK;
                 this.Close();
             }
