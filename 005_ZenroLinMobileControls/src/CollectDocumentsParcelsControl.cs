@@ -8,14 +8,11 @@ using ZenroLin.Exceptions;
 using ZenroLin.Mobile.Configuration;
 using ZenroLin.Mobile.Controls.Xml;
 using ZenroLin.Mobile.Core;
-using ZenroLin.Mobile.Data.Helpers;
 using ZenroLin.Mobile.Devices.GPS;
 using ZenroLin.Mobile.Devices.Scanners;
 using ZenroLin.Mobile.Style;
 using ZenroLin.Mobile.WinApi;
-using ZenroLin.Shared.Collections;
 using ZenroLin.Shared.Enums;
-using ZenroLin.Shared.Networking.Logging;
 using System.Threading;
 
 namespace ZenroLin.Mobile.Controls

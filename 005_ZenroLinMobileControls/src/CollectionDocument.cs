@@ -271,9 +271,9 @@ namespace ZenroLin.Mobile.Controls
                 else documentType = 3;
             }
         }
-        private Enums.enumCustomerVisitDocumentFlag flag;
+        private ZenroLin.Shared.Enums.enumCustomerVisitDocumentFlag flag;
 
-        public Enums.enumCustomerVisitDocumentFlag Flag
+        public ZenroLin.Shared.Enums.enumCustomerVisitDocumentFlag Flag
         {
             get { return flag; }
             set { IsDirty = true; flag = value; }

@@ -302,8 +302,8 @@ namespace ZenroLin.Mobile.Controls
             }
         }
 
-        public Enums.enumCustomerVisitDocumentType DocumentType { get; set; }
-        public Enums.enumCustomerVisitDocumentFlag Flag { get; set; }
+        public ZenroLin.Shared.Enums.enumCustomerVisitDocumentType DocumentType { get; set; }
+        public ZenroLin.Shared.Enums.enumCustomerVisitDocumentFlag Flag { get; set; }
         public Dictionary<string, Object> WorkItemValues { get; set; }
 
         /// <summary>

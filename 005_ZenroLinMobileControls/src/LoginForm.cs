@@ -20,7 +20,6 @@ using ZenroLin.Mobile.WinApi;
 using ZenroLin.Shared.Core;
 using ZenroLin.Exceptions;
 using ZenroLin.Shared.Exceptions;
-using ZenroLin.Mobile.DataModel;
 using ZenroLin.Shared.Enums;
 
 using MessageBox = ZenroLin.Mobile.Core.MessageBox;
@@ -811,7 +810,7 @@ namespace ZenroLin.Mobile.Controls
                                 // There are any device acceptance workitems defined..
                                 if (WIController.Current.AdHocRootWorkItemGuids.Length > 0)
                                 {
-                                    WIController.Current.Reload(string.Empty, true, true);
+                                    WIController.Current.Reload(string.Empty, true, true, Guid.Empty);
                                     WIController.Current.ItemCanceled += this.LoginForm_ItemCanceled;
 
                                     while (!ZenroLinApplication.AppExiting)

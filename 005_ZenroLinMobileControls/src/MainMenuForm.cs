@@ -2,7 +2,6 @@ using Microsoft.Synchronization;
 using ZenroLin.Exceptions;
 using ZenroLin.Mobile.Configuration;
 using ZenroLin.Mobile.Controls;
-using ZenroLin.Mobile.Controls.ControlsModel;
 using ZenroLin.Mobile.Controller;
 using ZenroLin.Mobile.Core;
 using ZenroLin.Mobile.Enums;
@@ -25,7 +24,7 @@ namespace ZenroLin.Mobile.Controls
     {
         #region Private members
         private int countOpenWorkItems = 0;
-        private enumMainMenuItem selectedMenuItem = enumMainMenuItem.None;
+        private enumMainMenuItem selectedMenuItem = enumMainMenuItem.NotSpecified;
         /// <summary>
         /// Last percentage reported by the sync session, or -1 before any progress arrives;
         /// UpdateConnectionStatus only shows a percentage when this is 0 or more.
@@ -367,14 +366,14 @@ namespace ZenroLin.Mobile.Controls
                         }
                     }
                     break;
-                case enumMainMenuItem.CreateNew:
+                case enumMainMenuItem.Templates:
                     Cursor.Current = Cursors.WaitCursor;
                     TemplateItemListForm tl = new TemplateItemListForm();
                     tl.ShowDialog();
                     UpdateStatus();
                     this.Show();
                     break;
-                case enumMainMenuItem.Synchronize:
+                case enumMainMenuItem.Sync:
                     Cursor.Current = Cursors.WaitCursor;
                     this.Sync();
                     break;
@@ -415,13 +414,13 @@ namespace ZenroLin.Mobile.Controls
         {
             switch (command)
             {
-                case ClientCommand.ServerHasChanges:
+                case ClientCommand.SyncAll:
                     PushListener.Current.QueueAServerSync();
                     break;
-                case ClientCommand.ForceServerSync:
+                case ClientCommand.SyncMessages:
                     PushListener.Current.QueueAServerSync(true);
                     break;
-                case ClientCommand.RemoteLogout:
+                case ClientCommand.Logout:
                     // Shown modally so the user sees the notice before the session ends.
                     RemoteLogoutForm fm = new RemoteLogoutForm();
                     fm.ShowDialog();
@@ -434,11 +433,11 @@ namespace ZenroLin.Mobile.Controls
                         this.Logout(true);
                     }
                     break;
-                case ClientCommand.Terminate:
+                case ClientCommand.Exit:
                     // Exits the application without running the logout cleanup.
                     ZenroLinApplication.Exit();
                     break;
-                case ClientCommand.Reset:
+                case ClientCommand.ClearData:
                     DataAccess.CleanDatabase();
                     if (this.InvokeRequired)
                     {
@@ -614,7 +613,7 @@ namespace ZenroLin.Mobile.Controls
                                 }
                                 catch (Exception ex)
                                 {
-                                    System.Diagnostics.Debug.Fail("MainMenuForm.Sync<DelayPossibleAction>(while NOT DISPOSED!) : " + ZenroLin.Mobile.Core.ExceptionHelper.FormattedExceptionMessage(ex));
+                                    System.Diagnostics.Debug.Fail("MainMenuForm.Sync<DelayPossibleAction>(while NOT DISPOSED!) : " + ZenroLin.Shared.Exceptions.ExceptionHelper.FormattedExceptionMessage(ex));
                                 }
                             }));
                         }
@@ -697,7 +696,7 @@ namespace ZenroLin.Mobile.Controls
                         }
                         catch (Exception ex)
                         {
-                            System.Diagnostics.Debug.Fail("MainMenu.TryToResolveConnectionIssues<DelayPossibleAction>(while NOT DISPOSED!) : " + ZenroLin.Mobile.Core.ExceptionHelper.FormattedExceptionMessage(ex));
+                            System.Diagnostics.Debug.Fail("MainMenu.TryToResolveConnectionIssues<DelayPossibleAction>(while NOT DISPOSED!) : " + ZenroLin.Shared.Exceptions.ExceptionHelper.FormattedExceptionMessage(ex));
                         }
                     }));
                 }
@@ -748,7 +747,7 @@ namespace ZenroLin.Mobile.Controls
         /// </summary>
         private void ItemChanged(enumMainMenuItem old)
         {
-            if (old != enumMainMenuItem.None)
+            if (old != enumMainMenuItem.NotSpecified)
             {
                 MenuByItem(old).ForeColor = StyleManager.MainMenuUnSelectedColor;
             }
@@ -764,9 +763,9 @@ namespace ZenroLin.Mobile.Controls
             {
                 case enumMainMenuItem.WorkList:
                     return mnuiWorkList;
-                case enumMainMenuItem.CreateNew:
+                case enumMainMenuItem.Templates:
                     return mnuiLogs;
-                case enumMainMenuItem.Synchronize:
+                case enumMainMenuItem.Sync:
                     return mnuiSynchronize;
                 case enumMainMenuItem.Messages:
                     return mnuiMessages;
@@ -800,7 +799,7 @@ namespace ZenroLin.Mobile.Controls
 
         private void mnuiLogs_Click(object sender, EventArgs e)
         {
-            SelectedMenuItem = enumMainMenuItem.CreateNew;
+            SelectedMenuItem = enumMainMenuItem.Templates;
             if (AppConfig.MainMenuSingleClick)
             {
                 Go();
@@ -809,7 +808,7 @@ namespace ZenroLin.Mobile.Controls
 
         private void mnuiSync_Click(object sender, EventArgs e)
         {
-            SelectedMenuItem = enumMainMenuItem.Synchronize;
+            SelectedMenuItem = enumMainMenuItem.Sync;
             if (AppConfig.MainMenuSingleClick)
             {
                 Go();
@@ -841,7 +840,7 @@ namespace ZenroLin.Mobile.Controls
 
         private void mnuiLogs_DoubleClick(object sender, EventArgs e)
         {
-            SelectedMenuItem = enumMainMenuItem.CreateNew;
+            SelectedMenuItem = enumMainMenuItem.Templates;
             if (AppConfig.MainMenuSingleClick == false)
             {
                 Go();
@@ -850,7 +849,7 @@ namespace ZenroLin.Mobile.Controls
 
         private void mnuiSync_DoubleClick(object sender, EventArgs e)
         {
-            SelectedMenuItem = enumMainMenuItem.Synchronize;
+            SelectedMenuItem = enumMainMenuItem.Sync;
             if (AppConfig.MainMenuSingleClick == false)
             {
                 Go();

@@ -64,7 +64,7 @@ namespace ZenroLin.Mobile.Controls
             }
         }
 
-        [DefaultValue(enumMainMenuItem.WorkItems)]
+        [DefaultValue(enumMainMenuItem.WorkList)]
         public enumMainMenuItem MenuItem
         {
             get

@@ -5,9 +5,6 @@ using System.ComponentModel;
 
 namespace ZenroLin.Mobile.Controls
 {
-    [EditorBrowsable(EditorBrowsableState.Never)]
-    public delegate void NullableDateTimeValueChangedEvent(object sender, DateTime? value);
-
     public class NullableDateTimePicker : UserControl
     {
         private IContainer components;

@@ -12,7 +12,7 @@ namespace ZenroLin.Mobile.Controls
 	/// <summary>
 	/// Summary description for PalletControl.
 	/// </summary>
-	public class PalletControl : System.Windows.Forms.UserControl, ZenroLin.Mobile.IDirty
+	public class PalletControl : System.Windows.Forms.UserControl, ZenroLin.Mobile.Controls.IDirty
 	{
 		private System.ComponentModel.IContainer components;
 		private System.Windows.Forms.ContextMenu contextMenu1;

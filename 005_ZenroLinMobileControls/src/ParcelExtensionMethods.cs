@@ -19,5 +19,12 @@ namespace ZenroLin.Mobile.Controls {
             if(parcels == null) return 0;
             return parcels.Sum(p => p.QuantityOrdered);
         }
+
+        /// <summary>
+        /// Every product line of a document, all keys together, key by key as they were added.
+        /// </summary>
+        public static List<T> AllProductLines<T>(this Dictionary<string, List<T>> products) {
+            return products.Values.SelectMany(p => p).ToList();
+        }
     }
 }

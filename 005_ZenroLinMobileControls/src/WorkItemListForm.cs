@@ -5,13 +5,10 @@ using System.ComponentModel;
 using ZenroLin.Mobile.Configuration;
 using ZenroLin.Mobile.Controller;
 using ZenroLin.Mobile.Core;
-using ZenroLin.Mobile.Core.Activities.Classes;
-using ZenroLin.Mobile.Resources;
 using ZenroLin.Mobile.Style;
 using ZenroLin.Exceptions;
 using ZenroLin.Mobile.DecoderService.Types;
 using ZenroLin.Mobile.Sync;
-using State=ZenroLin.Mobile.Data.Maps.State;
 
 namespace ZenroLin.Mobile.Controls
 {

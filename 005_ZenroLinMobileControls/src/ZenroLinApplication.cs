@@ -82,7 +82,7 @@ namespace ZenroLin.Mobile.Controls
         {
             // CodeBase names the assembly that called this method, so the restart helper is looked
             // for next to that caller and not next to this library.
-            string cBase = Assembly.GetCallingAssembly().GetName().CodeBase;
+            string cBase = new Uri(Assembly.GetCallingAssembly().GetName().CodeBase).LocalPath;
             string appPath = Path.GetDirectoryName(cBase);
 
             // Config.exe must be started before Exit, because this process stops once Exit runs;
@@ -145,10 +145,10 @@ namespace ZenroLin.Mobile.Controls
         /// </summary>
         public static void Run(string username, string password)
         {
-            string cBase = Assembly.GetCallingAssembly().GetName().CodeBase;
+            string cBase = new Uri(Assembly.GetCallingAssembly().GetName().CodeBase).LocalPath;
             string appPath = Path.GetDirectoryName(cBase);
 
-            if (!File.Exists(appPath + "\\app.config") || !File.Exists(appPath + "\\style.config"))
+            if (!File.Exists(appPath + "\\App.config") || !File.Exists(appPath + "\\Style.config"))
             {
                 Process.Start(appPath + "\\Config.exe", "");
                 return;
@@ -431,7 +431,7 @@ namespace ZenroLin.Mobile.Controls
         {   // We will put it back in when the executeable is found.
             // Start off in the Program Files directory
             // Get the folders
-            string[] saDirs = Directory.GetDirectories("\\Program Files\\");
+            string[] saDirs = Directory.Exists("\\Program Files\\") ? Directory.GetDirectories("\\Program Files\\") : new string[0];
 
             // Take the list of sub directories and look for ZenroLin.mobile.Core.dll files to see if they are OI directories
             foreach (string s in saDirs)

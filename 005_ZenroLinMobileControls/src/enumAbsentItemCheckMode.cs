@@ -7,5 +7,6 @@ namespace ZenroLin.Mobile.Controls
     {
         Absent = 1,
         Used = 2,
+        Delivery = 3,
     }
 }

@@ -7,7 +7,6 @@ using ZenroLin.Mobile.Configuration;
 using ZenroLin.Mobile.Controller;
 using ZenroLin.Mobile.Core;
 using ZenroLin.Mobile.Style;
-using ZenroLin.Mobile.Controls.Forms;
 
 namespace ZenroLin.Mobile.Controls.CustomMenus
 {
@@ -113,13 +112,13 @@ namespace ZenroLin.Mobile.Controls.CustomMenus
             this.Dock = System.Windows.Forms.DockStyle.Fill;
 
             
-            MenuItemControl control = (MenuItemControl)this.MenuByItem(Enums.enumMainMenuItem.Records);
+            MenuItemControl control = (MenuItemControl)this.MenuByItem(Enums.enumMainMenuItem.Templates);
             // Centres the four equal-height items in the panel. For example, a 186-high panel with
             // 45-high items gives (186 - 180) / 2 + 5 = 8.
             int top = Convert.ToInt32((Convert.ToDouble(this.pnlMain.Height) - 4 * control.Height) / 2) + 5;
             // Each item is placed 1 pixel below the previous one, in the order the loop visits
             // enum values.
-            for (int i = (int)Enums.enumMainMenuItem.Records; i <= (int)Enums.enumMainMenuItem.Messages; i++)
+            for (int i = (int)Enums.enumMainMenuItem.Templates; i <= (int)Enums.enumMainMenuItem.Messages; i++)
             {
                 control = (MenuItemControl)this.MenuByItem((Enums.enumMainMenuItem)i);
                 control.MenuItem = (Enums.enumMainMenuItem)i;
@@ -159,13 +158,13 @@ namespace ZenroLin.Mobile.Controls.CustomMenus
                 case Enums.enumMainMenuItem.WorkList:
                     return this.mnuiWorkList;
 
-                case Enums.enumMainMenuItem.Synchronize:
+                case Enums.enumMainMenuItem.Sync:
                     return this.mnuiSynchronize;
 
                 case Enums.enumMainMenuItem.Messages:
                     return this.mnuiMessages;
 
-                case Enums.enumMainMenuItem.Records:
+                case Enums.enumMainMenuItem.Templates:
                     return this.mnuiCreate;
             }
             return null;
@@ -276,7 +275,7 @@ namespace ZenroLin.Mobile.Controls.CustomMenus
         /// </summary>
         private void mnuiLogs_Click(object sender, EventArgs e)
         {
-            SetColorAndMenuItem(Enums.enumMainMenuItem.Records);
+            SetColorAndMenuItem(Enums.enumMainMenuItem.Templates);
             if (AppConfig.MainMenuSingleClick)
             {
                 DoTemplate();
@@ -286,7 +285,7 @@ namespace ZenroLin.Mobile.Controls.CustomMenus
 
         private void mnuiSync_Click(object sender, EventArgs e)
         {
-            SetColorAndMenuItem(Enums.enumMainMenuItem.Synchronize);
+            SetColorAndMenuItem(Enums.enumMainMenuItem.Sync);
             if (AppConfig.MainMenuSingleClick)
             {
                 ParentMainMenuForm.Go();
@@ -319,7 +318,7 @@ namespace ZenroLin.Mobile.Controls.CustomMenus
 
         private void mnuiLogs_DoubleClick(object sender, EventArgs e)
         {
-            SetColorAndMenuItem(Enums.enumMainMenuItem.Records);
+            SetColorAndMenuItem(Enums.enumMainMenuItem.Templates);
             if (!AppConfig.MainMenuSingleClick)
             {
                 DoTemplate();
@@ -329,7 +328,7 @@ namespace ZenroLin.Mobile.Controls.CustomMenus
 
         private void mnuiSync_DoubleClick(object sender, EventArgs e)
         {
-            SetColorAndMenuItem(Enums.enumMainMenuItem.Synchronize);
+            SetColorAndMenuItem(Enums.enumMainMenuItem.Sync);
             if (!AppConfig.MainMenuSingleClick)
             {
                 ParentMainMenuForm.Go();

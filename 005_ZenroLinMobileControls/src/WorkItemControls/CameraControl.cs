@@ -87,9 +87,9 @@ namespace ZenroLin.Mobile.Controls.WorkItemControls {
         /// null.
         /// </summary>
         public CaptureMode Mode {
-            get { return cameraCaptureDialog.Mode; }
+            get { return (CaptureMode)cameraCaptureDialog.Mode; }
             set {
-                cameraCaptureDialog.Mode = value;
+                cameraCaptureDialog.Mode = (CameraCaptureMode)value;
                 btnTakePhoto.Text = string.Format("Take {0}", value == CaptureMode.Still ? "Photo" : "Video");
             }
         }
@@ -135,7 +135,7 @@ namespace ZenroLin.Mobile.Controls.WorkItemControls {
                         // Each capture uses a new dialog. The field dialog only supplies Mode.
                         using(CameraCaptureDialog cameraCaptureDialog = new CameraCaptureDialog()) {
                             cameraCaptureDialog.Title = string.Format("Take {0}", Mode == CaptureMode.Still ? "Photo" : "Video");
-                            cameraCaptureDialog.Mode = Mode;
+                            cameraCaptureDialog.Mode = (CameraCaptureMode)Mode;
                             cameraCaptureDialog.Resolution = new Size(640, 480);
 
                             if(cameraCaptureDialog.ShowDialog() == DialogResult.OK) {

@@ -6,7 +6,6 @@ using SharpMap.Layers;
 using SharpMap.Data.Providers;
 using SharpMap.Geometries;
 using System.Collections.Generic;
-using SharpMap.CoordinateSystems;
 using System.Data.SqlServerCe;
 using System.Data.SqlClient;
 using Microsoft.WindowsMobile.Forms;

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using ZenroLin.Mobile.Core;
 using ZenroLin.Mobile.Devices;
 using ZenroLin.Mobile.Devices.Scanners;
-using ZenroLin.Mobile.Scanner;
 using MessageBox = ZenroLin.Mobile.Core.MessageBox;
 
 namespace ZenroLin.Mobile.Controls.WorkItemControls

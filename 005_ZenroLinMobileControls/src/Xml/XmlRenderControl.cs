@@ -6,20 +6,13 @@ using System.Xml;
 using ZenroLin.Mobile.Core;
 using ZenroLin.Mobile.Devices.Scanners;
 using ZenroLin.Exceptions;
-using ZenroLin.IO;
 using System.ComponentModel;
-using ZenroLin.Mobile.WinApi.Graphics;
 using System.Drawing.Drawing2D;
 using ZenroLin.Mobile.Controls.WorkItemControls;
-using ZenroLin.Mobile.Host;
-using ZenroLin.Mobile.Config;
 using System.Threading;
-using InTheHand.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Xml.Linq;
-using ZenroLin.Mobile.Controls.RulesEngine;
 using System.Linq;
-using ZenroLin.Mobile.Controls.RulesEngine.Actions;
 using ZenroLin.Shared;
 
 namespace ZenroLin.Mobile.Controls.Xml

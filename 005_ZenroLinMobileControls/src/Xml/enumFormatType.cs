@@ -14,6 +14,7 @@ namespace ZenroLin.Mobile.Controls.Xml
         Decimal = 8,
         BarCode = 16,
         Email = 32,
-        IntComma = 64
+        IntComma = 64,
+        NumberText = 128
     }
 }
