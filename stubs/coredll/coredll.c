@@ -112,7 +112,9 @@ static void exe_name(DWORD pid, char *name, int size)
 	snprintf(path, sizeof path, "/proc/%u/cmdline", pid);
 	int n = read_file(path, buf, sizeof buf);
 	name[0] = 0;
-	for (int i = 0; i < n; i += (int)strlen(buf + i) + 1) {
+	const char *prog = strrchr(buf, '/');
+	prog = prog ? prog + 1 : buf;
+	for (int i = 0; n > 0 && strncmp(prog, "mono", 4) == 0 && i < n; i += (int)strlen(buf + i) + 1) {
 		const char *arg = buf + i, *base = strrchr(arg, '/');
 		base = base ? base + 1 : arg;
 		size_t len = strlen(base);
