@@ -7,7 +7,7 @@ namespace ZenroLin.Mobile.WorkItems
     /// ANPR is a document imaging item with plate capture switched on, and its fields must be
     /// filled in.
     /// </summary>
-    [WorkItemType(enumWorkItemTypes.ANPR)]
+    [WorkItemType(enumWorkItemTypes.ANPRWorkItem)]
     public class ANPRWorkItem : DocumentImagingWorkItem
     {
         public ANPRWorkItem()

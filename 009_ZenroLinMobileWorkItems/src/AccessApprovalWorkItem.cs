@@ -13,7 +13,7 @@ using ZenroLin.Shared.Enums;
 
 namespace ZenroLin.Mobile.WorkItems
 {
-    [WorkItemType(enumWorkItemTypes.AccessApproval)]
+    [WorkItemType(enumWorkItemTypes.AccessApprovalWorkItem)]
     public class AccessApprovalWorkItem : ScanCheckPointWorkItem
     {
         /// <summary>

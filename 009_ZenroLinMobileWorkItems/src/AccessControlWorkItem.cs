@@ -9,7 +9,6 @@ using ZenroLin.Mobile.Core;
 using ZenroLin.Shared.Enums;
 using ZenroLin.Mobile.Style;
 using ZenroLin.Mobile.Devices.GPS;
-using ZenroLin.Mobile.DataAccess;
 using ZenroLin.Mobile.Controls.Xml;
 using ZenroLin.Mobile.WorkItems.wsCases;
 using ZenroLin.Shared;

@@ -199,5 +199,9 @@ namespace ZenroLin.Mobile.WorkItems
             }
             return base.IsValid();
         }
+
+        public override void Delete()
+        {
+        }
     }
 }

@@ -6,7 +6,7 @@ using ZenroLin.Mobile.Style;
 
 namespace ZenroLin.Mobile.WorkItems
 {
-    [WorkItemType(enumWorkItemTypes.RegisterBreakdown)]
+    [WorkItemType(enumWorkItemTypes.Breakdown)]
     public class BreakdownWorkItem : DynamicFormWorkItem
     {
         public const string XmlFormFile = @"ZenroLin.Mobile.WorkItems.Breakdown.Breakdown.xml";

@@ -10,7 +10,7 @@ namespace ZenroLin.Mobile.WorkItems
     /// Shows one of a file, a URL or inline HTML; nothing is persisted, so Save and Delete are
     /// empty.
     /// </summary>
-    [WorkItemType(enumWorkItemTypes.File)]
+    [WorkItemType(enumWorkItemTypes.Browser)]
     public class BrowserWorkItem : WorkItemBase
     {
         public string Url { get; set; }

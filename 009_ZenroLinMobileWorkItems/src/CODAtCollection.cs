@@ -9,7 +9,7 @@ namespace ZenroLin.Mobile.WorkItems {
     /// COD amount recorded at collection. If it covers the full COD, the matching COD-at-delivery
     /// step is skipped.
     /// </summary>
-    [WorkItemType(ZenroLin.Shared.Enums.enumWorkItemTypes.CODAmountAtCollection)]
+    [WorkItemType(ZenroLin.Shared.Enums.enumWorkItemTypes.CODAtCollection)]
     public class CODAtCollection : RootPersistableDynamicFormWorkItem {
         public override bool IsValid()
         {
@@ -64,7 +64,7 @@ namespace ZenroLin.Mobile.WorkItems {
 		    AND vr.WorkItemGuid = '{1}'
 		    INNER JOIN WorkItems wi
 			    ON wi.ParentWorkItemGuid = vi.WorkItemGuid
-			    AND wi.WorkItemTypeID = {0}", (int)ZenroLin.Shared.Enums.enumWorkItemTypes.CODAmountAtDelivery, ParentWorkItemGuid)); 
+			    AND wi.WorkItemTypeID = {0}", (int)ZenroLin.Shared.Enums.enumWorkItemTypes.CODAtDelivery, ParentWorkItemGuid)); 
             
             Core.DataAccess.ExecuteNonQueryParams(QueryHelper.WorkItem_Update_WorkItemStatus, 
                 new SqlCeParameter("WorkItemGuid", CODAtDeliveryGuid),

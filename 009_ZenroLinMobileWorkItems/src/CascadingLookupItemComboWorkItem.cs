@@ -9,10 +9,10 @@ using System.Xml;
 namespace ZenroLin.Mobile.WorkItems
 {
     /// <summary>
-    /// Work item for the LookupItemCombo type: the value list in Varchar1 is filtered by the group
+    /// Work item for the CascadingLookupItemCombo type: the value list in Varchar1 is filtered by the group
     /// picked in Varchar2, and the picked value is stored as Data.
     /// </summary>
-    [WorkItemTypeAttribute(enumWorkItemTypes.LookupItemCombo)]
+    [WorkItemTypeAttribute(enumWorkItemTypes.CascadingLookupItemCombo)]
     public class CascadingLookupItemComboWorkItem : DynamicFormWorkItem
     {
         //Task#5141 - Start - Created a constructor to assign values to the properties

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using Microsoft.Synchronization;
 using ZenroLin.Exceptions;
 using ZenroLin.Mobile.Controls;
-using ZenroLin.Mobile.Controls.Permissions;
 using ZenroLin.Mobile.Controls.WorkItemControls;
 using ZenroLin.Mobile.Core;
 using ZenroLin.Mobile.Core.Push;
@@ -13,7 +12,7 @@ using ZenroLin.Shared.Enums;
 
 namespace ZenroLin.Mobile.WorkItems
 {
-    [WorkItemType(enumWorkItemTypes.MultiDriverChangeover)]
+    [WorkItemType(enumWorkItemTypes.ChangeDriver)]
     public class ChangeDriverWorkItem : WorkItemBase
     {
         private WorkItemForm<ZenroLin.Mobile.Controls.ChangeDriverControl> wi;

@@ -8,7 +8,7 @@ using System.Linq;
 using System.Windows.Forms;
 namespace ZenroLin.Mobile.WorkItems
 {
-  [WorkItemType(enumWorkItemTypes.CheckInvoiceDocuments)]
+  [WorkItemType(enumWorkItemTypes.CheckInvoices)]
   public class CheckInvoicesWorkItem : LookupItemMultiSelectWorkItem
   {
 
@@ -22,7 +22,7 @@ namespace ZenroLin.Mobile.WorkItems
     }
 
     public CheckInvoicesWorkItem() {
-      GroupName = enumWorkItemTypes.CheckInvoiceDocuments.ToString();
+      GroupName = "CheckInvoiceDocuments";
     }
 
     public override void Load() {

@@ -7,7 +7,6 @@ using ZenroLin.Mobile.Controls.Xml;
 using ZenroLin.Mobile.Core;
 using ZenroLin.Shared;
 using ZenroLin.Shared.Enums;
-using ZenroLin.Shared.XmlForms;
 
 namespace ZenroLin.Mobile.WorkItems
 {
@@ -15,7 +14,7 @@ namespace ZenroLin.Mobile.WorkItems
     /// Inspection check work item: colours the instruction with the item's risk and requires a
     /// remark or action when the answer differs from the ideal.
     /// </summary>
-    [WorkItemType(enumWorkItemTypes.checkingdynamicformitem)]
+    [WorkItemType(enumWorkItemTypes.CheckingDynamicFormWorkItem)]
     public class CheckingDynamicFormWorkItem : SelfPersistableDynamicFormWorkItem
     {
         private RadioButtonList result;

@@ -15,7 +15,7 @@ namespace ZenroLin.Mobile.WorkItems
 	/// ideal result, picks a colour from the RiskRankings lookup, and asks for completion only when
 	/// nothing is high risk.
 	/// </summary>
-	[WorkItemType(ZenroLin.Shared.Enums.enumWorkItemTypes.CheckingSummary)]
+	[WorkItemType(ZenroLin.Shared.Enums.enumWorkItemTypes.CheckingItemsSummaryWorkItem)]
 	public class CheckingItemsSummaryWorkItem : SelfPersistableDynamicFormWorkItem
 	{
 		/// <summary>

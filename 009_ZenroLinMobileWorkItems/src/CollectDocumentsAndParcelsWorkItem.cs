@@ -3,14 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data.SqlServerCe;
 using System.Linq;
-using ZenroLin.Configuration;
 using ZenroLin.Exceptions;
-using ZenroLin.Mobile.Caching;
 using ZenroLin.Mobile.Configuration;
 using ZenroLin.Mobile.Controls;
 using ZenroLin.Mobile.Core;
-using ZenroLin.Mobile.Core.DecoderService;
-using Fenriria.Mobile.Core;
 using DataAccess = ZenroLin.Mobile.Core.DataAccess;
 using ZenroLin.Shared.Enums;
 using ZenroLin.Shared;
@@ -18,7 +14,7 @@ using System.Windows.Forms;
 
 namespace ZenroLin.Mobile.WorkItems
 {
-    [WorkItemType(enumWorkItemTypes.CollectDocumentsAndParcelsWorkItem)]
+    [WorkItemType(enumWorkItemTypes.CollectDocumentsAndParcels)]
     public class CollectDocumentsAndParcelsWorkItem : WorkItemBase, ISupportSaveDirty
     {
         #region Fields
@@ -368,7 +364,7 @@ namespace ZenroLin.Mobile.WorkItems
                 if (!IgnoreReadOnlyOnParentComplete)
                 {
                     var status = DataAccess.ExecuteScalar<int>(QueryHelper.WorkItem_Select_WorkItemStatus, ParentWorkItemGuid);
-                    if ((enumWorkItemStatusses)status == (enumWorkItemStatusses.Complete))
+                    if ((enumWorkItemStatusses)status == (enumWorkItemStatusses.Completed))
                     {
                         collectConsignmentsCtrl.ReadOnly = true;
                     }
@@ -442,8 +438,8 @@ namespace ZenroLin.Mobile.WorkItems
                                                  new KeyValuePair<string, object>("WorkItemName", doc.CollectionDocumentID),
                                                  new KeyValuePair<string, object>("UserGuid", GlobalData.CurrentUser.UserGuid),
                                                  new KeyValuePair<string, object>("OrderIndex", order_index),
-                                                 new KeyValuePair<string, object>("WorkItemTypeID", (int)enumWorkItemTypes.DocumentCollectionLineItemWorkItem),
-                                                 new KeyValuePair<string, object>("WorkItemStatusID", (int)enumWorkItemStatusses.Complete),
+                                                 new KeyValuePair<string, object>("WorkItemTypeID", (int)enumWorkItemTypes.Automatic),
+                                                 new KeyValuePair<string, object>("WorkItemStatusID", (int)enumWorkItemStatusses.Completed),
                                                  new KeyValuePair<string, object>("WorkItemSystemTypeID", (int)enumWorkItemSystemTypes.None),
                                                  new KeyValuePair<string, object>("IsAdHoc", true),
                                                  new KeyValuePair<string, object>("NotifyOnStatusChanged", true));
@@ -595,7 +591,7 @@ namespace ZenroLin.Mobile.WorkItems
                         doc.DateCompleted = DateTimeUtil.DateTimeUtcNow;
 
                     if (String.IsNullOrEmpty(doc.DocumentStatus))
-                        DataAccess.ExecuteNonQuery(String.Format(QueryHelper.WorkItemComplete, doc.WorkItemGuid.ToString(), (int)enumWorkItemStatusses.Complete, String.Format("convert(datetime, '{0}')", doc.DateCompleted.ToString("yyyy/MM/dd HH:mm:ss"))));
+                        DataAccess.ExecuteNonQuery(String.Format(QueryHelper.WorkItemComplete, doc.WorkItemGuid.ToString(), (int)enumWorkItemStatusses.Completed, String.Format("convert(datetime, '{0}')", doc.DateCompleted.ToString("yyyy/MM/dd HH:mm:ss"))));
                     else
                         DataAccess.ExecuteNonQueryParams(QueryHelper.WorkItem_Update_WorkItemStatus_DateCompleted,
                             new SqlCeParameter("WorkItemGuid", doc.WorkItemGuid),
@@ -639,7 +635,7 @@ namespace ZenroLin.Mobile.WorkItems
                                                  WHERE W.ParentWorkItemGuid = @WorkItemGuid AND W.WorkItemStatusID not in (5, 6, 7, 8)
                                                        AND CV.CustomerID = @CustomerID
                                                  GROUP BY CV.ReferenceID, CV.OrderNumber, CV.WorkItemGuid",
-                   new SqlCeParameter("WorkItemGuid", adhocParent), new SqlCeParameter("CustomerID", doc.AdhocDeliveryCustomer.CustomerID), new SqlCeParameter("DeliveryTypeID", (int)enumWorkItemTypes.DeliveryWorkItem));
+                   new SqlCeParameter("WorkItemGuid", adhocParent), new SqlCeParameter("CustomerID", doc.AdhocDeliveryCustomer.CustomerID), new SqlCeParameter("DeliveryTypeID", (int)enumWorkItemTypes.DeliverDocumentsAndParcels));
 
                 string refID      = null;
                 string orderNo    = null;
@@ -739,7 +735,7 @@ namespace ZenroLin.Mobile.WorkItems
                                 new KeyValuePair<string, object>("WorkItemGuid", Guid.NewGuid()),
                                 new KeyValuePair<string, object>("WorkItemName", "Delivery"),
                                 new KeyValuePair<string, object>("UserGuid", GlobalData.CurrentUser.UserGuid),
-                                new KeyValuePair<string, object>("WorkItemTypeID", enumWorkItemTypes.DeliveryWorkItem),
+                                new KeyValuePair<string, object>("WorkItemTypeID", enumWorkItemTypes.DeliverDocumentsAndParcels),
                                 new KeyValuePair<string, object>("OrderIndex", 25),
                                 new KeyValuePair<string, object>("WorkItemStatusID", enumWorkItemStatusses.Pending),
                                 new KeyValuePair<string, object>("WorkItemSystemTypeID", (int)enumWorkItemSystemTypes.None),
@@ -756,8 +752,8 @@ namespace ZenroLin.Mobile.WorkItems
                                                  new KeyValuePair<string, object>("WorkItemName", deliveryDocID),
                                                  new KeyValuePair<string, object>("UserGuid", GlobalData.CurrentUser.UserGuid),
                                                  new KeyValuePair<string, object>("OrderIndex", 11000),
-                                                 new KeyValuePair<string, object>("WorkItemTypeID", (int)enumWorkItemTypes.DocumentCollectionLineItemWorkItem),
-                                                 new KeyValuePair<string, object>("WorkItemStatusID", (int)enumWorkItemStatusses.Complete),
+                                                 new KeyValuePair<string, object>("WorkItemTypeID", (int)enumWorkItemTypes.Automatic),
+                                                 new KeyValuePair<string, object>("WorkItemStatusID", (int)enumWorkItemStatusses.Completed),
                                                  new KeyValuePair<string, object>("WorkItemSystemTypeID", (int)enumWorkItemSystemTypes.None),
                                                  new KeyValuePair<string, object>("IsAdHoc", true),
                                                  new KeyValuePair<string, object>("NotifyOnStatusChanged", true));
@@ -767,7 +763,7 @@ namespace ZenroLin.Mobile.WorkItems
                         new SqlCeParameter("@ReferenceID", refID ?? string.Empty),
                         new SqlCeParameter("@DocumentID", deliveryDocID),
                         new SqlCeParameter("@QuantityOrdered", doc.Ordered),
-                        new SqlCeParameter("@DocumentTypeID", (int)enumCustomerVisitDocumentType.ADHOCDelivery));
+                        new SqlCeParameter("@DocumentTypeID", (int)enumCustomerVisitDocumentType.AdHocDelivery));
 
                 var lineNumberCount = 1;
                 doc.Products.AllProductLines().Where(p => p.IsDirty).ForEach(p =>
@@ -809,6 +805,10 @@ namespace ZenroLin.Mobile.WorkItems
         public void SaveDirty()
         {
             Save();
+        }
+
+        public override void Delete()
+        {
         }
     }
 }

@@ -15,7 +15,7 @@ namespace ZenroLin.Mobile.WorkItems
     /// Container step with no form of its own; workers add, delete and complete child steps through
     /// the menu built in GetMenuItems.
     /// </summary>
-    [WorkItemTypeAttribute(enumWorkItemTypes.CollectBase)]
+    [WorkItemTypeAttribute(enumWorkItemTypes.CollectParentWorkItem)]
     public class CollectParentWorkItem : WorkItemBase, IHasMenuItems
     {
 
@@ -70,7 +70,7 @@ namespace ZenroLin.Mobile.WorkItems
                     //Update customer workitem status
                     DataAccess.ExecuteNonQueryParams(QueryHelper.WorkItem_Update_WorkItemStatus_DateCompleted,
                         new SqlCeParameter("WorkItemGuid", customerWorkItemGuid), new SqlCeParameter("DateCompleted", DateTimeUtil.DateTimeUtcNow),
-                        new SqlCeParameter("WorkItemStatusID", (int)enumWorkItemStatus.Completed));
+                        new SqlCeParameter("WorkItemStatusID", (int)enumWorkItemStatusses.Completed));
                 }
             }
             return rejected;

@@ -8,7 +8,7 @@ using ZenroLin.Shared;
 
 namespace ZenroLin.Mobile.WorkItems
 {
-    [WorkItemType(Shared.Enums.enumWorkItemTypes.SignCollection)]
+    [WorkItemType(Shared.Enums.enumWorkItemTypes.CollectionSummarySign)]
     public class CollectionSummarySignWorkItem : WorkItemBase
     {
         protected CollectionSummarySign collectConsignmentsCtrl;
@@ -124,7 +124,7 @@ namespace ZenroLin.Mobile.WorkItems
                     if (d.DateCompleted == DateTime.MinValue)
                         d.DateCompleted = DateTimeUtil.DateTimeUtcNow;
 
-                    DataAccess.ExecuteNonQuery(string.Format(QueryHelper.WorkItemComplete, d.WorkItemGuid, (int)Shared.Enums.enumWorkItemStatus.Completed, string.Format("convert(datetime, '{0}')", d.DateCompleted.ToString("yyyy/MM/dd HH:mm:ss"))));
+                    DataAccess.ExecuteNonQuery(string.Format(QueryHelper.WorkItemComplete, d.WorkItemGuid, (int)Shared.Enums.enumWorkItemStatusses.Completed, string.Format("convert(datetime, '{0}')", d.DateCompleted.ToString("yyyy/MM/dd HH:mm:ss"))));
 
                     DataAccess.SaveWorkItemData(d.WorkItemGuid, "Locations",
                     new KeyValuePair<string, object>("UserGuid", GlobalData.CurrentUser.UserGuid),

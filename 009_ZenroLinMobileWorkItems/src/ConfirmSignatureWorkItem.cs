@@ -60,7 +60,7 @@ GROUP BY WorkItemTemplateItems.Description";
         public override void Complete()
         {
             // Prevents completing the step a second time when it is revisited.
-            if (this.WorkItemStatus != enumWorkItemStatusses.Complete)
+            if (this.WorkItemStatus != enumWorkItemStatusses.Completed)
                 base.Complete();
         }
     }

@@ -5,18 +5,14 @@ using System.Windows.Forms;
 using ZenroLin.Mobile.Controls.Xml;
 using ZenroLin.Mobile.WorkItems;
 using ZenroLin.Shared.Enums;
-using ZenroLin.Shared.ViewProxies.Common;
-using ZenroLin.Shared.ViewProxies.MLRCManager;
-using ZenroLin.Mobile.WorkItems.Letter;
 using System.Data;
 using System.Data.SqlServerCe;
-using ZenroLin.Mobile.WorkItems.Common;
 using ZenroLin.Exceptions;
 using MessageBox = ZenroLin.Mobile.Core.MessageBox;
 
 namespace ZenroLin.Mobile.WorkItems
 {
-    [WorkItemType(enumWorkItemTypes.CreateCustomerVisitDocuments)]
+    [WorkItemType(enumWorkItemTypes.CreateCustomerVisitDocumentsWorkItem)]
     public class CreateCustomerVisitDocumentsWorkItem : WorkItemBase
     {
         /// <summary>

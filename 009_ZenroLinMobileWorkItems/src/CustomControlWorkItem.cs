@@ -6,7 +6,7 @@ using ZenroLin.Shared.Enums;
 
 namespace ZenroLin.Mobile.WorkItems
 {
-    [WorkItemType(enumWorkItemTypes.CustomControlWorkItem)]
+    [WorkItemType(enumWorkItemTypes.CustomControl)]
     public class CustomControlWorkItem : WorkItemBase
     {
         protected WorkItemForm<System.Windows.Forms.Control> wi;

@@ -12,7 +12,7 @@ namespace ZenroLin.Mobile.WorkItems
     /// Edits the contact list of the customer picked in the "Varchar1" box, shown in the grid named
     /// "Contacts".
     /// </summary>
-    [WorkItemType(enumWorkItemTypes.CustomerContacts)]
+    [WorkItemType(enumWorkItemTypes.CustomerContactsWorkItem)]
     public class CustomerContactsWorkItem : DynamicFormWorkItem, IDataTable
     {
         public const string _XmlFormFile = "ZenroLin.Mobile.WorkItems.Customer.CustomerContacts.xml";

@@ -10,7 +10,7 @@ namespace ZenroLin.Mobile.WorkItems
 	/// <summary>
 	/// CustomerDetail work item
 	/// </summary>
-	[WorkItemType(ZenroLin.Shared.Enums.enumWorkItemTypes.CustomerDetails)]
+	[WorkItemType(ZenroLin.Shared.Enums.enumWorkItemTypes.CustomerDetail)]
 	public class CustomerDetailWorkItem : WorkItemBase
 	{
 		/// <summary>

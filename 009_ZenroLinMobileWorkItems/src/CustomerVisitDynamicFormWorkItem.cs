@@ -16,7 +16,7 @@ namespace ZenroLin.Mobile.WorkItems
     /// Customer visit form filled from a scanned delivery barcode. On save it also creates a route
     /// under the root work item if none exists yet.
     /// </summary>
-    [WorkItemType(enumWorkItemTypes.DynamicCustomerVisit)]
+    [WorkItemType(enumWorkItemTypes.CustomerVisitDynamicFormWorkItem)]
     public class CustomerVisitDynamicFormWorkItem : DynamicFormWorkItem
     {
         protected string scannerName { get; set; }

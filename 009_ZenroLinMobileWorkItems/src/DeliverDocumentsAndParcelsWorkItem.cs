@@ -12,7 +12,6 @@ using ZenroLin.Shared.Enums;
 using ZenroLin.Shared;
 using ZenroLin.Mobile.Configuration;
 using ZenroLin.Mobile.WinApi;
-using ZenroLin.Mobile.Controls.Tabs;
 
 namespace ZenroLin.Mobile.WorkItems
 {
@@ -269,7 +268,7 @@ namespace ZenroLin.Mobile.WorkItems
             if (!IgnoreReadOnlyOnParentComplete)
             {
                 var status = DataAccess.ExecuteScalar<int>(string.Format(QueryHelper.WorkItem_Select_WorkItemStatus, base.ParentWorkItemGuid));
-                if ((enumWorkItemStatusses)status == enumWorkItemStatusses.Complete)
+                if ((enumWorkItemStatusses)status == enumWorkItemStatusses.Completed)
                     deliverDocumentsCtrl.ReadOnly = true;
             }
 
@@ -361,7 +360,7 @@ namespace ZenroLin.Mobile.WorkItems
                             new KeyValuePair<string, object>("UserGuid", ZenroLin.Mobile.Core.GlobalData.CurrentUser.UserGuid),
                             new KeyValuePair<string, object>("OrderIndex", 0),
                             new KeyValuePair<string, object>("WorkItemTypeID", (int)enumWorkItemTypes.AddAdhocItemsCustomerVisit),
-                            new KeyValuePair<string, object>("WorkItemStatusID", (int)enumWorkItemStatusses.Complete),
+                            new KeyValuePair<string, object>("WorkItemStatusID", (int)enumWorkItemStatusses.Completed),
                             new KeyValuePair<string, object>("WorkItemSystemTypeID", (int)enumWorkItemSystemTypes.Standard),
                             new KeyValuePair<string, object>("IsAdHoc", true),
                             new KeyValuePair<string, object>("NotifyOnStatusChanged", true));
@@ -421,13 +420,13 @@ namespace ZenroLin.Mobile.WorkItems
                     if (document.DateCompleted == DateTime.MinValue)
                         document.DateCompleted = DateTimeUtil.DateTimeUtcNow;
 
-                    var workItemStatus = enumWorkItemStatusses.Complete; 
+                    var workItemStatus = enumWorkItemStatusses.Completed; 
                     // A document with no status code is Complete. One with a status code is
                     // ResolvedUnsucessfully and is stamped with the current time rather than
                     // DateCompleted.
                     if (string.IsNullOrEmpty(document.DocumentStatusCode))
                     {
-                        workItemStatus = enumWorkItemStatusses.Complete;
+                        workItemStatus = enumWorkItemStatusses.Completed;
                         DataAccess.ExecuteNonQuery(string.Format(QueryHelper.WorkItemComplete, document.WorkItemGuid.ToString(), (int)workItemStatus, string.Format("convert(datetime, '{0}')", document.DateCompleted.ToString("yyyy/MM/dd HH:mm:ss"))));
                     }
                     else
@@ -495,6 +494,10 @@ namespace ZenroLin.Mobile.WorkItems
         public void SaveDirty()
         {
             Save();
+        }
+
+        public override void Delete()
+        {
         }
     }
 }

@@ -7,21 +7,16 @@ using ZenroLin.Exceptions;
 using ZenroLin.Mobile.Controls;
 using ZenroLin.Mobile.Controls.WorkItemControls;
 using ZenroLin.Mobile.Core;
-using ZenroLin.Mobile.Core.Sync.Merge;
 using ZenroLin.Mobile.WinApi;
 using ZenroLin.Shared;
 using ZenroLin.Shared.Core;
 using ZenroLin.Shared.Enums;
 using System;
-using ZenroLin.Mobile.Controls.Lookups;
 using ZenroLin.Mobile.Configuration;
 using ZenroLin.Mobile.Devices;
 using ZenroLin.Mobile.Style;
-using ZenroLin.UI.Mobile;
 using WorkItemCameraControl = ZenroLin.Mobile.Controls.WorkItemControls.CameraControl;
 using MessageBox = ZenroLin.Mobile.Core.MessageBox;
-using ZenroLin.Mobile.Core.DB;
-using ZenroLin.Shared.Decoder.Config;
 using System.Linq;
 using ZenroLin.Mobile.Controller;
 
@@ -403,5 +398,9 @@ namespace ZenroLin.Mobile.WorkItems
             }
         }
         #endregion
+
+        public override void Delete()
+        {
+        }
     }
 }

@@ -16,7 +16,7 @@ namespace ZenroLin.Mobile.WorkItems
     /// Work item for a document or plate photo, shown in a modal form and stored as base64 in the
     /// Photos table keyed by WorkItemGuid.
     /// </summary>
-    [WorkItemType(enumWorkItemTypes.Photo)]
+    [WorkItemType(enumWorkItemTypes.DocumentImaging)]
     public class DocumentImagingWorkItem : WorkItemBase
     {
         public DocumentImagingWorkItem()

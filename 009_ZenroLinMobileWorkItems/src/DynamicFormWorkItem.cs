@@ -553,7 +553,7 @@ namespace ZenroLin.Mobile.WorkItems
                     object value = values[name];
                     if (value == null || string.IsNullOrEmpty(value.ToString()))
                     {
-                        if ((this.xmlRenderControl.FindControlTagInfo(name).FormatType & Sections.enumFormatTypes.Date) == Sections.enumFormatTypes.Date || (this.xmlRenderControl.FindControlTagInfo(name).FormatType & Sections.enumFormatTypes.Time) == Sections.enumFormatTypes.Time)
+                        if ((this.xmlRenderControl.FindControlTagInfo(name).FormatType & enumFormatType.Date) == enumFormatType.Date || (this.xmlRenderControl.FindControlTagInfo(name).FormatType & enumFormatType.DateTime) == enumFormatType.DateTime)
                         {
                             value = null;
                         }

@@ -15,7 +15,7 @@ namespace ZenroLin.Mobile.WorkItems
     /// Worklist container marked for manual completion; child steps are added, deleted and
     /// completed from the menu.
     /// </summary>
-    [WorkItemTypeAttribute(enumWorkItemTypes.MobileWorklist, ManualComplete=true)]
+    [WorkItemTypeAttribute(enumWorkItemTypes.EditableWorklist, ManualComplete=true)]
     public class EditableWorklistWorkItem : WorkItemBase, IHasMenuItems
     {
 

@@ -3,12 +3,8 @@ using System.Data;
 using ZenroLin.Mobile.Controls;
 using ZenroLin.Mobile.Core;
 using ZenroLin.Shared.Enums;
-using ZenroLin.Shared.Decoder.Config;
-using ZenroLin.Mobile.Core.DB;
 using System.Collections.Generic;
 using System.Data.SqlServerCe;
-using ZenroLin.Mobile.Controls.Lookups;
-using ZenroLin.Mobile.Core.Transactions;
 using ZenroLin.Mobile.Configuration;
 
 namespace ZenroLin.Mobile.WorkItems

@@ -12,7 +12,7 @@ namespace ZenroLin.Mobile.WorkItems
     /// Work item whose "Bit1" field, a check box or a radio list, shows or hides follow-up fields
     /// on the form.
     /// </summary>
-    [WorkItemType(enumWorkItemTypes.genericconfirmationshowhideworkitem)]
+    [WorkItemType(enumWorkItemTypes.GenericConfirmationShowHide)]
     public class GenericConfirmationShowHideWorkItem : SelfPersistableDynamicFormWorkItem
     {
         private CheckBox chk;

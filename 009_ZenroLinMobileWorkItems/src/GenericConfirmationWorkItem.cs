@@ -5,7 +5,7 @@ using System.Data.SqlServerCe;
 
 namespace ZenroLin.Mobile.WorkItems
 {
-    [WorkItemType(enumWorkItemTypes.GenericConfirmationWorkItem)]
+    [WorkItemType(enumWorkItemTypes.GenericConfirmation)]
     public class GenericConfirmationWorkItem : SelfPersistableDynamicFormWorkItem
     {
         public GenericConfirmationWorkItem() {

@@ -9,10 +9,8 @@ using System.Windows.Forms;
 using ZenroLin.Mobile.Style;
 using ZenroLin.Mobile.WorkItems;
 using ZenroLin.Mobile.Controls;
-using ZenroLin.Mobile.Core.DB;
 using ZenroLin.Mobile;
 using ZenroLin.Mobile.Controller;
-using ZenroLin.Mobile.Core.Transactions;
 
 namespace ZenroLin.Mobile.WorkItems
 {

@@ -14,7 +14,7 @@ namespace ZenroLin.Mobile.WorkItems
     /// <summary>
     /// Work item that can be used to collect documents and parcels
     /// </summary>
-    [WorkItemType(enumWorkItemTypes.LoadDocumentsAndParcelsWorkItem)]
+    [WorkItemType(enumWorkItemTypes.LoadDocumentsAndParcels)]
     public class LoadDocumentsAndParcelsWorkItem : WorkItemBase, ISupportSaveDirty
     {
         /// <summary>
@@ -223,7 +223,7 @@ namespace ZenroLin.Mobile.WorkItems
         /// <returns></returns>
         public Dictionary<string, object> GetWorkItemValues(Guid? workItemGuid, enumCustomerVisitDocumentFlag flag)
         {
-            if ((flag == enumCustomerVisitDocumentFlag.NONE) || !workItemGuid.HasValue)
+            if ((flag == enumCustomerVisitDocumentFlag.None) || !workItemGuid.HasValue)
                 return null;
 
             return DataAccess.GetValues("WorkItemValues", workItemGuid.Value,
@@ -403,8 +403,8 @@ namespace ZenroLin.Mobile.WorkItems
                         ZenroLinExtensionMethods.ToKeyValuePair("WorkItemName", document.CollectionDocumentID),
                         ZenroLinExtensionMethods.ToKeyValuePair("UserGuid", GlobalData.CurrentUser.UserGuid),
                         ZenroLinExtensionMethods.ToKeyValuePair("OrderIndex", 0),
-                        ZenroLinExtensionMethods.ToKeyValuePair("WorkItemTypeID", (int)enumWorkItemTypes.CollectDocumentsAndParcelsWorkItem),
-                        ZenroLinExtensionMethods.ToKeyValuePair("WorkItemStatusID", (int)enumWorkItemStatus.InProgress),
+                        ZenroLinExtensionMethods.ToKeyValuePair("WorkItemTypeID", (int)enumWorkItemTypes.CollectDocumentsAndParcels),
+                        ZenroLinExtensionMethods.ToKeyValuePair("WorkItemStatusID", (int)enumWorkItemStatusses.InProgress),
                         ZenroLinExtensionMethods.ToKeyValuePair("WorkItemSystemTypeID", (int)enumWorkItemSystemTypes.MobileAndServer),
                         ZenroLinExtensionMethods.ToKeyValuePair("IsAdHoc", true),
                         ZenroLinExtensionMethods.ToKeyValuePair("NotifyOnStatusChanged", true));
@@ -474,7 +474,7 @@ namespace ZenroLin.Mobile.WorkItems
                     );
             }
 
-            foreach (CollectionDocument document in docsControl.Where(d => d.Flag != enumCustomerVisitDocumentFlag.NONE))
+            foreach (CollectionDocument document in docsControl.Where(d => d.Flag != enumCustomerVisitDocumentFlag.None))
             {
                 DataAccess.SaveWorkItemData(document.WorkItemGuid, "WorkItemValues", document.WorkItemValues);
             }
@@ -486,6 +486,10 @@ namespace ZenroLin.Mobile.WorkItems
         public void SaveDirty()
         {
             Save();
+        }
+
+        public override void Delete()
+        {
         }
     }
 }

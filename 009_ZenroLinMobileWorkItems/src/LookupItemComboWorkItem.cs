@@ -8,7 +8,7 @@ using ZenroLin.Shared.Enums;
 
 namespace ZenroLin.Mobile.WorkItems
 {
-    [WorkItemType(enumWorkItemTypes.LookupItemComboWorkItem)]
+    [WorkItemType(enumWorkItemTypes.LookupItemCombo)]
     public class LookupItemComboWorkItem : DynamicFormWorkItem
     {
         protected XmlDocument xmlDoc;

@@ -2,7 +2,6 @@ using System.Windows.Forms;
 using ZenroLin.Mobile.Core;
 using Fenriria.Shared.Core;
 using System.Drawing.Printing;
-using ZenroLin.Mobile.WorkItems.DS;
 using ZenroLin.Mobile.Controls;
 using ZenroLin.Shared.Enums;
 using ZenroLin.Mobile.Style;

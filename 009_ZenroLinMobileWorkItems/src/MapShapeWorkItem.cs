@@ -5,7 +5,7 @@ using ZenroLin.Mobile.Controls.WorkItemControls;
 
 namespace ZenroLin.Mobile.WorkItems
 {
-	[WorkItemType(enumWorkItemTypes.MapShape)]
+	[WorkItemType(enumWorkItemTypes.MapShapeWorkItem)]
 	public class MapShapeWorkItem : WorkItemBase
 	{
 		private WorkItemForm wif;

@@ -8,15 +8,13 @@ using ZenroLin.Mobile.Configuration;
 using ZenroLin.Mobile.Controls;
 using ZenroLin.Mobile.Controls.Xml;
 using ZenroLin.Mobile.Core;
-using ZenroLin.Mobile.Rendering;
 using ZenroLin.Mobile.Style;
 using ZenroLin.Shared.Enums;
-using ZenroLin.Sync.Enums;
 using Fenriria.Shared.Core;
 
 namespace ZenroLin.Mobile.WorkItems
 {
-    [WorkItemType(enumWorkItemTypes.OffloadProduct)]
+    [WorkItemType(enumWorkItemTypes.OffloadProducts)]
     public class OffloadProductsWorkItem : WorkItemBase
     {
         #region Private objects.

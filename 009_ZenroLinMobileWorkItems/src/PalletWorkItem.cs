@@ -17,7 +17,7 @@ namespace ZenroLin.Mobile.WorkItems
     /// Records pallets collected or handed over for a job, plus the customer's signature, stored
     /// under PersistanceWorkItemGuid.
     /// </summary>
-    [WorkItemType(enumWorkItemTypes.CollectPallet)]
+    [WorkItemType(enumWorkItemTypes.Pallet)]
 	public class PalletWorkItem : WorkItemBase
 	{
 
@@ -105,7 +105,7 @@ namespace ZenroLin.Mobile.WorkItems
 		protected void Load()
 		{
 			// A completed step opens read-only.
-			ctrl = new PalletControl { Enabled = WorkItemStatus != enumWorkItemStatusses.Complete }; //Enable control if not complete status
+			ctrl = new PalletControl { Enabled = WorkItemStatus != enumWorkItemStatusses.Completed }; //Enable control if not complete status
 
 			ctrl.PalletTypes = ComboBoxItem.FromDictionary(PalletTypes);
 			ctrl.Pallets = OriginalPallets;
@@ -203,7 +203,7 @@ namespace ZenroLin.Mobile.WorkItems
 				originalPallets = null; //Make sure it gets reloaded
 
                 //Mark it completed
-                WorkItemProvider.SetWorkitemStatus(this, enumWorkItemStatusses.Complete);
+                WorkItemProvider.SetWorkitemStatus(this, enumWorkItemStatusses.Completed);
 			}
 		}
 		public override void Delete()

@@ -4,7 +4,6 @@ using ZenroLin.Mobile.Controls;
 using ZenroLin.Exceptions;
 using System;
 using System.Collections.Generic;
-using ZenroLin.Mobile.Data;
 using System.Windows.Forms;
 using ZenroLin.Shared.Enums;
 
@@ -112,6 +111,10 @@ namespace ZenroLin.Mobile.WorkItems
         /// This work item only views and prints, so Save does nothing.
         /// </summary>
         public override void Save()
+        {
+        }
+
+        public override void Delete()
         {
         }
     }

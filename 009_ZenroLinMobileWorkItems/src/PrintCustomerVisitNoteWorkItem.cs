@@ -154,20 +154,20 @@ namespace ZenroLin.Mobile.WorkItems
                     string docType = "";
                     string template = null;
 
-                    if (type == enumCustomerVisitDocumentType.Collection
+                    if (type == enumCustomerVisitDocumentType.ScheduledCollection
                         || type == enumCustomerVisitDocumentType.Secondary)
                     {
                         docType = "Collection";
 
                         template = CollectionNoteTemplate;
                     }
-                    else if (type == enumCustomerVisitDocumentType.Delivery ||
+                    else if (type == enumCustomerVisitDocumentType.ScheduledDelivery ||
                              type == enumCustomerVisitDocumentType.Primary)
                     {
                         docType = "Delivery";
                         template = DeliveryNoteTemplate;
                     }
-                    else if (type == enumCustomerVisitDocumentType.Loading)
+                    else if (type == enumCustomerVisitDocumentType.Load)
                     {
                         docType = "Loading";
                         template = LoadingNoteTemplate;
@@ -209,7 +209,7 @@ namespace ZenroLin.Mobile.WorkItems
                         FirstDocument = i == 0,
                         LastDocument = i == documents.Count - 1,
                         HasNextCollection = i == documents.Count - 1 ? false : (
-                        ((enumCustomerVisitDocumentType)documents[i + 1][2] == enumCustomerVisitDocumentType.Collection) || ((enumCustomerVisitDocumentType)documents[i + 1][2] == enumCustomerVisitDocumentType.Secondary)),
+                        ((enumCustomerVisitDocumentType)documents[i + 1][2] == enumCustomerVisitDocumentType.ScheduledCollection) || ((enumCustomerVisitDocumentType)documents[i + 1][2] == enumCustomerVisitDocumentType.Secondary)),
                         InvoiceNumber = invoiceNumber,
                         OrderNumber = Convert.ToString(customerVisit[14]),
                         IsSameDocumentAsPrevious = i > 0 ? Convert.ToString(documents[i - 1][1]).TrimEnd("_c").TrimEnd("_d").TrimEnd("_l").TrimEnd("_x").TrimEnd("_z").Contains(invoiceNumber) : false,

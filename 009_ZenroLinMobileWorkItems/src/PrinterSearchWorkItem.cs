@@ -9,7 +9,7 @@ namespace ZenroLin.Mobile.WorkItems
     /// Work item that shows the Bluetooth printer finder dialog; cancelling the dialog cancels the
     /// item.
     /// </summary>
-    [WorkItemType(enumWorkItemTypes.BTDeviceFinder)]
+    [WorkItemType(enumWorkItemTypes.PrintAndOrSearch)]
     public class PrinterSearchWorkItem : WorkItemBase, IPrintWorkItem
     {
         FindBTPrinter control;

@@ -1,8 +1,6 @@
 using ZenroLin.Exceptions;
 using ZenroLin.Mobile.Controller;
 using ZenroLin.Mobile.Core;
-using ZenroLin.Mobile.Core.Sync;
-using ZenroLin.Mobile.Core.Sync.Merge;
 using ZenroLin.Shared;
 using ZenroLin.Shared.Enums;
 using System;
@@ -11,7 +9,6 @@ using System.Windows.Forms;
 using System.Xml;
 using ZenroLin.Shared.Core;
 using ZenroLin.Mobile.Controls;
-using ZenroLin.Mobile.Core.DB;
 using ZenroLin.Mobile.Controls.WorkItemControls;
 using System.Linq;
 using System.Data.SqlServerCe;

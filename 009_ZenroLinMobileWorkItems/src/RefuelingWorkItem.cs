@@ -7,7 +7,6 @@ using System.Xml;
 using ZenroLin.Mobile.Controls;
 using ZenroLin.Mobile.Core;
 using ZenroLin.Mobile.Controller;
-using ZenroLin.Mobile.Validation;
 using ZenroLin.Shared.Configuration;
 using ZenroLin.Shared.Enums;
 using ZenroLin.Exceptions;
@@ -21,7 +20,7 @@ namespace ZenroLin.Mobile.WorkItems
     /// Refuelling entry form, stored in the Refuelings table, that derives the dispensed amount
     /// from pump meter readings and checks it against the vehicle's tank capacity.
     /// </summary>
-    [WorkItemType(enumWorkItemTypes.Refuel)]
+    [WorkItemType(enumWorkItemTypes.Refuelings)]
     public class RefuelingWorkItem : ScanLicenseDiskWorkItem
     {
         public const string RefuelingsTableName = "Refuelings";
@@ -238,7 +237,7 @@ namespace ZenroLin.Mobile.WorkItems
             }
             else
             {
-                if (ZenroLin.Mobile.Core.MessageBox.Show("Vehicle not found. Do you want to enroll this vehicle?", "Add Vehicle", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2, UIOwner) == DialogResult.Yes)
+                if (ZenroLin.Mobile.Core.MessageBox.Show("Vehicle not found. Do you want to enroll this vehicle?", "Add Vehicle", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2, (Form)UIOwner) == DialogResult.Yes)
                 {
                     // Dirty state is cleared before Cancel, so this form closes with its edits not
                     // counted as pending.

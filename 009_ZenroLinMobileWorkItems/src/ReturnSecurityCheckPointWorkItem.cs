@@ -3,17 +3,11 @@ using ZenroLin.Mobile.Core;
 using ZenroLin.Mobile.Controls;
 using ZenroLin.Mobile.Controls.WorkItemControls;
 using ZenroLin.Mobile.Controls.Xml;
-using ZenroLin.Mobile.Controls.WorkItemControls.WizardForm;
 using System.Windows.Forms;
 using ZenroLin.Mobile.WorkItems;
-using ZenroLin.Shared.ViewProxies.MLRCManager;
-using ZenroLin.Shared.ViewProxies.WorkItem;
 using ZenroLin.Shared.Enums;
-using ZenroLin.Shared.ViewProxies;
 using System.Data.SqlServerCe;
-using ZenroLin.Shared.ViewProxies.Common;
 using ZenroLin.Exceptions;
-using ZenroLin.Mobile.WorkItems.Common;
 
 
 namespace ZenroLin.Mobile.WorkItems

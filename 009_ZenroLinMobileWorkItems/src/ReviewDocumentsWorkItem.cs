@@ -136,5 +136,9 @@ namespace ZenroLin.Mobile.WorkItems
             // through unchanged.
             return value == null ? null : value.Replace("'", "''");
         }
+
+        public override void Delete()
+        {
+        }
     }
 }

@@ -5,7 +5,7 @@ using ZenroLin.Mobile.Controller;
 
 namespace ZenroLin.Mobile.WorkItems
 {
-    [WorkItemType(enumWorkItemTypes.RootPersistableDynamicFormWorkItem)]
+    [WorkItemType(enumWorkItemTypes.RootPersistableDynamicForm)]
     public class RootPersistableDynamicFormWorkItem : DynamicFormWorkItem
     {
         protected Guid? persistanceWorkItemGuid;

@@ -11,7 +11,7 @@ using MessageBox = ZenroLin.Mobile.Core.MessageBox;
 
 namespace ZenroLin.Mobile.WorkItems
 {
-    [WorkItemType(enumWorkItemTypes.DriversLicenseScan)]
+    [WorkItemType(enumWorkItemTypes.ScanDriversLicenseDisk)]
     public class ScanDriversLicenseDiskWorkItem : ScanLicenseDiskBase
     {
         /// <summary>
@@ -70,7 +70,7 @@ namespace ZenroLin.Mobile.WorkItems
                 {
                     message = "It seems that you did not scan a drivers license, but a vehicle license disk instead.";
                 }
-                MessageBox.Show(UIOwner, message, "Incorrect Scan", 20);
+                MessageBox.Show((Form)UIOwner, message, "Incorrect Scan", 20);
                 // Clears the bad data and turns the scanner back on so the driver can scan again
                 // at once, with the original instruction restored.
                 txtLicenseDiskData.Text = "";

@@ -8,7 +8,7 @@ using System.Windows.Forms;
 
 namespace ZenroLin.Mobile.WorkItems
 {
-    [WorkItemType(enumWorkItemTypes.ScanItems)]
+    [WorkItemType(enumWorkItemTypes.ScanIn)]
     public class ScanItemsInWorkItem : WorkItemBase
     {
         protected ScanControl ctrl;
@@ -93,6 +93,10 @@ namespace ZenroLin.Mobile.WorkItems
                     throw new Exception(string.Format("Error in ScanItemsInWorkItem.Save : {0}", exc.Message));
                 }
             }
+        }
+
+        public override void Delete()
+        {
         }
     }
 }

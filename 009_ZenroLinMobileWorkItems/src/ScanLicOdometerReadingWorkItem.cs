@@ -4,7 +4,7 @@ using ZenroLin.Mobile.Devices.Scanners;
 
 namespace ZenroLin.Mobile.WorkItems
 {
-    [WorkItemType(Shared.Enums.enumWorkItemTypes.LicReaderOdometerCapture)]
+    [WorkItemType(Shared.Enums.enumWorkItemTypes.ScanLicOdometerReading)]
     public class ScanLicOdometerReadingWorkItem : ScanLicenseDiskWorkItem
     {
         private System.Windows.Forms.TextBox txtOdo;

@@ -72,7 +72,7 @@ namespace ZenroLin.Mobile.WorkItems
             if ("DL ZA".Equals(e.DocumentType) || "ID ZA".Equals(e.DocumentType)) {
 
                 string msg = "It seems that you did not scan a vehicle license disc, but a drivers license or ID instead.";
-               Core.MessageBox.Show((Form)UIOwner, msg, "Incorrect Scan", Core.MessageBoxIcon.Warning);
+               Core.MessageBox.Show((Form)UIOwner, msg, "Incorrect Scan", MessageBoxIcon.Warning);
 
                 // (cont) Reset and restart the scanner.
                 this.txtLicenseDiskData.Text = "";

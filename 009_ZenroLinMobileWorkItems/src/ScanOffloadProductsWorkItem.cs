@@ -12,7 +12,7 @@ namespace ZenroLin.Mobile.WorkItems
     /// Lets the driver mark each carton line of the visit as scanned or give a reason code, and
     /// writes the results back to CustomerVisitDocumentProducts.
     /// </summary>
-    [WorkItemType(Shared.Enums.enumWorkItemTypes.EndorsedOut)]
+    [WorkItemType(Shared.Enums.enumWorkItemTypes.ScanOffloadProductsWorkItem)]
     public class ScanOffloadProductsWorkItem : WorkItemBase
     {
         protected ScanProductsControl scanProductsCtrl;
@@ -138,6 +138,10 @@ namespace ZenroLin.Mobile.WorkItems
         private static string EscapeSql(string value)
         {
             return value == null ? null : value.Replace("'", "''");
+        }
+
+        public override void Delete()
+        {
         }
     }
 }

@@ -10,7 +10,7 @@ namespace ZenroLin.Mobile.WorkItems {
     /// Shows navigation to the recovery location while waiting on the assistant. It has nothing of
     /// its own to save or delete.
     /// </summary>
-    [WorkItemType(ZenroLin.Shared.Enums.enumWorkItemTypes.RoadsideAssistanceWaitingOnAssistant)]
+    [WorkItemType(ZenroLin.Shared.Enums.enumWorkItemTypes.CustomNavigation)]
     public class SygicNavigationWorkItem:WorkItemBase
     {
         private WorkItemForm<SygicNavigationControl> wi;

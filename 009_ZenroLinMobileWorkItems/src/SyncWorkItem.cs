@@ -8,7 +8,7 @@ using ZenroLin.Exceptions;
 
 namespace ZenroLin.Mobile.WorkItems
 {
-    [WorkItemType(enumWorkItemTypes.DataSynchronization)]
+    [WorkItemType(enumWorkItemTypes.Synchronize)]
     public class SyncWorkItem : WorkItemBase
     {
         private SynchronizeControl control;

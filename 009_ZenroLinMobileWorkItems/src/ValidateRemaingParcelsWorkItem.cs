@@ -13,7 +13,7 @@ namespace ZenroLin.Mobile.WorkItems
     /// Lists the parcels still outstanding under the persistence work item and asks the driver to
     /// confirm them; nothing is saved.
     /// </summary>
-    [WorkItemType(enumWorkItemTypes.ValidateRemainingParcels)]
+    [WorkItemType(enumWorkItemTypes.ValidateRemaingParcels)]
     public class ValidateRemaingParcelsWorkItem : WorkItemBase
     {
         protected ValidateRemaingParcelsControl validateRemaingParcelsControl;

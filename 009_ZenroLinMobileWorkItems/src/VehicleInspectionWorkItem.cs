@@ -1,7 +1,6 @@
 using ZenroLin.Mobile.Core;
 using ZenroLin.Mobile.Style;
 using ZenroLin.Exceptions;
-using ZenroLin.Presentation;
 using System.Xml;
 using ZenroLin.Shared.Enums;
 
@@ -11,7 +10,7 @@ namespace ZenroLin.Mobile.WorkItems
     /// Stores values in the Drawings table and uses the configured inspection form when none is
     /// set.
     /// </summary>
-    [WorkItemType(ZenroLin.Shared.Enums.enumWorkItemTypes.VehicleInspection)]
+    [WorkItemType(ZenroLin.Shared.Enums.enumWorkItemTypes.VechicleInspection)]
     public class VehicleInspectionWorkItem : SelfPersistableDynamicFormWorkItem
     {
         public VehicleInspectionWorkItem()

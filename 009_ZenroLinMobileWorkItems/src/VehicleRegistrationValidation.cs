@@ -4,7 +4,6 @@ using ZenroLin.Mobile.Controls.WorkItemControls;
 using System.Windows.Forms;
 using ZenroLin.Mobile.Controls.Xml;
 using ZenroLin.Mobile.WorkItems;
-using ZenroLin.Shared.ViewProxies.MLRCManager;
 using ZenroLin.Shared.Enums;
 using MessageBox = ZenroLin.Mobile.Core.MessageBox;
 

@@ -53,8 +53,8 @@ namespace ZenroLin.Mobile.WorkItems
                     var templateWorkItemGuids = DataAccess.CreateWorkItemsFromTemplate(
                         WorkItemTemplateGuid,
                         false,
-                        maxAge: 50000,
-                        toWorkItemGuid: WorkItemGuid,
+                        orderIndex: 50000,
+                        parentWorkItemGuid: WorkItemGuid,
                         conditions: conditions);
                     if (templateWorkItemGuids.Length == 0)
                     {

@@ -1,7 +1,6 @@
 using System;
 using ZenroLin.Mobile.Core;
 using System.Windows.Forms;
-using ZenroLin.Shared.Entity;
 using ZenroLin.Mobile.Controller;
 using System.Threading;
 using System.Data.SqlServerCe;
@@ -17,7 +16,7 @@ namespace ZenroLin.Mobile.WorkItems
     /// Weighbridge ticket work item: reads scanned ticket text into the form fields and can add a
     /// new trip after saving.
     /// </summary>
-    [WorkItemType(enumWorkItemTypes.weighbridgeworkitem)]
+    [WorkItemType(enumWorkItemTypes.Weighbridge)]
     public class WeighbridgeWorkItem : SelfPersistableDynamicFormWorkItem
     {
         public const string XmlFormFile = "ZenroLin.Mobile.WorkItems.Weighbridge.Scan_Ticket.xml";

@@ -2,14 +2,7 @@ using System;
 using ZenroLin.Mobile.Core;
 using ZenroLin.Exceptions;
 using System.Windows.Forms;
-using ZenroLin.Mobile.Controls.WorkItemControls.Finders.Printer;
-using ZenroLin.Mobile.Controls.WorkItemControls.WorkItemGrid;
 using ZenroLin.Mobile.Controls.WorkItemControls;
-using ZenroLin.Mobile.Controls.WorkItemControls.XmlWorkItem;
-using ZenroLin.Mobile.Controls.WorkItemControls.XmlWorkItem.CustomControls;
-using ZenroLin.Mobile.Controls.WorkItemControls.Finders;
-using ZenroLin.Mobile.Controls.WorkItemControls.XmlWorkItem.CustomControls.Printer;
-using ZenroLin.Mobile.BusinessLogicInterfaces;
 using ZenroLin.Shared.Enums;
 using System.Data.SqlServerCe;
 

@@ -10,7 +10,7 @@ using ZenroLin.Shared.Enums;
 using ZenroLin.Exceptions;
 namespace ZenroLin.Mobile.WorkItems
 {
-    [WorkItemType(enumWorkItemTypes.AA_CELL_TEST)]
+    [WorkItemType(enumWorkItemTypes.CellTest)]
     public class CellTestWorkItem : RootPersistableDynamicFormWorkItem
     {
         public const string XmlFormFile     =  "ZenroLin.Mobile.AA.DynamicForms.BatteryTests.CellTest.xml";

@@ -4,13 +4,9 @@ using System.Linq;
 using System.Data;
 using System.Data.SqlServerCe;
 using System.Drawing;
-using ZenroLin.Mobile.BusinessLogicInterfaces;
 using ZenroLin.Mobile.Core;
 using ZenroLin.Mobile.Controls;
-using ZenroLin.Mobile.Controls.WorkItemControls.Finders.Printer;
 using ZenroLin.Mobile.Controls.WorkItemControls;
-using ZenroLin.Mobile.Controls.WorkItemControls.Finders;
-using ZenroLin.Mobile.Controls.WorkItemControls.WorkItemGrid;
 using ZenroLin.Shared.Enums;
 
 namespace ZenroLin.Mobile.WorkItems
@@ -19,7 +15,7 @@ namespace ZenroLin.Mobile.WorkItems
     /// Prints pickup and drop-off documents for the root work item, one print job per copy. Each
     /// copy reruns every query.
     /// </summary>
-    [WorkItemType(enumWorkItemTypes.PrintPickupDropoffAssistance)]
+    [WorkItemType(enumWorkItemTypes.PrintPickupDropoffAssistanceWorkItem)]
     public class PrintPickupDropoffAssistanceWorkItem : PrinterSearchWorkItem {
         private int copies;
         private bool includeDiagnosis;
