@@ -124,7 +124,7 @@ namespace ZenroLin.Mobile.Devices.Intermec
                 case PrintStyle.Compress:
                     this.LinePrinter.CompressOn();
                     break;
-                case PrintStyle.DoubleWide:
+                case PrintStyle.DblWide:
                     this.LinePrinter.DoubleWideOn();
                     break;
                 case PrintStyle.Italic:
@@ -153,7 +153,7 @@ namespace ZenroLin.Mobile.Devices.Intermec
                 case PrintStyle.Compress:
                     this.LinePrinter.CompressOff();
                     break;
-                case PrintStyle.DoubleWide:
+                case PrintStyle.DblWide:
                     this.LinePrinter.DoubleWideOff();
                     break;
                 case PrintStyle.Italic:
@@ -236,7 +236,7 @@ namespace ZenroLin.Mobile.Devices.Intermec
 
             // The image is passed to the printer as a file, so it is saved to a fixed name that
             // each print overwrites.
-            string tmpBmpBasePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + @"\PrintTemp";
+            string tmpBmpBasePath = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath) + @"\PrintTemp";
             string tmpBmpPath = tmpBmpBasePath + @"\tmpgrph.bmp";
             if (!Directory.Exists(tmpBmpBasePath))
             {

@@ -99,7 +99,7 @@ namespace ZenroLin.Mobile.Devices.Intermec
             {
                 // The config file is looked up next to this assembly, not in the working
                 // directory.
-                string config = Assembly.GetExecutingAssembly().GetName().CodeBase;
+                string config = new System.Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath;
                 string path = System.IO.Path.GetDirectoryName(config);
                 string configPath = path + @"\ITC_CONFIG.xml";
                 util.Initialize(configPath);
