@@ -1,11 +1,12 @@
 // Stand-in for the ZenroLin server: the host. An HttpListener on 127.0.0.1 hands every request to
 // ASP.NET (HttpRuntime.ProcessRequest with a SimpleWorkerRequest in an ApplicationHost domain whose
-// root is this folder), so the services are plain .asmx/.ashx files. It also creates the store from
-// seed.sql and runs the push server.
+// root is this folder), so the services are plain .asmx/.ashx files; a request path names this folder's
+// files without regard to case, as on Windows. It also creates the store from seed.sql and runs the push server.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Net;
 using System.Threading;
 using System.Web;
@@ -49,11 +50,12 @@ namespace ZenroLin.Server
                     { headers.Add(name); headers.Add(req.Headers[name]); }
                 headers.Add("Content-Length"); headers.Add(body.Length.ToString());
                 Reply reply;
-                try { reply = host.Process(req.HttpMethod, req.Url.AbsolutePath, req.Url.Query.TrimStart('?'), headers.ToArray(), body.ToArray()); }
+                string path = LocalPath(req.Url.AbsolutePath);
+                try { reply = host.Process(req.HttpMethod, path, req.Url.Query.TrimStart('?'), headers.ToArray(), body.ToArray()); }
                 catch (AppDomainUnloadedException)
                 {   // ASP.NET unloaded its domain (e.g. a file in bin/ changed): make a new one
                     host = (Host)ApplicationHost.CreateApplicationHost(typeof(Host), "/", root);
-                    reply = host.Process(req.HttpMethod, req.Url.AbsolutePath, req.Url.Query.TrimStart('?'), headers.ToArray(), body.ToArray());
+                    reply = host.Process(req.HttpMethod, path, req.Url.Query.TrimStart('?'), headers.ToArray(), body.ToArray());
                 }
                 var resp = ctx.Response;
                 resp.StatusCode = reply.Status;
@@ -76,6 +78,25 @@ namespace ZenroLin.Server
                 Console.Error.WriteLine(ex);
                 try { ctx.Response.StatusCode = 500; ctx.Response.Close(); } catch { }
             }
+        }
+
+        /// <summary>
+        /// The request path with each segment spelt as the folder or file of this folder that it
+        /// names, compared without case as on the Windows server (the client lowercases some of its
+        /// URLs); the rest, e.g. /Login after Data.asmx, is kept as it came.
+        /// </summary>
+        static string LocalPath(string path)
+        {
+            string dir = root, result = "";
+            string[] parts = path.Split('/');
+            for (int i = 1; i < parts.Length; i++)
+            {
+                string match = dir == null ? null : Directory.EnumerateFileSystemEntries(dir)
+                    .FirstOrDefault(e => string.Equals(Path.GetFileName(e), parts[i], StringComparison.OrdinalIgnoreCase));
+                result += "/" + (match == null ? parts[i] : Path.GetFileName(match));
+                dir = match != null && Directory.Exists(match) ? match : null;
+            }
+            return result;
         }
     }
 

@@ -3,6 +3,8 @@
 //   Services/Cases.asmx        access cases (pins for gate access), kept in the store's __Cases
 //   Services/TripData.asmx     a vehicle's current trip, from Vehicles, Routes and Users
 //   Services/Mobile.asmx       exception and message logs from devices, into the store
+//   (Cases, TripData and Mobile are also under ZenroLinService/, where the client derives their URLs)
+//   ZenroLinService/Shape.ashx  the delivery area as a shapefile, for the Map Shape work item
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -222,6 +224,40 @@ namespace ZenroLin.Server
         {
             Store.Exec("INSERT INTO __MessageLog VALUES (@t, @i, @m, @u, @s, @d)", "t", Type, "i", MessageID, "m", Message, "u", userId, "s", status, "d", DateTime.UtcNow);
             return new OperationResult { ReturnCode = 200, OperationIdentity = MessageID, OperationStatus = "OK" };
+        }
+    }
+
+    /// <summary>
+    /// The delivery area as an ESRI shapefile (.shp), which the Map Shape work item downloads
+    /// (ShapeFilePath): one polygon through the depot and customers of the store, in the order of
+    /// their angle around their centre, in longitude/latitude.
+    /// </summary>
+    public class Shape : IHttpHandler
+    {
+        public bool IsReusable { get { return true; } }
+
+        public void ProcessRequest(HttpContext context)
+        {
+            var points = Store.Query("SELECT Longitude, Latitude FROM Principals WHERE Longitude IS NOT NULL UNION SELECT Longitude, Latitude FROM Customers WHERE Longitude IS NOT NULL")
+                .Rows.Cast<System.Data.DataRow>().Select(r => new[] { Convert.ToDouble(r[0]), Convert.ToDouble(r[1]) }).ToList();
+            double cx = points.Average(p => p[0]), cy = points.Average(p => p[1]);
+            points = points.OrderBy(p => Math.Atan2(p[1] - cy, p[0] - cx)).ToList();
+            points.Add(points[0]);
+            double[] box = { points.Min(p => p[0]), points.Min(p => p[1]), points.Max(p => p[0]), points.Max(p => p[1]) };
+            int content = 44 + 4 + 16 * points.Count; // type, box, part and point counts, one part index, points
+            var file = new MemoryStream();
+            var w = new BinaryWriter(file);
+            Action<int> bigEndian = v => w.Write(System.Net.IPAddress.HostToNetworkOrder(v));
+            bigEndian(9994); for (int i = 0; i < 5; i++) w.Write(0);
+            bigEndian((100 + 8 + content) / 2); w.Write(1000); w.Write(5);
+            foreach (double d in box) w.Write(d);
+            for (int i = 0; i < 4; i++) w.Write(0.0);
+            bigEndian(1); bigEndian(content / 2);
+            w.Write(5); foreach (double d in box) w.Write(d);
+            w.Write(1); w.Write(points.Count); w.Write(0);
+            foreach (var p in points) { w.Write(p[0]); w.Write(p[1]); }
+            context.Response.ContentType = "application/octet-stream";
+            context.Response.BinaryWrite(file.ToArray());
         }
     }
 }

@@ -43,7 +43,7 @@ namespace ZenroLin.Server
             .Concat(Many(SyncDirection.DownloadOnly, SyncEvent.OnLoginAndSync, ByUser, "Cases", "Resources"))
             .Concat(Many(SyncDirection.Bidirectional, SyncEvent.OnLoginAndSync, ByUser, "WorkItems", "Routes", "CustomerVisits"))
             .Concat(Many(SyncDirection.Bidirectional, SyncEvent.OnLoginAndSync, ByWorkItem, "WorkItemProperties", "WorkItemValues",
-                "VehicleRecoveries", "VehicleRecoveryDeliveries", "VehicleRecoveryInspections"))
+                "VehicleRecoveries", "VehicleRecoveryDeliveries", "VehicleRecoveryInspections", "WorkItemAssistants"))
             .Concat(Many(SyncDirection.Bidirectional, SyncEvent.OnAppStartup, null, "Users", "Contacts", "Vehicles"))
             .Concat(new[] {
                 T("Messages", SyncDirection.Bidirectional, SyncEvent.Messages, ByUser),
@@ -56,7 +56,7 @@ namespace ZenroLin.Server
             .Concat(Many(SyncDirection.UploadOnly, SyncEvent.OnSyncOnly, ByUser, "Locations", "ExceptionLogs"))
             .Concat(Many(SyncDirection.UploadOnly, SyncEvent.OnSyncOnly, ByWorkItem, "Signatures", "Photos", "WorkItemLookupItems",
                 "OdometerReadings", "Refuelings", "TankLevels", "Weighbridges", "TollRoads", "TrafficAccidents", "TrafficOffences", "Breakdowns",
-                "Drawings", "LicenseDisks", "DriversLicenseDisks", "Diagnoses", "WorkItemAssistants", "MapPoints", "Pallets", "ScanItems",
+                "Drawings", "LicenseDisks", "DriversLicenseDisks", "Diagnoses", "MapPoints", "Pallets", "ScanItems",
                 "ScannedCheckPoints", "ProductEntries", "AbsentBootStock", "AbsentCaseProducts"))
             .Concat(Many(SyncDirection.UploadOnly, SyncEvent.OnSyncOnly, null, "DistanceTrackers"))
             .ToList();

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" Class="ZenroLin.Server.Mobile, ZenroLin.Server" %>
