@@ -317,6 +317,8 @@ namespace ZenroLin.Mobile.Controls
                 // Maximum is the last item index, so the scroll value maps directly to the first
                 // drawn item; an empty list gives -1.
                 vs.Maximum = items.Count - 1;
+                // Mono's WinForms lowers Minimum (and Value) to -1 with the empty list's Maximum; CF kept 0.
+                vs.Minimum = 0;
 
             }
             catch(Exception ex)
@@ -360,6 +362,7 @@ namespace ZenroLin.Mobile.Controls
                                                     ClientSize.Width - VScrollBar.Width,
                                                     ItemHeight);
 
+                    g.SetClip(item); // an item's Graphics.Clear clears only its own row
                     Items[i].PaintButton(g, item, this.GetXScaleFactor(), this.GetYScaleFactor(), i == this.SelectedIndex);
                     yPosition += ItemHeight;
 

@@ -12,6 +12,7 @@ namespace ZenroLin.Mobile.Controls
 	{
 		public ParentDrawnListItem()
 		{
+			BackColor = Color.Black; // CF has no alpha: an unset (Empty) colour drew black, here transparent
 		}
 
 		public Color BackColor { get; set; }

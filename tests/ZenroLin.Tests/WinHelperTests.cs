@@ -12,7 +12,10 @@ namespace ZenroLin.Tests
         {
             using (Process started = Process.Start(new ProcessStartInfo("sleep", "60") { UseShellExecute = false }))
             {
-                ProcEntry entry = WinHelper.EnumerateProcesses().Single(p => p.ID == (uint)started.Id);
+                // Until the child has run exec, /proc still names it after the thread that forked it.
+                ProcEntry entry = null;
+                for (int i = 0; i < 50 && (entry == null || entry.ExeName != "sleep"); i++, System.Threading.Thread.Sleep(100))
+                    entry = WinHelper.EnumerateProcesses().Single(p => p.ID == (uint)started.Id);
                 Assert.Equal("sleep", entry.ExeName);
 
                 Assert.True(WinHelper.KillProcess(entry.ID));
