@@ -14,6 +14,11 @@ namespace ZenroLin.Mobile.Controls
         /// </summary>
         private Dictionary<int, int> hiddenColumnWidths;
 
+        public AbsentItemCheckControl()
+        {
+            InitializeComponent();
+        }
+
         /// <summary>
         /// Populates the code combo box of the current mode with the lookup items of the given code group.
         /// </summary>

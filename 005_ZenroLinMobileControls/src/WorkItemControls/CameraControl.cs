@@ -218,6 +218,20 @@ namespace ZenroLin.Mobile.Controls.WorkItemControls {
         /// the picture. Invalid Base64 throws FormatException out of the setter, and assigning null
         /// while text is set throws too.
         /// </summary>
+        /// <summary>
+        /// Text is null until a picture is taken; Mono's X11 driver cannot give a window a null
+        /// caption, so the window is created with an empty one.
+        /// </summary>
+        protected override CreateParams CreateParams
+        {
+            get
+            {
+                CreateParams cp = base.CreateParams;
+                cp.Caption = cp.Caption ?? string.Empty;
+                return cp;
+            }
+        }
+
         public override string Text {
             get {
                 if(text == null && pcbPhoto.Image != null) {

@@ -155,6 +155,20 @@ namespace ZenroLin.Mobile.Controls.WorkItemControls
         {
             SetStatus(e.FeedbackMessage);
         }
+        /// <summary>
+        /// Text is null until a picture is taken; Mono's X11 driver cannot give a window a null
+        /// caption, so the window is created with an empty one.
+        /// </summary>
+        protected override CreateParams CreateParams
+        {
+            get
+            {
+                CreateParams cp = base.CreateParams;
+                cp.Caption = cp.Caption ?? string.Empty;
+                return cp;
+            }
+        }
+
         public override string Text
         {
             get
