@@ -17,6 +17,8 @@ namespace ZenroLin.Mobile.Controls
         public AbsentItemCheckControl()
         {
             InitializeComponent();
+            // An absent item check unless the work item picks another mode; the enum has no 0.
+            Mode = enumAbsentItemCheckMode.Absent;
         }
 
         /// <summary>

@@ -68,6 +68,12 @@ namespace ZenroLin.Mobile.Controls
 
         private void scanner_BarcodeRead(object sender, BarcodeReadEventArgs e)
         {
+            // The reader raises this on its own thread; the list and status bar are the UI's.
+            if (this.InvokeRequired)
+            {
+                this.Invoke(new Action<object, BarcodeReadEventArgs>(scanner_BarcodeRead), new object[] { sender, e });
+                return;
+            }
             statusBar.Text = "Item Scanned : Searching";
             if (SelectByBarcode(e.Text))
             {

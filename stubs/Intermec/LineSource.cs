@@ -3,7 +3,7 @@
 // that an environment variable names; a line is one read (bytes as written, without its line
 // end; empty lines are skipped). A file is read from its start and then followed as lines are
 // appended to it (a file cut short is read again from its start); a FIFO is read as writers send
-// lines. The variable is looked up on every attempt until the file can be opened.
+// lines. The variable is looked up on every attempt: when it names another file, that one is read.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -21,6 +21,7 @@ namespace Intermec.DataCollection
         private readonly List<byte> pending = new List<byte>();
         private readonly byte[] buffer = new byte[4096];
         private FileStream stream;
+        private string openPath;
 
         public LineSource(string variable)
         {
@@ -60,12 +61,20 @@ namespace Intermec.DataCollection
         // Reads what is there; false when nothing was.
         private bool Fill()
         {
+            string path = Environment.GetEnvironmentVariable(variable);
+            if (stream != null && path != openPath)
+            {
+                // The variable names another input now: read that one from its start.
+                stream.Dispose();
+                stream = null;
+                pending.Clear();
+            }
             if (stream == null)
             {
-                string path = Environment.GetEnvironmentVariable(variable);
                 if (string.IsNullOrEmpty(path) || !File.Exists(path))
                     return false;
                 stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete);
+                openPath = path;
             }
             if (stream.CanSeek && stream.Length < stream.Position)
             {

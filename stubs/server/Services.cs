@@ -118,7 +118,7 @@ namespace ZenroLin.Server
         {
             string day = DateTime.UtcNow.ToString("yyyyMMdd");
             int dayId = Convert.ToInt32(Store.Scalar("SELECT count(*) FROM __Cases WHERE CaseID LIKE @d", "d", day + "-%")) + 1;
-            string pin = (Math.Abs((membershipNumber + cellphone + dayId).GetHashCode()) % 9000 + 1000).ToString();
+            string pin = (Math.Abs((membershipNumber + cellphone + dayId).GetHashCode()) % 90000 + 10000).ToString();
             bool member = Convert.ToInt32(Store.Scalar("SELECT count(*) FROM Customers WHERE CustomerID = @m", "m", membershipNumber ?? "")) > 0;
             var c = new CaseContract
             {

@@ -20,7 +20,7 @@ namespace ZenroLin.Tests
 {
     // What the tests share, set up as the program sets itself up: the zhttp: scheme Run registers, a
     // database provisioned from the server stand-in, settings changed in the live AppConfig
-    // dictionary. Message boxes are answered (OK) and their text kept: nobody is there to tap them.
+    // dictionary. Message boxes are answered (OK, or YesNoAnswer to a question) and their text kept: nobody is there to tap them.
     internal static class TestHost
     {
         public static readonly Guid Driver1 = new Guid("11111111-0000-4000-8000-000000000001");
@@ -40,6 +40,9 @@ namespace ZenroLin.Tests
         }
 
         public static void Init() { }
+
+        /// <summary>What the "user" answers to a Yes/No question (other boxes get OK).</summary>
+        public static DialogResult YesNoAnswer = DialogResult.Yes;
 
         /// <summary>The texts of the message boxes shown since the last call, and forgets them.</summary>
         public static List<string> TakeMessages() => Take(shown, m => m);
@@ -65,7 +68,8 @@ namespace ZenroLin.Tests
                     foreach (var box in Application.OpenForms.Cast<Form>().OfType<CoreMessageBox>().ToList())
                     {
                         if (!box.Visible || !box.IsHandleCreated || box.IsDisposed || answered.Contains(box)) continue;
-                        box.BeginInvoke(new Action(() => { lock (shown) shown.Add(box.Messsage); box.DialogResult = DialogResult.OK; }));
+                        bool yesNo = box.MessageBoxButtons == MessageBoxButtons.YesNo || box.MessageBoxButtons == MessageBoxButtons.YesNoCancel;
+                        box.BeginInvoke(new Action(() => { lock (shown) shown.Add(box.Messsage); box.DialogResult = yesNo ? YesNoAnswer : DialogResult.OK; }));
                         answered.Add(box);
                     }
                 }

@@ -80,6 +80,12 @@ namespace ZenroLin.Mobile.Controls.WorkItemControls
 
         private void scanner_BarcodeRead(object sender, BarcodeReadEventArgs e)
         {
+            // The reader raises this on its own thread; the text box and list are the UI's.
+            if (this.InvokeRequired)
+            {
+                this.Invoke(new Action<object, BarcodeReadEventArgs>(scanner_BarcodeRead), new object[] { sender, e });
+                return;
+            }
             Scanned(e.Text);
         }
 
