@@ -127,14 +127,16 @@ namespace ZenroLin.Mobile.WorkItems
                 {
                     if (this.wi != null)
                     {
-                        // Every row is re-stamped with the chosen customer before the base save
-                        // writes it.
+                        // Every row is re-stamped with the chosen customer and written; the base
+                        // save writes the form's own fields.
                         var v = xmlRenderControl.Values.ContainsKey("Varchar1") ? 
                             xmlRenderControl.Values["Varchar1"] : 
                                 xmlRenderControl.Values["CustomerID"];
                         foreach (DataRow r in DataTable.Rows)
                         {
                             r.SetField("CustomerID", v);
+
+                            DataAccess.SaveWorkItemData("ContactGuid", r);
                         }
                     }
                     base.Save();

@@ -201,8 +201,9 @@ namespace ZenroLin.Mobile.Controls.WorkItemControls
                         }
 
                         // This still runs after SetPrinting or SetStatus fails and the error panel
-                        // is shown.
-                        WorkItem.Print();
+                        // is shown. It runs on the UI thread: the printer dialog it may open is a
+                        // form, and Mono's WinForms hangs on a form shown from this thread.
+                        Invoke(new Action(WorkItem.Print));
 
                         SetStatus("Done.");
                     }
