@@ -1,4 +1,5 @@
 using System;
+using System.Data.SqlServerCe;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -204,6 +205,27 @@ namespace ZenroLin.Tests
                 taps++ == 0 ? !Tap(CheckState.Unchecked, "Battery 652")(form) : Tap(CheckState.Checked, "Battery 652")(form));
             Assert.True(r.Status == 5 && r.Errors.Count == 0 && !r.Stuck, r.ToString());
             Assert.Equal(new[] { "Missing Spare" }, r.Messages);
+        }
+
+        [Fact]
+        public void SelectCustomerStartsTheVisitOfTheChosenCustomer()
+        {
+            // A new visit on trip TRP-0001: the driver types part of the name and takes the
+            // first suggestion (Down, Enter).
+            var r = WorkItemRunner.Run(new Guid("22222222-0000-4000-8000-000000007001"), form =>
+            {
+                var name = WorkItemRunner.Find<AutoCompleteTextBox>(form);
+                name.Focus();
+                name.Text = "Acme";
+                foreach (Keys key in new[] { Keys.Down, Keys.Enter })
+                    typeof(AutoCompleteTextBox).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(name, new object[] { new KeyEventArgs(key) });
+                ((IWorkItemForm)form).Next();
+                return true;
+            });
+            Assert.True(r.Status == 5 && r.Errors.Count == 0 && !r.Stuck, r.ToString());
+            Assert.Contains("CustomerVisits", r.Changed);
+            Assert.Equal("C001", DataAccess.ExecuteScalarParams<string>("SELECT CustomerID FROM CustomerVisits WHERE WorkItemGuid = @WorkItemGuid",
+                new SqlCeParameter("WorkItemGuid", new Guid("22222222-0000-4000-8000-000000007000"))));
         }
 
         [Fact]
