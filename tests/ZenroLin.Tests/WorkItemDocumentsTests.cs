@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
+using static ZenroLin.Tests.WorkItemRunner;
 using ZenroLin.Mobile.Controls;
 using ZenroLin.Mobile.Controls.WorkItemControls;
 using ZenroLin.Mobile.Core;
@@ -12,8 +13,6 @@ namespace ZenroLin.Tests
 {
     public class WorkItemDocumentsTests
     {
-        private static Guid Item(int n) => new Guid("22222222-0000-4000-8000-" + n.ToString("000000000000"));
-
         /// <summary>Signs the signature pad and name box in view (the first of each not yet filled).</summary>
         private static void Sign(Control owner)
         {
@@ -68,9 +67,7 @@ namespace ZenroLin.Tests
                 }
                 return true;
             });
-            Assert.True(r.Status == 5 && r.Errors.Count == 0, r.ToString());
-            Assert.Contains("Signatures", r.Changed);
-            Assert.Contains("CustomerVisitDocuments", r.Changed);
+            r.AssertCompleted("Signatures", "CustomerVisitDocuments");
         }
 
         [Fact]
@@ -91,9 +88,7 @@ namespace ZenroLin.Tests
                 ((IWorkItemForm)form).Next();
                 return true;
             });
-            Assert.True(r.Status == 5 && r.Errors.Count == 0, r.ToString());
-            Assert.Contains("Signatures", r.Changed);
-            Assert.Contains("CustomerVisitDocumentProducts", r.Changed);
+            r.AssertCompleted("Signatures", "CustomerVisitDocumentProducts");
         }
 
         [Fact]
@@ -106,8 +101,7 @@ namespace ZenroLin.Tests
                 ((IWorkItemForm)form).Next();
                 return true;
             });
-            Assert.True(r.Status == 5 && r.Errors.Count == 0, r.ToString());
-            Assert.Contains("CustomerVisitDocumentProducts", r.Changed);
+            r.AssertCompleted("CustomerVisitDocumentProducts");
         }
 
         [Fact]
@@ -126,9 +120,7 @@ namespace ZenroLin.Tests
                 ((IWorkItemForm)form).Next();
                 return true;
             });
-            Assert.True(r.Status == 5 && r.Errors.Count == 0, r.ToString());
-            Assert.Contains("Signatures", r.Changed);
-            Assert.Contains("CustomerVisitDocuments", r.Changed);
+            r.AssertCompleted("Signatures", "CustomerVisitDocuments");
         }
 
         [Fact]
@@ -146,8 +138,7 @@ namespace ZenroLin.Tests
                 ((IWorkItemForm)form).Next();
                 return true;
             });
-            Assert.True(r.Status == 5 && r.Errors.Count == 0, r.ToString());
-            Assert.Contains("CustomerVisitDocumentProducts", r.Changed);
+            r.AssertCompleted("CustomerVisitDocumentProducts");
         }
 
         [Fact]
@@ -160,16 +151,14 @@ namespace ZenroLin.Tests
                 ((IWorkItemForm)form).Next();
                 return true;
             });
-            Assert.True(r.Status == 5 && r.Errors.Count == 0, r.ToString());
-            Assert.Contains("CustomerVisitDocumentProducts", r.Changed);
+            r.AssertCompleted("CustomerVisitDocumentProducts");
         }
     
         [Fact]
         public void CheckInvoicesChecksEveryInvoice()
         {
             var r = WorkItemRunner.Run(Item(45), TickAll);
-            Assert.True(r.Status == 5 && r.Errors.Count == 0, r.ToString());
-            Assert.Contains("WorkItemLookupItems", r.Changed);
+            r.AssertCompleted("WorkItemLookupItems");
         }
 
         [Fact]
@@ -187,8 +176,7 @@ namespace ZenroLin.Tests
                 ((IWorkItemForm)form).Next();
                 return true;
             });
-            Assert.True(r.Status == 5 && r.Errors.Count == 0, r.ToString());
-            Assert.Contains("BootStock", r.Changed);
+            r.AssertCompleted("BootStock");
         }
 
         [Fact]
@@ -201,8 +189,7 @@ namespace ZenroLin.Tests
                 ((IWorkItemForm)form).Next();
                 return true;
             });
-            Assert.True(r.Status == 5 && r.Errors.Count == 0, r.ToString());
-            Assert.Contains("WorkItemValues", r.Changed);
+            r.AssertCompleted("WorkItemValues");
         }
 
         [Fact]
@@ -217,8 +204,7 @@ namespace ZenroLin.Tests
                 ((IWorkItemForm)form).Next();
                 return true;
             });
-            Assert.True(r.Status == 5 && r.Errors.Count == 0, r.ToString());
-            Assert.Contains("ScanItems", r.Changed);
+            r.AssertCompleted("ScanItems");
         }
     }
 }

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
+using static ZenroLin.Tests.WorkItemRunner;
 using ZenroLin.Mobile.Controls;
 using ZenroLin.Mobile.Controls.WorkItemControls;
 using ZenroLin.Mobile.Core;
@@ -18,8 +19,6 @@ namespace ZenroLin.Tests
     // their stand-ins; then Next.
     public class WorkItemFormsTests
     {
-        private static Guid Item(int n) => new Guid("22222222-0000-4000-8000-" + n.ToString("000000000000"));
-
         // The action on each screen of the item, then Next (a supervisor's PIN box gets the PIN).
         // A turn that comes while Next waits on a dialog of its own is let go.
         private static Func<Form, bool> Do(Action<Form> onScreen, string pin = null)
@@ -112,17 +111,11 @@ namespace ZenroLin.Tests
             return file;
         }
 
-        private static void Completed(WorkItemRunner.Result r, string table)
-        {
-            Assert.True(r.Status == 5 && !r.Stuck && r.Errors.Count == 0, r.ToString());
-            Assert.Contains(table, r.Changed);
-        }
-
         [Fact]
         public void GenericConfirmationIsTickedAndConfirmed()
         {
             var r = WorkItemRunner.Run(Item(96), Do(f => Tap(f, "Bit1")));
-            Completed(r, "WorkItemValues");
+            r.AssertCompleted("WorkItemValues");
         }
 
         [Fact]
@@ -130,14 +123,14 @@ namespace ZenroLin.Tests
         {
             // nothing collected or delivered yet on the trip: no cylinders come back
             var r = WorkItemRunner.Run(Item(54), Do(f => Type(f, "ReturnSecurityParcelLoadCount", "0")));
-            Completed(r, "Routes");
+            r.AssertCompleted("Routes");
         }
 
         [Fact]
         public void ScanCheckPointTakesTheScannedDepotGate()
         {
             var r = With("ZENROLIN_SCANNER_INPUT", () => WorkItemRunner.Run(Item(98), f => { Feed("ZENROLIN_SCANNER_INPUT", "0001"); return true; }));
-            Completed(r, "ScannedCheckPoints");
+            r.AssertCompleted("ScannedCheckPoints");
         }
 
         [Fact]
@@ -147,7 +140,7 @@ namespace ZenroLin.Tests
             try
             {
                 var r = WorkItemRunner.Run(Item(34), Do(f => { Type(f, "TankNumber", "T1"); Type(f, "PreDeliveryMeterReading", "1000"); Type(f, "PostDeliveryMeterReading", "1250.5"); }));
-                Completed(r, "TankLevels");
+                r.AssertCompleted("TankLevels");
             }
             finally { TestHost.YesNoAnswer = DialogResult.Yes; }
         }
@@ -159,7 +152,7 @@ namespace ZenroLin.Tests
             try
             {
                 var r = WorkItemRunner.Run(Item(12), Do(f => { Pick(f, "VehicleCode", "V001"); Pick(f, "FuelVendorCode", "ENGEN"); Type(f, "PreMeterReading", "5000"); Type(f, "PostMeterReading", "5080"); Type(f, "OdometerReading", "120500"); }));
-                Completed(r, "Refuelings");
+                r.AssertCompleted("Refuelings");
             }
             finally { TestHost.YesNoAnswer = DialogResult.Yes; }
         }
@@ -168,7 +161,7 @@ namespace ZenroLin.Tests
         public void VehicleRegistrationValidationKeepsTheScheduledVehicle()
         {
             var r = WorkItemRunner.Run(Item(20), Do(f => Assert.Equal("CA 123-456", WorkItemRunner.Find<TextBox>(f, "VehicleRegNo").Text)));
-            Completed(r, "OdometerReadings");
+            r.AssertCompleted("OdometerReadings");
         }
 
         [Fact]
@@ -177,7 +170,7 @@ namespace ZenroLin.Tests
             try
             {
                 var r = WorkItemRunner.Run(Item(140), Do(f => { Type(f, "Varchar1", "driver2"); Type(f, "password", "pass2"); }));
-                Completed(r, "WorkItemValues");
+                r.AssertCompleted("WorkItemValues");
             }
             finally { DataAccess.Login("driver1", "pass1"); DataAccess.PopulateCurrentUser(); }
         }
@@ -190,7 +183,7 @@ namespace ZenroLin.Tests
             try
             {
                 var r = WorkItemRunner.Run(Item(7), Do(f => WorkItemRunner.Find<Button>(f, "btnTakePhoto").PerformClick()));
-                Completed(r, "Photos");
+                r.AssertCompleted("Photos");
             }
             finally { Environment.SetEnvironmentVariable("ZENROLIN_CAMERA_IMAGE", null); File.Delete(picture); }
         }
@@ -207,7 +200,7 @@ namespace ZenroLin.Tests
                 var r = WorkItemRunner.Run(Item(72), Steps(f => { outstanding = WorkItemRunner.Find<TextBox>(f, "CODAmountAtDelivery").Text; Type(f, "CODAmountAtDelivery", "150"); },
                     f => Type(f, "CODShortageReason", "Member pays the rest by EFT")));
                 Assert.Equal("200", outstanding);
-                Completed(r, "VehicleRecoveries");
+                r.AssertCompleted("VehicleRecoveries");
             }
             finally { TestHost.ServerStore("UPDATE VehicleRecoveries SET CODAmountAtCollection = @p0 WHERE VehicleRecoveryID = @p1", null, "VR-0001"); }
         }
@@ -218,7 +211,7 @@ namespace ZenroLin.Tests
             // the disc of a vehicle the depot does not know yet: the scan fills the registration and moves on
             const string disc = "%MVL1CC24%0154%4024T09F%1%4024046VVWXX%CA 555-001%VWV123X%Hatch back / Luikrug%VOLKSWAGEN%POLO%White / Wit%WVWZZZ6RZJY123456%CJZ123456%2027-03-31%";
             var r = With("ZENROLIN_SCANNER_INPUT", () => WorkItemRunner.Run(Item(99), f => { Feed("ZENROLIN_SCANNER_INPUT", disc); return true; }));
-            Completed(r, "Vehicles");
+            r.AssertCompleted("Vehicles");
             Assert.Equal("CA 555-001", DataAccess.ExecuteScalarParams<string>("SELECT Barcode FROM Vehicles WHERE VehicleRegNo = @VehicleRegNo", new SqlCeParameter("VehicleRegNo", "CA 555-001")));
         }
 
@@ -234,7 +227,7 @@ namespace ZenroLin.Tests
             {
                 // a valid PIN moves on by itself
                 var r = WorkItemRunner.Run(Item(43), f => { Type(f, "ServiceCode", "48213"); return true; });
-                Completed(r, "CustomerVisits");
+                r.AssertCompleted("CustomerVisits");
                 Assert.Equal("Redeemed", TestHost.ServerStore("SELECT StatusCode FROM __Cases WHERE CaseID = @p0", caseId));
             }
             finally { TestHost.ServerStore("DELETE FROM __Cases WHERE CaseID = @p0", caseId); }
@@ -253,7 +246,7 @@ namespace ZenroLin.Tests
                     drivers.SelectedIndex = drivers.FindStringExact("Anna van Wyk");
                     WorkItemRunner.Find<DrawControl>(f).Load(new[] { new[] { new Point(5, 5), new Point(40, 30), new Point(80, 10) } });
                 }, "pass2"));
-                Completed(r, "Signatures");
+                r.AssertCompleted("Signatures");
                 Assert.Equal(driver2, GlobalData.CurrentUser.UserGuid);
                 // the hand-over reached the server: the item is the relief driver's
                 Assert.Equal(driver2, new Guid(TestHost.ServerStore("SELECT UserGuid FROM WorkItems WHERE WorkItemGuid = @p0", Item(55).ToString()).ToString()));

@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using Xunit;
+using static ZenroLin.Tests.WorkItemRunner;
 using ZenroLin.Mobile.Controls;
 using ZenroLin.Mobile.Controls.WorkItemControls;
 using ZenroLin.Mobile.Core;
@@ -67,8 +68,7 @@ namespace ZenroLin.Tests
         private static void AssertProductLine(string item, int modifier)
         {
             var r = WorkItemRunner.Run(new Guid("22222222-0000-4000-8000-000000000" + item), AddProductLine);
-            Assert.True(r.Status == 5 && r.Errors.Count == 0, r.ToString());
-            Assert.Contains("ProductEntries", r.Changed);
+            r.AssertCompleted("ProductEntries");
             Assert.Equal(1, DataAccess.ExecuteScalar<int>("SELECT count(*) FROM ProductEntries WHERE WorkItemGuid = '22222222-0000-4000-8000-000000000" + item
                 + "' AND ProductGuid = '44444444-0000-4000-8000-000000000001' AND Quantity = 3 AND Modifier = " + modifier + " AND CustomerID = 'C001'"));
         }
@@ -84,7 +84,7 @@ namespace ZenroLin.Tests
         public void PrintCustomerVisitNotePrintsTheDeliveryNotes()
         {
             string printed = Printed("030", NextWhenPrinted, out var r);
-            Assert.True(r.Status == 5 && r.Errors.Count == 0, r.ToString());
+            r.AssertCompleted();
             Assert.Contains("DELIVERY NOTE INV-5001_d", printed);
             Assert.Contains("DELIVERY NOTE INV-5002_d", printed);
             Assert.Contains("Customer: Acme Retail", printed);
@@ -94,7 +94,7 @@ namespace ZenroLin.Tests
         public void PrintPickupDropoffAssistancePrintsTheMembersNote()
         {
             string printed = Printed("067", NextWhenPrinted, out var r);
-            Assert.True(r.Status == 5 && r.Errors.Count == 0, r.ToString());
+            r.AssertCompleted();
             Assert.Contains("ROADSIDE ASSISTANCE VR-0001", printed);
             Assert.Contains("Member: Pieter Naidoo", printed);
         }
@@ -104,7 +104,7 @@ namespace ZenroLin.Tests
         {
             devices = null;
             Printed("138", NextWhenPrinted, out var r);
-            Assert.True(r.Status == 5 && r.Errors.Count == 0, r.ToString());
+            r.AssertCompleted();
             Assert.Equal("PR3 Printer", devices);
         }
 
@@ -116,7 +116,7 @@ namespace ZenroLin.Tests
                 form.Menu.MenuItems[0].MenuItems.Cast<MenuItem>().First(m => m.Text == "&Print").PerformClick();
                 return WorkItemRunner.Fill(form);
             }, out var r);
-            Assert.True(r.Status == 5 && r.Errors.Count == 0, r.ToString());
+            r.AssertCompleted();
             Assert.Contains("Pick list", printed);
             Assert.Contains("Small parcel", printed);
         }
@@ -133,7 +133,7 @@ namespace ZenroLin.Tests
         [Fact]
         public void CustomerContactsAddsAContact()
         {
-            var r = WorkItemRunner.Run(new Guid("22222222-0000-4000-8000-000000000040"), form =>
+            var r = WorkItemRunner.Run(Item(40), form =>
             {
                 Choose(WorkItemRunner.Find<SmartFilterAutoCompleteTextBox>(form), "Bongani Motors");
                 var grid = WorkItemRunner.Find<XmlDataGridControl>(form);
@@ -142,8 +142,7 @@ namespace ZenroLin.Tests
                 grid.DataTable.Rows[grid.DataTable.Rows.Count - 1]["ContactNumber"] = "+27215550123";
                 return WorkItemRunner.Fill(form);
             });
-            Assert.True(r.Status == 5 && r.Errors.Count == 0, r.ToString());
-            Assert.Contains("Contacts", r.Changed);
+            r.AssertCompleted("Contacts");
             Assert.Equal(1, DataAccess.ExecuteScalar<int>("SELECT count(*) FROM Contacts WHERE CustomerID = 'C002' AND ContactName = 'Sipho Ndlovu' AND ContactNumber = '+27215550123'"));
         }
 
@@ -153,12 +152,12 @@ namespace ZenroLin.Tests
             TestHost.YesNoAnswer = DialogResult.No; // "Create new Trip?": Yes adds a trip and leaves the ticket accepted
             try
             {
-                var r = WorkItemRunner.Run(new Guid("22222222-0000-4000-8000-000000000046"), form =>
+                var r = WorkItemRunner.Run(Item(46), form =>
                 {
                     WorkItemRunner.Find<BarcodeScannerTextBox>(form).Text = "10301-CA123456-SWIFT PARCELS-20580-2026/01/01 10:00-56140-2026/01/01 11:00-35560";
                     return WorkItemRunner.Fill(form);
                 });
-                Assert.True(r.Status == 5 && r.Errors.Count == 0, r.ToString());
+                r.AssertCompleted();
                 Assert.Contains("Create new Trip?", r.Messages);
                 Assert.Contains("Weighbridges", r.Changed);
                 Assert.Equal(35560, DataAccess.ExecuteScalar<int>("SELECT NettMass FROM Weighbridges WHERE WorkItemGuid = '22222222-0000-4000-8000-000000000046'"));
@@ -178,7 +177,7 @@ namespace ZenroLin.Tests
             Environment.SetEnvironmentVariable("ZENROLIN_GPS", "-33.9249,18.4241");
             try
             {
-                var r = WorkItemRunner.Run(new Guid("22222222-0000-4000-8000-000000000061"), null, new KeyValuePair<string, string>("SygicNavExecutable", navigator));
+                var r = WorkItemRunner.Run(Item(61), null, new KeyValuePair<string, string>("SygicNavExecutable", navigator));
                 Assert.True(r.Status == 5 && r.Errors.Count == 0 && r.Messages.Count == 0, r.ToString());
             }
             finally
@@ -191,8 +190,8 @@ namespace ZenroLin.Tests
         [Fact]
         public void LookupItemMultiSelectStoresTheTickedItems()
         {
-            var r = WorkItemRunner.Run(new Guid("22222222-0000-4000-8000-000000000092"), Tap(CheckState.Checked, "Warning triangle", "Reflective vest"));
-            Assert.True(r.Status == 5 && r.Errors.Count == 0, r.ToString());
+            var r = WorkItemRunner.Run(Item(92), Tap(CheckState.Checked, "Warning triangle", "Reflective vest"));
+            r.AssertCompleted();
             Assert.Equal(2, DataAccess.ExecuteScalar<int>("SELECT count(*) FROM WorkItemLookupItems WHERE GroupName = 'SafetyEquipment' AND Checked = 1"));
             Assert.Contains("WorkItemLookupItems", r.Changed);
         }
@@ -201,9 +200,9 @@ namespace ZenroLin.Tests
         public void GenericMultiSelectCompletesOnlyWithEverySpareOnBoard()
         {
             int taps = 0;
-            var r = WorkItemRunner.Run(new Guid("22222222-0000-4000-8000-000000000111"), form =>
+            var r = WorkItemRunner.Run(Item(111), form =>
                 taps++ == 0 ? !Tap(CheckState.Unchecked, "Battery 652")(form) : Tap(CheckState.Checked, "Battery 652")(form));
-            Assert.True(r.Status == 5 && r.Errors.Count == 0 && !r.Stuck, r.ToString());
+            r.AssertCompleted();
             Assert.Equal(new[] { "Missing Spare" }, r.Messages);
         }
 
@@ -212,7 +211,7 @@ namespace ZenroLin.Tests
         {
             // A new visit on trip TRP-0001: the driver types part of the name and takes the
             // first suggestion (Down, Enter).
-            var r = WorkItemRunner.Run(new Guid("22222222-0000-4000-8000-000000007001"), form =>
+            var r = WorkItemRunner.Run(Item(7001), form =>
             {
                 var name = WorkItemRunner.Find<AutoCompleteTextBox>(form);
                 name.Focus();
@@ -222,10 +221,9 @@ namespace ZenroLin.Tests
                 ((IWorkItemForm)form).Next();
                 return true;
             });
-            Assert.True(r.Status == 5 && r.Errors.Count == 0 && !r.Stuck, r.ToString());
-            Assert.Contains("CustomerVisits", r.Changed);
+            r.AssertCompleted("CustomerVisits");
             Assert.Equal("C001", DataAccess.ExecuteScalarParams<string>("SELECT CustomerID FROM CustomerVisits WHERE WorkItemGuid = @WorkItemGuid",
-                new SqlCeParameter("WorkItemGuid", new Guid("22222222-0000-4000-8000-000000007000"))));
+                new SqlCeParameter("WorkItemGuid", Item(7000))));
         }
 
         [Fact]
@@ -234,12 +232,12 @@ namespace ZenroLin.Tests
             // Its parent (Bongani Motors) already has its customer visit CV-1002: the screen shows
             // that customer read-only instead of a list to choose from, and nothing is written.
             string shown = null;
-            var r = WorkItemRunner.Run(new Guid("22222222-0000-4000-8000-000000000035"), form =>
+            var r = WorkItemRunner.Run(Item(35), form =>
             {
                 shown = WorkItemRunner.Find<TextBox>(form, "txtName").Text;
                 return WorkItemRunner.Fill(form);
             });
-            Assert.True(r.Status == 5 && r.Errors.Count == 0, r.ToString());
+            r.AssertCompleted();
             Assert.Equal("Bongani Motors", shown);
             Assert.DoesNotContain("CustomerVisits", r.Changed);
         }

@@ -33,6 +33,14 @@ namespace ZenroLin.Tests
             /// <summary>The synchronised tables whose rows the run inserted or changed.</summary>
             public List<string> Changed;
 
+            /// <summary>Asserts the item completed, nothing stuck or failed, and the tables were written.</summary>
+            public void AssertCompleted(params string[] tables)
+            {
+                Assert.True(Status == 5 && !Stuck && Errors.Count == 0, ToString());
+                foreach (string table in tables)
+                    Assert.Contains(table, Changed);
+            }
+
             public override string ToString() =>
                 "status " + Status + (Stuck ? ", stuck" : "") + "; screens: " + string.Join(", ", Screens) + "; messages: "
                 + string.Join(" / ", Messages.Distinct()) + "; errors: " + string.Join(" / ", Errors) + "; changed: " + string.Join(", ", Changed);
@@ -48,6 +56,9 @@ namespace ZenroLin.Tests
             TestHost.Init();
             new Thread(Watch) { IsBackground = true }.Start();
         }
+
+        /// <summary>A seeded work item: 22222222-0000-4000-8000-00000000000n.</summary>
+        public static Guid Item(int n) => new Guid("22222222-0000-4000-8000-" + n.ToString("000000000000"));
 
         /// <summary>Runs the work item; the user action gets each screen on the UI thread and
         /// returns true when it has finished with it (null: the default user).</summary>

@@ -14,7 +14,7 @@ namespace ZenroLin.Tests
     // then the rules the types rest on: required fields, persistence keys, repeat prompts, sync.
     public class WorkItemTypesTests
     {
-        public static Guid Item(string last3) => new Guid("22222222-0000-4000-8000-000000000" + last3);
+        private static Guid Item(string last3) => WorkItemRunner.Item(int.Parse(last3));
 
         // type, seeded item (last digits of its guid), the synchronised table it writes (null: only
         // its own status)
@@ -75,7 +75,7 @@ namespace ZenroLin.Tests
         {
             WorkItemRunner.Result run = WorkItemRunner.Run(Item(item));
             Assert.Equal(type, run.WorkItem.GetType().Name);
-            Assert.True(run.Status == 5 && !run.Stuck && run.Errors.Count == 0, run.ToString());
+            run.AssertCompleted();
             if (table != null)
                 Assert.Contains(table, run.Changed);
         }
