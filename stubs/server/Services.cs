@@ -71,7 +71,7 @@ namespace ZenroLin.Server
         }
 
         [WebMethod, SoapHeader("AuthHeader")]
-        public Upgrade[] GetDeviceUpgrades(string clientConfigKey, Guid? lastAppliedDeviceUpgradeGuid, string appVersion, string deviceString)
+        public Upgrade[] GetDeviceUpgrades(string clientConfigKey, Guid? lastDeviceUpgradeGuid, string appVersion, string deviceString)
         {
             var all = Files("Content/Upgrades").Select(f => new Upgrade
             {
@@ -82,7 +82,7 @@ namespace ZenroLin.Server
                 Version = appVersion,
                 MD5Checksum = Md5(f.FullName),
             }).ToList();
-            int applied = all.FindIndex(u => u.DeviceUpgradeGuid == lastAppliedDeviceUpgradeGuid);
+            int applied = all.FindIndex(u => u.DeviceUpgradeGuid == lastDeviceUpgradeGuid);
             return all.Skip(applied + 1).ToArray();
         }
 

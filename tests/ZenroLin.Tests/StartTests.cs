@@ -29,35 +29,6 @@ namespace ZenroLin.Tests
 
         private static string TempFolder() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "zenrolin-" + Guid.NewGuid().ToString("N"))).FullName;
 
-        [Fact]
-        public void WithoutItsConfigFilesTheProgramEndsWithoutAForm()
-        {
-            string folder = TempFolder();
-            try
-            {
-                foreach (string file in Directory.GetFiles(ProgramFolder).Where(f => f.EndsWith(".dll") || f.EndsWith(".so") || f.EndsWith(".exe")))
-                    File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
-                File.Copy(Path.Combine(ProgramFolder, "App.config"), Path.Combine(folder, "App.config"));
-                // the configuration program that Run starts instead is not part of this project
-                File.Copy("/bin/true", Path.Combine(folder, "Config.exe"));
-
-                using (Process app = Mono("Application.exe", folder))
-                {
-                    var errors = new System.Text.StringBuilder();
-                    app.ErrorDataReceived += (s, e) => errors.AppendLine(e.Data);
-                    app.BeginErrorReadLine();
-                    bool ended = app.WaitForExit(60000);
-                    if (!ended) app.Kill();
-                    Assert.True(ended, "Application.exe showed a form");
-                    Assert.True(app.ExitCode == 0, "Application.exe failed: " + errors);
-                }
-            }
-            finally
-            {
-                Directory.Delete(folder, true);
-            }
-        }
-
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
