@@ -219,9 +219,11 @@ namespace ZenroLin.Mobile.Controls
         private void TimeOutCallback(object data)
         {
             // The timer callback runs on a thread-pool thread, so events are marshalled to the UI
-            // thread with Invoke; a disposed control has no handle to invoke on.
+            // thread with Invoke; a disposed control has no handle to invoke on, nor has, under
+            // Mono's WinForms, the box of a form closed but not disposed.
             if (IsDisposed) return;
-            Invoke(new ScanDelegate(OnScanningTimeout), new object[] { EventArgs.Empty });
+            try { Invoke(new ScanDelegate(OnScanningTimeout), new object[] { EventArgs.Empty }); }
+            catch (InvalidOperationException) { }
         }
         /// <summary>
         /// OnEndScanning event handler

@@ -292,8 +292,9 @@ namespace ZenroLin.Mobile.Controls
         }
 
         /// <summary>
-        /// Runs on a thread-pool thread. The ObjectDisposedException catch covers the form being
-        /// disposed between the IsDisposed check and Invoke.
+        /// Runs on a thread-pool thread. The catch covers the form being disposed between the
+        /// IsDisposed check and Invoke (ObjectDisposedException), and a form closed but not disposed,
+        /// whose box Mono's WinForms has no handle to invoke on (InvalidOperationException).
         /// </summary>
         protected void TimeOutCallback(object data)
         {
@@ -310,7 +311,7 @@ namespace ZenroLin.Mobile.Controls
                 }
                 this.Invoke(d, System.EventArgs.Empty);
             }
-            catch (ObjectDisposedException)
+            catch (InvalidOperationException)
             {
             }
         }

@@ -1,0 +1,50 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+using ZenroLin.Mobile.Configuration;
+using ZenroLin.Mobile.Controller;
+using ZenroLin.Mobile.Controls;
+using ZenroLin.Mobile.Core;
+using static ZenroLin.Tests.WorkItemRunner;
+
+namespace ZenroLin.Tests
+{
+    // The barcode boxes' scanner and timer threads, and the drawn lists (work list, Create New) with
+    // no rows or more than one.
+    public class ScannerAndListTests
+    {
+        // What the scanner reads: lines of this file (the reader follows the file it first opened).
+        private static readonly string scannerInput = Path.Combine(Path.GetTempPath(), "zenrolin-zenrolin_scanner_input");
+
+        private static Result RunScanning(int item, Func<Form, bool> user)
+        {
+            File.WriteAllText(scannerInput, "");
+            Environment.SetEnvironmentVariable("ZENROLIN_SCANNER_INPUT", scannerInput);
+            try { return Run(Item(item), user); }
+            finally { Environment.SetEnvironmentVariable("ZENROLIN_SCANNER_INPUT", null); }
+        }
+
+        // The scanning timeout falls due after its screen was closed (Menu > Close): the timer calls
+        // back as it does then (the test host, unlike the program, outlives an exception on the
+        // timer's thread). Scan check point's barcode box; Refuel's vehicle list.
+        [Theory]
+        [InlineData(98, typeof(BarcodeScannerTextBox))]
+        [InlineData(12, typeof(BarcodeScannerComboBox))]
+        public void AScanningTimeoutAfterItsScreenClosedEndsNothing(int item, Type box)
+        {
+            Control scanning = null;
+            Result r = RunScanning(item, form =>
+            {
+                scanning = Descendants(form).First(c => c.GetType() == box);
+                ((IWorkItemForm)form).Cancel();
+                return true;
+            });
+            Assert.Equal(3, r.Status);
+            box.GetMethod("TimeOutCallback", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(scanning, new object[] { null });
+        }
+    }
+}
