@@ -107,6 +107,12 @@ namespace ZenroLin.Mobile.Controls
         /// <param name="e"></param>
         void scanner_BarcodeRead(object sender, BarcodeReadEventArgs e)
         {
+            // The reader raises this on its own thread; the list, its handlers and their forms are the UI's.
+            if (this.InvokeRequired)
+            {
+                this.Invoke(new EventHandler<BarcodeReadEventArgs>(scanner_BarcodeRead), new object[] { sender, e });
+                return;
+            }
             string text = e.Text;
             bool found = false; //Code was found or not.
             //Handle barcode text.

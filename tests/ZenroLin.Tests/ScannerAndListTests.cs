@@ -46,5 +46,20 @@ namespace ZenroLin.Tests
             Assert.Equal(3, r.Status);
             box.GetMethod("TimeOutCallback", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(scanning, new object[] { null });
         }
+
+        [Fact]
+        public void AnUnknownVehicleScannedAtRefuelOffersToEnrolIt()
+        {
+            // Refuel: the scan; Yes (enrol); the Add Vehicle screen that opens then: Menu > Close
+            int screens = 0;
+            Result r = RunScanning(12, form =>
+            {
+                if (screens++ == 0) File.AppendAllText(scannerInput, "NOSUCHVEHICLE\n");
+                else ((IWorkItemForm)form).Cancel();
+                return true;
+            });
+            Assert.Contains("Vehicle not found. Do you want to enroll this vehicle?", r.Messages);
+            Assert.True(screens == 2 && !r.Stuck && r.Errors.Count == 0, r.ToString());
+        }
     }
 }
