@@ -315,10 +315,9 @@ namespace ZenroLin.Mobile.Controls
                 }
 
                 // Maximum is the last item index, so the scroll value maps directly to the first
-                // drawn item; an empty list gives -1.
-                vs.Maximum = items.Count - 1;
-                // Mono's WinForms lowers Minimum (and Value) to -1 with the empty list's Maximum; CF kept 0.
-                vs.Minimum = 0;
+                // drawn item. Mono's WinForms lowers Minimum and Value to a Maximum of -1 and paints
+                // at Value -1 (Items[-1]); CF kept 0, so an empty list gives 0.
+                vs.Maximum = Math.Max(items.Count - 1, 0);
 
             }
             catch(Exception ex)

@@ -61,5 +61,28 @@ namespace ZenroLin.Tests
             Assert.Contains("Vehicle not found. Do you want to enroll this vehicle?", r.Messages);
             Assert.True(screens == 2 && !r.Stuck && r.Errors.Count == 0, r.ToString());
         }
+
+        [Fact]
+        public void AnEditableWorkListWithNothingAddedOpensAsAnEmptyList()
+        {
+            // Device tools > Ad-hoc work, as the main menu shows the work list and a tap opens a row
+            TestHost.LoggedInDriver1();
+            using (var form = new WorkItemListForm())
+            {
+                WIController.Current.Reload(string.Empty, true, false, Guid.Empty);
+                form.Show();
+                var list = Find<WorkItemsControl>(form);
+                TestHost.TakeUiErrors();
+                foreach (Guid row in new[] { Item(130), Item(144) })
+                {
+                    list.SelectedIndex = list.Items.FindIndex(i => ((WorkItemsControlItem)i).WorkItemGuid == row);
+                    Assert.True(list.DoNextItem());
+                }
+                Application.DoEvents();
+                Assert.Empty(list.Items);
+                Assert.Empty(TestHost.TakeUiErrors());
+                WIController.Current.Reload(null, true, false, Guid.Empty);
+            }
+        }
     }
 }
