@@ -48,6 +48,8 @@ namespace ZenroLin.Mobile.Controls
             {
             }
 
+            // The scroll range and the drawing buffer follow the number of rows, as in the work list.
+            this.OnResize(EventArgs.Empty);
             this.SetCurrent(ZenroLin.Mobile.Style.StyleManager.WorkItemTemplateSelectedColor);
         }
 

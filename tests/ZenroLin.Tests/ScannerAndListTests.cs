@@ -84,5 +84,29 @@ namespace ZenroLin.Tests
                 WIController.Current.Reload(null, true, false, Guid.Empty);
             }
         }
+
+        [Fact]
+        public void CreateNewListsEveryTemplateAndATapOnARowSelectsIt()
+        {
+            TestHost.LoggedInDriver1();
+            using (TestHost.Setting("WorkItemListSingleClick", "false"))
+            using (var form = new TemplateItemListForm())
+            {
+                form.Show();
+                Application.DoEvents();
+                var list = Find<TemplateItemsControl>(form);
+                TestHost.TakeUiErrors();
+                int rowHeight = StyleConfig.TemplateItemHeight, last = list.Items.Count - 1;
+                Assert.True(last >= 5); // six templates
+                foreach (int row in new[] { 0, last })
+                {
+                    Cursor.Position = list.PointToScreen(new Point(20, row * rowHeight + rowHeight / 2));
+                    typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(list, new object[] { EventArgs.Empty });
+                    Application.DoEvents();
+                    Assert.Equal(row, list.currentTemplateItem);
+                }
+                Assert.Empty(TestHost.TakeUiErrors());
+            }
+        }
     }
 }
