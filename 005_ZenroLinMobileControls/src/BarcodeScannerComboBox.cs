@@ -107,6 +107,12 @@ namespace ZenroLin.Mobile.Controls
         /// <param name="e"></param>
         void scanner_BarcodeRead(object sender, BarcodeReadEventArgs e)
         {
+            // The reader raises this on its own thread; the list, its handlers and their forms are the UI's.
+            if (this.InvokeRequired)
+            {
+                this.Invoke(new EventHandler<BarcodeReadEventArgs>(scanner_BarcodeRead), new object[] { sender, e });
+                return;
+            }
             string text = e.Text;
             bool found = false; //Code was found or not.
             //Handle barcode text.
@@ -219,9 +225,11 @@ namespace ZenroLin.Mobile.Controls
         private void TimeOutCallback(object data)
         {
             // The timer callback runs on a thread-pool thread, so events are marshalled to the UI
-            // thread with Invoke; a disposed control has no handle to invoke on.
+            // thread with Invoke; a disposed control has no handle to invoke on, nor has, under
+            // Mono's WinForms, the box of a form closed but not disposed.
             if (IsDisposed) return;
-            Invoke(new ScanDelegate(OnScanningTimeout), new object[] { EventArgs.Empty });
+            try { Invoke(new ScanDelegate(OnScanningTimeout), new object[] { EventArgs.Empty }); }
+            catch (InvalidOperationException) { }
         }
         /// <summary>
         /// OnEndScanning event handler
