@@ -62,7 +62,7 @@ namespace ZenroLin.Mobile.WorkItems
             if (!query.ToString().Contains("ORDER BY WorkItemTemplates.WorkItemTemplateName"))
                 query.Append(" ORDER BY WorkItemTemplates.WorkItemTemplateName");
 
-            List<Object[]> templates = DataAccess.ExecuteObjectArrayList(query.ToString());
+            List<Object[]> templates = DataAccess.ExecuteObjectArrayList(query.ToString(), new SqlCeParameter("ParentWorkItemGuid", this.WorkItemGuid));
 
             MenuItem addMenuItem = null;
 

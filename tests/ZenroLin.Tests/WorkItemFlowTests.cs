@@ -1,0 +1,36 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Windows.Forms;
+using Xunit;
+using ZenroLin.Mobile.Controls;
+using ZenroLin.Mobile.Controls.WorkItemControls;
+using ZenroLin.Mobile.Core;
+using static ZenroLin.Tests.WorkItemRunner;
+
+namespace ZenroLin.Tests
+{
+    // Where the controller goes from a work item and what the item leaves behind: the menus of a
+    // container's list, the item a repeat or a new trip adds, the change of driver, the route
+    // number, the assistance note.
+    public class WorkItemFlowTests
+    {
+        // The work list as the driver sees it by default: the next item runs straight on.
+        private static readonly KeyValuePair<string, string> RunOn = new KeyValuePair<string, string>("ShowWorkListOnWorkItemCompletion", "false");
+
+        [Theory]
+        [InlineData(44)] // Collections
+        [InlineData(144)] // Ad-hoc work
+        public void AContainersListOffersAddDeleteAndComplete(int item)
+        {
+            Assert.Equal(3, Run(Item(item)).Status);
+            using (var list = new WorkItemListForm())
+            {
+                var texts = list.Menu.MenuItems.Cast<MenuItem>().SelectMany(m => m.MenuItems.Cast<MenuItem>()).Select(m => m.Text).ToList();
+                Assert.True(texts.Contains("Add") && texts.Contains("Delete") && texts.Contains("Complete"), string.Join(", ", texts));
+            }
+        }
+    }
+}
