@@ -32,5 +32,20 @@ namespace ZenroLin.Tests
                 Assert.True(texts.Contains("Add") && texts.Contains("Delete") && texts.Contains("Complete"), string.Join(", ", texts));
             }
         }
+
+        [Fact]
+        public void ARepeatAnsweredYesRunsTheNewItemNext()
+        {
+            // Damage / condition repeats with a Rest Break: Yes, and the Rest Break opens next.
+            var opened = new List<string>();
+            Run(Item(31), form =>
+            {
+                opened.Add(((IWorkItemForm)form).WorkItem.GetType().Name);
+                if (opened.Count == 1) return Fill(form);
+                ((IWorkItemForm)form).Cancel();
+                return true;
+            }, RunOn);
+            Assert.Equal(new[] { "DynamicFormWorkItem", "RestBreakWorkItem" }, opened);
+        }
     }
 }

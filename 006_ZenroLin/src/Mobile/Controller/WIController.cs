@@ -1026,9 +1026,9 @@ namespace ZenroLin.Mobile.Controller
                 if (!CurrentWorkItemsData.CurrentWIType.ManualComplete)
                 {
                     wi.Complete(); // De Complete set nog de uitgevoerd data in de database (is nodig om te voorkomen dat de uitgevoerd data niet complete wordt geschreven) sowieso voordat het geshowchanged wordt (schrijft namelijk naar de database)
-                    // The cached row is marked Completed so later checks in DoWork see the new
-                    // status without a reload.
-                    this.CurrentWorkItemsData.CurrentWorkItemData.WorkItemStatusID = (int)enumWorkItemStatusses.Completed;
+                    // The item's cached row is marked Completed so later checks in DoWork see the
+                    // new status without a reload (a reload in its Save may have made another row current).
+                    this.CurrentWorkItemsData.WorkItems.Where(p => p.WorkItemGuid == wi.WorkItemGuid).ToList().ForEach(p => p.WorkItemStatusID = (int)enumWorkItemStatusses.Completed);
                     if (ItemCompleted != null)
                     {
                         ItemCompleted(this, EventArgs.Empty);
