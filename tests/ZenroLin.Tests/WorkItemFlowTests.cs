@@ -47,5 +47,17 @@ namespace ZenroLin.Tests
             }, RunOn);
             Assert.Equal(new[] { "DynamicFormWorkItem", "RestBreakWorkItem" }, opened);
         }
+
+        [Fact]
+        public void ANewTripFromTheWeighbridgeCompletesTheTicket()
+        {
+            var r = Run(Item(46), form =>
+            {
+                Find<BarcodeScannerTextBox>(form).Text = "10301-CA123456-SWIFT PARCELS-20580-2026/01/01 10:00-56140-2026/01/01 11:00-35560";
+                return Fill(form);
+            });
+            Assert.Contains("Create new Trip?", r.Messages);
+            r.AssertCompleted("Weighbridges");
+        }
     }
 }

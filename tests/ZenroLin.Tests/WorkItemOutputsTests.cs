@@ -149,7 +149,7 @@ namespace ZenroLin.Tests
         [Fact]
         public void WeighbridgeTicketIsReadAndStored()
         {
-            TestHost.YesNoAnswer = DialogResult.No; // "Create new Trip?": Yes adds a trip and leaves the ticket accepted
+            TestHost.YesNoAnswer = DialogResult.No; // "Create new Trip?"
             try
             {
                 var r = WorkItemRunner.Run(Item(46), form =>

@@ -874,7 +874,9 @@ namespace ZenroLin.Mobile.Controller
                         ExceptionHandling.HandleException(new Exception("Error in WIController.DoWork->Save. WorkItemGuid : " + workItem.WorkItemGuid, e));
                     }
 
-                    if (HasChildren)
+                    // A Save that adds an item (a repeat, a new trip) reloads with the new item
+                    // current: only the item just done is gone down into.
+                    if (HasChildren && CurrentWorkItemsData.CurrentWorkItemData.WorkItemGuid == workItem.WorkItemGuid)
                     {
                         try
                         {
