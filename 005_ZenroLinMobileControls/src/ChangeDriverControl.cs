@@ -53,6 +53,7 @@ namespace ZenroLin.Mobile.Controls
                                             FullName = "-- Select --",
                                             UserGuid = Guid.Empty
                                         });
+            this.cmbDrivers.SelectedIndex = 0;
 
             // Column 0 of each row is read as the user guid and columns 3 and 4 are joined with a
             // space as the full name, e.g. "Anna" and "Berg" give "Anna Berg".
@@ -87,7 +88,6 @@ namespace ZenroLin.Mobile.Controls
         /// </summary>
         public Guid NewDriver
         {
-            // Throws when no item is selected, because SelectedItem is then null.
             get { return ((Driver)this.cmbDrivers.SelectedItem).UserGuid; }
         }
         #endregion

@@ -59,5 +59,19 @@ namespace ZenroLin.Tests
             Assert.Contains("Create new Trip?", r.Messages);
             r.AssertCompleted("Weighbridges");
         }
+
+        [Fact]
+        public void ChangeDriverWithNoDriverChosenAsksForOne()
+        {
+            int tries = 0;
+            var r = Run(Item(55), form =>
+            {
+                if (tries++ == 0) ((IWorkItemForm)form).Next();
+                else ((IWorkItemForm)form).Cancel();
+                return tries > 1;
+            });
+            Assert.Contains("Please select a driver to hand over to", r.Messages);
+            Assert.True(r.Errors.Count == 0 && !r.Stuck, r.ToString());
+        }
     }
 }
