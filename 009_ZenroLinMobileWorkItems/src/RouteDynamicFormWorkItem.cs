@@ -24,7 +24,7 @@ namespace ZenroLin.Mobile.WorkItems
             // A route number is made only when the route has none yet, so the number stays fixed
             // on later saves.
             var number = DataAccess.ExecuteScalar<string>(QueryHelper.RouteNumber_Select, 
-                WorkItemGuid);
+                PersistanceWorkItemGuid);
 
             if (string.IsNullOrEmpty(number))
             {

@@ -73,5 +73,17 @@ namespace ZenroLin.Tests
             Assert.Contains("Please select a driver to hand over to", r.Messages);
             Assert.True(r.Errors.Count == 0 && !r.Stuck, r.ToString());
         }
+
+        [Fact]
+        public void RouteDetailsKeepTheTripsRouteNumber()
+        {
+            // The driver corrects the trip's vehicle.
+            Run(Item(18), form =>
+            {
+                Find<TextBox>(form, "VehicleRegNo").Text = "CA 999-999";
+                return Fill(form);
+            }).AssertCompleted("Routes");
+            Assert.Equal("TRP-0001 CA 999-999", DataAccess.ExecuteScalar<string>("SELECT RouteNumber + ' ' + VehicleRegNo FROM Routes WHERE WorkItemGuid = '22222222-0000-4000-8000-000000000001'"));
+        }
     }
 }

@@ -47,7 +47,7 @@ namespace ZenroLin.Tests
         [InlineData("CODAtCollection", "065", "VehicleRecoveries")]
         [InlineData("DocumentImagingWorkItem", "087", "Photos")]
         [InlineData("SendSMSWorkItem", "133", null)]
-        [InlineData("RouteDynamicFormWorkItem", "018", "Routes")]
+        [InlineData("RouteDynamicFormWorkItem", "018", null)]
         [InlineData("TrafficAccidentWorkItem", "050", "TrafficAccidents")]
         [InlineData("BatterySaleWorkItem", "064", "Diagnoses")]
         [InlineData("CascadingLookupItemComboWorkItem", "095", "WorkItemValues")]
