@@ -85,5 +85,32 @@ namespace ZenroLin.Tests
             }).AssertCompleted("Routes");
             Assert.Equal("TRP-0001 CA 999-999", DataAccess.ExecuteScalar<string>("SELECT RouteNumber + ' ' + VehicleRegNo FROM Routes WHERE WorkItemGuid = '22222222-0000-4000-8000-000000000001'"));
         }
+
+        [Fact]
+        public void TheAssistanceNotePrintsTheBatterySale()
+        {
+            // From the battery sale (two Battery 652 at 1450, the old one kept: -150) on to the
+            // note, a printer in range.
+            string output = Path.GetTempFileName();
+            Environment.SetEnvironmentVariable("ZENROLIN_PRINTER_OUTPUT", output);
+            Environment.SetEnvironmentVariable("ZENROLIN_BT_DEVICES", "PR3 Printer=00:11:22:33:44:55");
+            try
+            {
+                Run(Item(64), form =>
+                {
+                    Descendants(form).OfType<NumericUpDown>().Where(n => n.Name == "ProductQuantity").ToList().ForEach(n => n.Value = 2);
+                    return !Descendants(form).OfType<FindBTPrinter>().Any() || Find<Label>(form, "lblStatus").Text == "Done." ? Fill(form) : false;
+                }, RunOn).AssertCompleted("Diagnoses");
+                string printed = File.ReadAllText(output, Encoding.GetEncoding(28591));
+                Assert.Contains("Battery 652", printed);
+                Assert.Contains("Amount: 2750", printed);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("ZENROLIN_PRINTER_OUTPUT", null);
+                Environment.SetEnvironmentVariable("ZENROLIN_BT_DEVICES", null);
+                File.Delete(output);
+            }
+        }
     }
 }

@@ -152,6 +152,9 @@ namespace ZenroLin.Mobile.WorkItems
                     // without a product prints no lines.
                     if(diagnoses.Rows.Count > 0 && diagnoses.Rows[0]["ProductGuid"] != DBNull.Value) {
                         DataRow row = diagnoses.Rows[0];
+                        // The joined Products row brings its own Amount (the product's price):
+                        // the note's amount is the sale's, the diagnosis' TotalPrice.
+                        ((Dictionary<string, object>)printVars.CustomData)["Amount"] = row["TotalPrice"];
                         lines = new PrintHelper.PrintProductLine[] {
                             new PrintHelper.PrintProductLine() {
                                 LineNumber = 1,
@@ -168,7 +171,7 @@ namespace ZenroLin.Mobile.WorkItems
                 }
 
                 // A failed print aborts the remaining copies.
-                if(!PrintHelper.Print(printVars, null, this.Template, false))
+                if(!PrintHelper.Print(printVars, lines, this.Template, false))
                     throw new Exception("Printer communications error.");
             }
         }
