@@ -166,6 +166,7 @@ namespace ZenroLin.Mobile.Controls
                 debugLogFile = File.Create(logFile);
                 debugTextListener = new System.Diagnostics.TextWriterTraceListener(debugLogFile);
                 System.Diagnostics.Debug.Listeners.Add(debugTextListener);
+                System.Diagnostics.Debug.AutoFlush = true;
             }
 
             //Add the zhttp protocal

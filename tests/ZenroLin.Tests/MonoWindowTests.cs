@@ -1,0 +1,42 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+using static ZenroLin.Tests.WorkItemRunner;
+using ZenroLin.Exceptions;
+using ZenroLin.Mobile.Configuration;
+using ZenroLin.Mobile.Controls;
+using ZenroLin.Mobile.Core;
+using ZenroLin.Mobile.Core.Push;
+using ZenroLin.Mobile.Style;
+using ZenroLin.Mobile.WinApi;
+
+namespace ZenroLin.Tests
+{
+    // Windows as Mono's WinForms makes them, where they differ from the Compact Framework's: a
+    // window made only when first needed, forms run by Application.Run, sizes set through coredll.
+    public class MonoWindowTests
+    {
+        private static readonly Type loginType = typeof(ZenroLinApplication).Assembly.GetType("ZenroLin.Mobile.Controls.LoginForm");
+
+        /// <summary>Whether Mono's window system lets input reach the control.</summary>
+        private static bool TakesInput(Control control) =>
+            (bool)typeof(Form).Assembly.GetType("System.Windows.Forms.XplatUI").GetMethod("IsEnabled", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { control.Handle });
+
+        [Fact]
+        public void TheDebugLogGetsTheMemoryReadings()
+        {
+            Functions.CreateEvent(IntPtr.Zero, false, false, "ZenroLin"); // as if the program runs: Run sets up its log and returns
+            using (TestHost.Setting("DebugApplicationLog", "true"))
+                ZenroLinApplication.Run(null, null);
+            MemoryDebugger.Current.LogReading("reading");
+            // read by another process: the program keeps the file open to itself
+            var cat = Process.Start(new ProcessStartInfo("cat", Path.Combine(AppConfig.ApplicationStartupPath, "debugging.log")) { UseShellExecute = false, RedirectStandardOutput = true });
+            Assert.Contains("reading", cat.StandardOutput.ReadToEnd());
+        }
+    }
+}
