@@ -111,7 +111,9 @@ namespace ZenroLin.Mobile.Controls
                     if (!LoggedOut && AppConfig.AutoLogin)
                     {
                         Cursor.Current = Cursors.WaitCursor;
-                        this.Enabled = false;
+                        // Disabled once the form has its window: Mono's WinForms never enables
+                        // again the window of a form run by Application.Run that was created disabled.
+                        this.Load += delegate { this.Enabled = false; };
                     }
                 }
             }

@@ -28,6 +28,31 @@ namespace ZenroLin.Tests
             (bool)typeof(Form).Assembly.GetType("System.Windows.Forms.XplatUI").GetMethod("IsEnabled", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { control.Handle });
 
         [Fact]
+        public void TheAutoLoginScreenTakesInputAfterItsLogin()
+        {
+            TestHost.LoggedInDriver1();
+            using (TestHost.Setting("AutoLogin", "true"))
+            {
+                var login = (Form)typeof(SingletonStyledForm<>).MakeGenericType(loginType).GetProperty("Instance").GetValue(null, null);
+                bool? takesInput = null;
+                var timer = new System.Windows.Forms.Timer { Interval = 100, Enabled = true };
+                timer.Tick += (s, e) => { if (login.Enabled) { timer.Enabled = false; takesInput = TakesInput(login); login.Close(); } };
+                try
+                {
+                    Application.Run(login);
+                }
+                finally
+                {
+                    foreach (var menu in StyledForm.GetStaticReferences(typeof(MainMenuForm)).Where(f => !f.IsDisposed))
+                        menu.Close();
+                    PushListener.Current.Stop();
+                    GlobalData.LoginProcessComplete = false;
+                }
+                Assert.True(takesInput);
+            }
+        }
+
+        [Fact]
         public void TheDebugLogGetsTheMemoryReadings()
         {
             Functions.CreateEvent(IntPtr.Zero, false, false, "ZenroLin"); // as if the program runs: Run sets up its log and returns
