@@ -30,6 +30,9 @@ namespace ZenroLin.Mobile.Controls {
             try {
                 Upgrading = true;
                 using(Download dl = new Download()) {
+                    // Invoke needs the window a CF form has from construction; Mono's WinForms
+                    // creates it only when asked.
+                    IntPtr handle = dl.Handle;
                     Action setupDownload = () => {
                         dl.Show();
                         dl.TopMost = true;

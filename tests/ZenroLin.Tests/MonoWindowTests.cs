@@ -53,6 +53,24 @@ namespace ZenroLin.Tests
         }
 
         [Fact]
+        public void PrinterSearchWithoutARadioPrints()
+        {
+            WorkItemRunner.Run(Item(138)).AssertCompleted();
+        }
+
+        [Fact]
+        public void TheUpgradeCheckOfTheLoginScreenRunsWithoutErrors()
+        {
+            TestHost.LoggedInDriver1();
+            string log = ExceptionHandling.ExceptionLogFileNameFullPath;
+            long logged = File.Exists(log) ? new FileInfo(log).Length : 0;
+            var check = new Thread(() => typeof(ZenroLinApplication).Assembly.GetType("ZenroLin.Mobile.Controls.UpgradeAndDownload").GetMethod("EnsureUpgrades").Invoke(null, new object[] { null }));
+            check.Start();
+            check.Join();
+            Assert.Equal(logged, File.Exists(log) ? new FileInfo(log).Length : 0);
+        }
+
+        [Fact]
         public void TheDebugLogGetsTheMemoryReadings()
         {
             Functions.CreateEvent(IntPtr.Zero, false, false, "ZenroLin"); // as if the program runs: Run sets up its log and returns

@@ -34,7 +34,9 @@ namespace ZenroLin.Mobile.Controls.WorkItemControls
             }
 
             // The search starts as soon as the control is built and runs off the UI thread. Every
-            // UI update from Run therefore goes through the Invoke helpers below.
+            // UI update from Run therefore goes through the Invoke helpers below, which need the
+            // window a CF control has from construction; Mono's WinForms creates it only now.
+            CreateControl();
             thread = new Thread(Run);
             thread.Start();
         }
