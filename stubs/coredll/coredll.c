@@ -3,9 +3,9 @@
  * phone.dll, sms.dll and Intermec's itc50.dll) that the program's [DllImport]s call.
  * Built as libcoredll.so; the other library names are links to it.
  * It reads this machine (processes and threads from /proc, power from /sys, idle time from
- * /proc/stat) but never changes its clock, time zone, power state or windows: those calls
- * only report success. Strings arrive as UTF-8 (Mono's default marshalling), except the
- * UTF-16 fields of PROCESSENTRY.
+ * /proc/stat) but never changes its clock, time zone or power state: those calls only report
+ * success. Of the windows (Mono's), SetWindowPos alone moves and sizes one. Strings arrive as
+ * UTF-8 (Mono's default marshalling), except the UTF-16 fields of PROCESSENTRY.
  */
 #include <ctype.h>
 #include <dirent.h>
@@ -273,11 +273,29 @@ int LoadLibraryW(const char *name)
 int FreeLibrary(int module) { if (module < 1 || module > 64 || !modules[module - 1]) return 0; dlclose(modules[module - 1]); modules[module - 1] = 0; return 1; }
 int GetProcAddressW(int module, const char *name) { return module >= 1 && module <= 64 && modules[module - 1] && dlsym(modules[module - 1], name) ? module : 0; }
 
-/* ---- windows: this machine's windows are Mono's; nothing is moved or hidden ---- */
+/* ---- windows: this machine's windows are Mono's; only SetWindowPos moves and sizes one ---- */
 void *FindWindow(const char *className, const char *windowName) { return 0; }
 void *GetForegroundWindow(void) { return 0; }
 int SetForegroundWindow(void *hWnd) { return 1; }
-int SetWindowPos(void *hWnd, int after, int x, int y, int cx, int cy, DWORD flags) { return 1; }
+
+/* Mono's embedding API, from the mono program that loaded this library */
+void *mono_image_loaded(const char *name);
+void *mono_class_from_name(void *image, const char *name_space, const char *name);
+void *mono_class_get_method_from_name(void *klass, const char *name, int param_count);
+void *mono_runtime_invoke(void *method, void *obj, void **params, void **exc);
+
+/* The control whose handle this is takes the bounds (Control.SetBounds), less what SWP_NOMOVE (2)
+ * and SWP_NOSIZE (1) keep; the z-order and the show and hide flags are not followed. */
+int SetWindowPos(void *hWnd, int after, int x, int y, int cx, int cy, DWORD flags)
+{
+	void *control = mono_class_from_name(mono_image_loaded("System.Windows.Forms"), "System.Windows.Forms", "Control");
+	void *exc = 0, *args[5] = { &hWnd };
+	void *target = control ? mono_runtime_invoke(mono_class_get_method_from_name(control, "FromHandle", 1), 0, args, &exc) : 0;
+	int specified = (flags & 2 ? 0 : 3) | (flags & 1 ? 0 : 12);
+	args[0] = &x; args[1] = &y; args[2] = &cx; args[3] = &cy; args[4] = &specified;
+	if (target && !exc) mono_runtime_invoke(mono_class_get_method_from_name(control, "SetBounds", 5), target, args, &exc);
+	return 1;
+}
 DWORD SetWindowLong(void *hWnd, int index, DWORD value) { return 0; }
 void *SetParent(void *child, void *parent) { return 0; }
 int ShowWindow(void *hWnd, int cmd) { return 1; }

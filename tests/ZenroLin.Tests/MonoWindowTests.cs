@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -80,6 +81,21 @@ namespace ZenroLin.Tests
             // read by another process: the program keeps the file open to itself
             var cat = Process.Start(new ProcessStartInfo("cat", Path.Combine(AppConfig.ApplicationStartupPath, "debugging.log")) { UseShellExecute = false, RedirectStandardOutput = true });
             Assert.Contains("reading", cat.StandardOutput.ReadToEnd());
+        }
+        // The dialogs that size and centre themselves through coredll's SetWindowPos (225x97 at 96 DPI).
+        [Theory]
+        [InlineData(typeof(SupervisorAuthorization))]
+        [InlineData(typeof(LookupMessagebox))]
+        [InlineData(typeof(WorkItemRejectLookupItems))]
+        public void ADialogTakesTheSizeAndPlaceItSetsThroughCoredll(Type dialog)
+        {
+            using (var form = (Form)Activator.CreateInstance(dialog))
+            {
+                form.Show();
+                Application.DoEvents();
+                Rectangle screen = Screen.PrimaryScreen.WorkingArea;
+                Assert.Equal(new Rectangle((screen.Width - 225) / 2, (screen.Height - 97) / 2, 225, 97), form.Bounds);
+            }
         }
     }
 }
