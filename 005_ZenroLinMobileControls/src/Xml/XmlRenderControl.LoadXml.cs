@@ -481,9 +481,12 @@ namespace ZenroLin.Mobile.Controls.Xml
             }
         }
 
+        // Text is measured on the screen: under Mono's WinForms CreateGraphics gives a control that
+        // has no parent window yet (the hidden signature of the pallets) a top-level window of its
+        // own, never put back within its parent's.
         private int TextHeight(string text, int width)
         {
-            using (Graphics g = this.CreateGraphics())
+            using (Graphics g = Graphics.FromHwnd(IntPtr.Zero))
             {
                 return Convert.ToInt32(Math.Ceiling(g.MeasureString(text, this.Font, Math.Max(1, width)).Height)) + 2;
             }
@@ -498,7 +501,7 @@ namespace ZenroLin.Mobile.Controls.Xml
             int fieldWidth;
             if (ShowsOwnTitle(ctrl) && !(ctrl is ImageButton))
             {
-                using (Graphics g = this.CreateGraphics())
+                using (Graphics g = Graphics.FromHwnd(IntPtr.Zero))
                 {
                     fieldWidth = Convert.ToInt32(g.MeasureString(ctrl.Text ?? string.Empty, this.Font).Width) + Convert.ToInt32(24 * sx);
                 }
@@ -514,7 +517,7 @@ namespace ZenroLin.Mobile.Controls.Xml
 
             if (title != null && ti.LabelInline)
             {
-                using (Graphics g = this.CreateGraphics())
+                using (Graphics g = Graphics.FromHwnd(IntPtr.Zero))
                 {
                     fieldWidth += Convert.ToInt32(g.MeasureString(title.Text, this.Font).Width) + Convert.ToInt32(this.Padding.X * sx);
                 }
