@@ -176,7 +176,6 @@ namespace ZenroLin.Mobile.Controls
 
 				// The style applies only when MappingName equals the bound table's TableName.
 				this.dataGridTableStyle1.MappingName = this.DataTable.TableName;
-				this.dataGrid1.DataSource = this.DataTable;
 				this.dataGrid1.TableStyles.Add(this.dataGridTableStyle1);
 				// Columns are rebuilt from the XML on each load.
 				this.dataGridTableStyle1.GridColumnStyles.Clear();
@@ -247,6 +246,10 @@ namespace ZenroLin.Mobile.Controls
 
 					counter++;
 				}
+
+				// Bound once the columns are there: Mono's DataGrid shows only the columns its
+				// table style has when the data source is set.
+				this.dataGrid1.DataSource = this.DataTable;
 			}
 			catch (Exception x)
 			{

@@ -97,5 +97,23 @@ namespace ZenroLin.Tests
                 Assert.Equal(new Rectangle((screen.Width - 225) / 2, (screen.Height - 97) / 2, 225, 97), form.Bounds);
             }
         }
+        [Fact]
+        public void TheProductGridTakesAProductLine()
+        {
+            int step = 0;
+            var r = WorkItemRunner.Run(Item(39), form =>
+            {
+                var grid = Find<XmlDataGridControl>(form);
+                switch (step++)
+                {
+                    case 0: grid.btnAdd.PerformClick(); grid.dataGrid1.CurrentCell = new DataGridCell(0, 0); return false;
+                    case 1: Descendants(grid).OfType<ComboBox>().First(c => c.Visible).SelectedIndex = 0; grid.dataGrid1.CurrentCell = new DataGridCell(0, 1); return false;
+                    case 2: Descendants(grid).OfType<NumericUpDown>().First(c => c.Visible).Value = 3; grid.dataGrid1.CurrentCell = new DataGridCell(0, 0); return false;
+                    default: return WorkItemRunner.Fill(form);
+                }
+            });
+            r.AssertCompleted("ProductEntries");
+            Assert.Equal(1, DataAccess.ExecuteScalar<int>("SELECT count(*) FROM ProductEntries WHERE WorkItemGuid = '" + Item(39) + "' AND ProductGuid IS NOT NULL AND Quantity = 3"));
+        }
     }
 }

@@ -871,9 +871,10 @@ namespace ZenroLin.Mobile.Controls.Xml
 
                 var queryData = DataAccess.ExecuteDataTable(query);
 
+                // The query names its columns ValueField and DisplayField.
                 cbo.DataSource = queryData;
-                cbo.ValueMember = taginfo.ValueField;
-                cbo.DisplayMember = taginfo.DisplayField;
+                cbo.ValueMember = "ValueField";
+                cbo.DisplayMember = "DisplayField";
             }
             else if (!string.IsNullOrEmpty(taginfo.GroupName))
             {
