@@ -1,5 +1,7 @@
 using System;
 using System.Data;
+using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
@@ -25,6 +27,36 @@ namespace ZenroLin.Tests
             });
             r.AssertCompleted();
             Assert.Equal("DocumentBarcode,DocumentStatusCode: INV-5001,INV-5002", shown);
+        }
+    
+        private static readonly string scannerInput = Path.Combine(Path.GetTempPath(), "zenrolin-scan-" + Guid.NewGuid() + ".txt");
+
+        [Fact]
+        public void ContactApprovalAsksForApprovalAtTheScannedGate()
+        {
+            File.AppendAllText(scannerInput, "");
+            string old = Environment.GetEnvironmentVariable("ZENROLIN_SCANNER_INPUT");
+            Environment.SetEnvironmentVariable("ZENROLIN_SCANNER_INPUT", scannerInput);
+            int cases = Convert.ToInt32(TestHost.ServerStore("SELECT count(*) FROM __Cases WHERE MembershipNumber = '0001'"));
+            Rectangle app = Rectangle.Empty, phone = Rectangle.Empty;
+            WorkItemRunner.Result r;
+            try
+            {
+                r = WorkItemRunner.Run(Item(41), form =>
+                {
+                    if (app.IsEmpty)
+                    {
+                        app = WorkItemRunner.Find<ImageButton>(form, "App-Auth").Bounds;
+                        phone = WorkItemRunner.Find<ImageButton>(form, "Phone-Auth").Bounds;
+                        File.AppendAllLines(scannerInput, new[] { "0001" }); // the Main Gate: app approval starts, the case opens
+                    }
+                    return false;
+                });
+            }
+            finally { Environment.SetEnvironmentVariable("ZENROLIN_SCANNER_INPUT", old); }
+            r.AssertCompleted("CustomerVisits");
+            Assert.Equal(cases + 1, Convert.ToInt32(TestHost.ServerStore("SELECT count(*) FROM __Cases WHERE MembershipNumber = '0001'")));
+            Assert.False(app.IntersectsWith(phone), app + " covers " + phone);
         }
     }
 }

@@ -39,7 +39,6 @@ namespace ZenroLin.Tests
         [InlineData("GenericConfirmationShowHideWorkItem", "097", "WorkItemValues")]
         [InlineData("ConfirmSignatureWorkItem", "029", "Signatures")]
         [InlineData("MapShapeWorkItem", "142", null)]
-        [InlineData("AccessApprovalWorkItem", "041", "CustomerVisits")]
         [InlineData("LogoutWorkItem", "148", null)]
         [InlineData("RefuelingSummaryWorkItem", "121", "Refuelings")]
         [InlineData("ScanLicOdometerReadingWorkItem", "019", "LicenseDisks")]
