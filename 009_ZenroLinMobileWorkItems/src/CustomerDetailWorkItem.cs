@@ -81,10 +81,9 @@ namespace ZenroLin.Mobile.WorkItems
 		/// </summary>
 		protected override void DoWork()
 		{
-			wiForm = WorkItemForm.ShowControl<CustomerDetailControl>(this);
+			wiForm = WorkItemForm.ShowControl<CustomerDetailControl>(this, new CustomerDetailControl(), false);
 
-			// The existence check uses ParentWorkItemGuid while the select uses WorkItemGuid, so
-			// both must point to the same row for the fields to load.
+			// The fields show the row Save updates, the one keyed by the parent work item.
 			bool hasdata = DataAccess.ExecuteScalar<bool>(string.Format(QueryHelper.HasData, this.TableName, this.ParentWorkItemGuid));
 
 			if (hasdata)
@@ -92,7 +91,7 @@ namespace ZenroLin.Mobile.WorkItems
 				var data = DataAccess.ExecuteObjectArrayList(
 						string.Format(QueryHelper.CustomerDetailSelect,
 							this.TableName,
-							this.WorkItemGuid));
+							this.ParentWorkItemGuid));
 
 				// Column order is first name, surname, address, phone; the indexing assumes at
 				// least one row came back.
@@ -101,6 +100,8 @@ namespace ZenroLin.Mobile.WorkItems
 				wiForm.TypedMainControl.Address = data[0][2].ToString();
 				wiForm.TypedMainControl.ContactTel = data[0][3].ToString();
 			}
+
+			wiForm.ShowDialog();
 
 			// The control is kept only on OK, because Save reads its fields; any other result
 			// cancels the item.

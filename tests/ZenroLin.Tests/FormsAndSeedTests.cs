@@ -7,6 +7,8 @@ using System.Windows.Forms;
 using Xunit;
 using static ZenroLin.Tests.WorkItemRunner;
 using ZenroLin.Mobile.Controls;
+using ZenroLin.Mobile.Controls.WorkItemControls;
+using ZenroLin.Mobile.Core;
 
 namespace ZenroLin.Tests
 {
@@ -57,6 +59,20 @@ namespace ZenroLin.Tests
             r.AssertCompleted("CustomerVisits");
             Assert.Equal(cases + 1, Convert.ToInt32(TestHost.ServerStore("SELECT count(*) FROM __Cases WHERE MembershipNumber = '0001'")));
             Assert.False(app.IntersectsWith(phone), app + " covers " + phone);
+        }
+    
+        [Fact]
+        public void MemberDetailsSavesWhatIsTyped()
+        {
+            var r = WorkItemRunner.Run(Item(71), form =>
+            {
+                var details = WorkItemRunner.Find<CustomerDetailControl>(form);
+                details.FirstName = "Piet";
+                details.ContactTel = "+27825550199";
+                return WorkItemRunner.Fill(form);
+            });
+            r.AssertCompleted("VehicleRecoveries");
+            Assert.Equal("Piet +27825550199", DataAccess.ExecuteScalar<string>("SELECT FirstName + ' ' + ContactTel FROM VehicleRecoveries WHERE VehicleRecoveryID = 'VR-0001'"));
         }
     }
 }

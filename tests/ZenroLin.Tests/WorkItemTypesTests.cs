@@ -19,7 +19,6 @@ namespace ZenroLin.Tests
         // type, seeded item (last digits of its guid), the synchronised table it writes (null: only
         // its own status)
         [Theory]
-        [InlineData("CustomerDetailWorkItem", "071", null)]
         [InlineData("ExecuteSQLWorkItem", "136", "Users")]
         [InlineData("SelfPersistableDynamicFormWorkItem", "100", "WorkItemValues")]
         [InlineData("PhoneWorkItem", "134", null)]
