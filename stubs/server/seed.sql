@@ -942,7 +942,8 @@ INSERT INTO LookupItems (LookupItemGuid, GroupName, Code, Name, Sequence, Descri
 -- (SharedConfig._RefuelingTemplateItemGuid), Add Vehicle (RefuelingWorkItem, unknown vehicle), Trip
 -- (SharedConfig._TripTemplateGuid, WeighbridgeWorkItem), Route and Customer Visit (AppConfig defaults; the
 -- customer visit's top item is SharedConfig._CustomerVisitTemplateItemGuid), Customer Visit Document
--- (CreateCustomerVisitDocumentsWorkItem), Tank (TankLevelsWorkItem) and the vehicle types' inspection
+-- (CreateCustomerVisitDocumentsWorkItem), Tank (TankLevelsWorkItem), the vehicle types' inspection and the
+-- daily Device Acceptance at login (App.config's DeviceAcceptanceTemplateGuid)
 INSERT INTO WorkItemTemplates VALUES
  ('b2839ce7-952c-4cc0-bfc6-7efac62e409d', 'Refuel', 3),
  ('6bd498ef-ab56-45ab-a6cf-c6a9ef75a799', 'Add Vehicle', 1),
@@ -956,7 +957,8 @@ INSERT INTO WorkItemTemplates VALUES
  ('d6d5b136-055a-4ae9-801c-762cae9202db', 'Route', 1),
  ('d50bf82c-589c-4fb1-a47c-6e01d2df03e9', 'Customer Visit', 1),
  ('278d8932-0770-4d58-82db-2b714f6eb9e0', 'Customer Visit Document', 1),
- ('a84fd423-cb30-4418-bbd4-b04fa2feb778', 'Tank', 1);
+ ('a84fd423-cb30-4418-bbd4-b04fa2feb778', 'Tank', 1),
+ ('77777777-0000-4000-8000-0000000000da', 'Device Acceptance', 1);
 INSERT INTO WorkItemTemplateItems (WorkItemTemplateItemGuid, WorkItemTemplateGuid, ParentWorkItemTemplateItemGuid, Name, Description, WorkItemTypeID, WorkItemSystemTypeID, OrderIndex, CanReject, NotifyOnStatusChanged, Condition) VALUES
  ('78787878-0000-4000-8000-000000000001', 'b2839ce7-952c-4cc0-bfc6-7efac62e409d', NULL, 'Refuel', 'Refuel {DisplayName}''s vehicle', 28, 0, 0, 1, 1, NULL),
  ('78787878-0000-4000-8000-000000000002', '77777777-0000-4000-8000-000000000002', NULL, 'Odometer Reading', NULL, 15, 0, 0, 0, 1, NULL),
@@ -977,7 +979,8 @@ INSERT INTO WorkItemTemplateItems (WorkItemTemplateItemGuid, WorkItemTemplateGui
  ('78787878-0000-4000-8000-000000000017', '278d8932-0770-4d58-82db-2b714f6eb9e0', NULL, 'Document', NULL, 41, 10, 0, 1, 0, NULL),
  ('78787878-0000-4000-8000-000000000018', 'a84fd423-cb30-4418-bbd4-b04fa2feb778', NULL, 'Tank levels', NULL, 85, 0, 0, 1, 0, NULL),
  ('78787878-0000-4000-8000-000000000019', '77777777-0000-4000-8000-000000000007', NULL, 'Vehicle inspection', 'Mark any damage on the vehicle', 24, 49, 0, 0, 0, NULL),
- ('c2e82059-6324-47a0-98bd-2b00fe8ef2ec', '278d8932-0770-4d58-82db-2b714f6eb9e0', NULL, 'Document', 'Parcels delivered', 41, 10, 0, 1, 0, NULL);
+ ('c2e82059-6324-47a0-98bd-2b00fe8ef2ec', '278d8932-0770-4d58-82db-2b714f6eb9e0', NULL, 'Document', 'Parcels delivered', 41, 10, 0, 1, 0, NULL),
+ ('78787878-0000-4000-8000-0000000000da', '77777777-0000-4000-8000-0000000000da', NULL, 'Device acceptance', 'Sign to accept the device for today', 8, 42, 0, 0, 0, NULL);
 INSERT INTO WorkItemTemplateItemProperties VALUES
  ('79797979-0000-4000-8000-000000000001', '78787878-0000-4000-8000-000000000006', 'AllowBrowseChildren', 'True'),
  ('79797979-0000-4000-8000-000000000002', '78787878-0000-4000-8000-000000000007', 'IsAddHoc', 'True'),

@@ -9,6 +9,7 @@ using static ZenroLin.Tests.WorkItemRunner;
 using ZenroLin.Mobile.Controls;
 using ZenroLin.Mobile.Controls.WorkItemControls;
 using ZenroLin.Mobile.Core;
+using ZenroLin.Mobile.Style;
 
 namespace ZenroLin.Tests
 {
@@ -73,6 +74,49 @@ namespace ZenroLin.Tests
             });
             r.AssertCompleted("VehicleRecoveries");
             Assert.Equal("Piet +27825550199", DataAccess.ExecuteScalar<string>("SELECT FirstName + ' ' + ContactTel FROM VehicleRecoveries WHERE VehicleRecoveryID = 'VR-0001'"));
+        }
+    
+        [Fact]
+        public void WithTheAcceptanceTemplateSetTheLoginAsksForTheDevicesAcceptance()
+        {
+            TestHost.ServerStore("UPDATE Users SET LastDeviceAcceptanceDate = NULL WHERE UserGuid = @p0", TestHost.Driver1.ToString());
+            TestHost.DatabaseChanged();
+            TestHost.LoggedInDriver1();
+            Type loginType = typeof(ZenroLinApplication).Assembly.GetType("ZenroLin.Mobile.Controls.LoginForm");
+            var login = (Form)typeof(SingletonStyledForm<>).MakeGenericType(loginType).GetProperty("Instance").GetValue(null, null);
+            // the user: signs the acceptance screen and taps Next
+            var signer = new System.Threading.Timer(_ =>
+            {
+                try
+                {
+                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f is IWorkItemForm && f.Visible).ToArray())
+                        f.BeginInvoke(new Action(() => { if (!f.IsDisposed && f.Visible) WorkItemRunner.Fill(f); }));
+                }
+                catch (Exception) { } // a form closed meanwhile
+            }, null, 500, 1000);
+            try
+            {
+                using (TestHost.Setting("DeviceAcceptanceTemplateGuid", "77777777-0000-4000-8000-0000000000da"))
+                {
+                    login.Show();
+                    login.Controls["txtUserName"].Text = "driver1";
+                    login.Controls["txtPassword"].Text = "pass1";
+                    login.Menu.MenuItems.Cast<MenuItem>().Single(m => m.Text == "Login").PerformClick();
+                }
+                Assert.Contains(StyledForm.GetStaticReferences(typeof(MainMenuForm)), f => !f.IsDisposed && f.Visible);
+                Assert.Equal(1, DataAccess.ExecuteScalar<int>(@"SELECT count(*) FROM WorkItems w INNER JOIN Signatures s ON s.WorkItemGuid = w.WorkItemGuid
+                    WHERE w.WorkItemTemplateItemGuid = '78787878-0000-4000-8000-0000000000da' AND w.WorkItemStatusID = 5"));
+            }
+            finally
+            {
+                signer.Dispose();
+                foreach (var menu in StyledForm.GetStaticReferences(typeof(MainMenuForm)).Where(f => !f.IsDisposed))
+                    menu.Close();
+                login.Close();
+                ZenroLin.Mobile.Core.Push.PushListener.Current.Stop();
+                GlobalData.LoginProcessComplete = false;
+                TestHost.DatabaseChanged();
+            }
         }
     }
 }
