@@ -976,7 +976,6 @@ INSERT INTO WorkItemTemplateItems (WorkItemTemplateItemGuid, WorkItemTemplateGui
  ('78787878-0000-4000-8000-000000000014', '6bd498ef-ab56-45ab-a6cf-c6a9ef75a799', NULL, 'Add Vehicle', 'Enrol the scanned vehicle', 97, 0, 0, 1, 1, NULL),
  ('78787878-0000-4000-8000-000000000015', '82378844-206e-40ac-8e25-38bc3bc7afda', NULL, 'Weighbridge trip', NULL, 0, 78, 0, 1, 1, NULL),
  ('78787878-0000-4000-8000-000000000016', '82378844-206e-40ac-8e25-38bc3bc7afda', '78787878-0000-4000-8000-000000000015', 'Weighbridge ticket', NULL, 43, 0, 10, 1, 0, NULL),
- ('78787878-0000-4000-8000-000000000017', '278d8932-0770-4d58-82db-2b714f6eb9e0', NULL, 'Document', NULL, 41, 10, 0, 1, 0, NULL),
  ('78787878-0000-4000-8000-000000000018', 'a84fd423-cb30-4418-bbd4-b04fa2feb778', NULL, 'Tank levels', NULL, 85, 0, 0, 1, 0, NULL),
  ('78787878-0000-4000-8000-000000000019', '77777777-0000-4000-8000-000000000007', NULL, 'Vehicle inspection', 'Mark any damage on the vehicle', 24, 49, 0, 0, 0, NULL),
  ('c2e82059-6324-47a0-98bd-2b00fe8ef2ec', '278d8932-0770-4d58-82db-2b714f6eb9e0', NULL, 'Document', 'Parcels delivered', 41, 10, 0, 1, 0, NULL),

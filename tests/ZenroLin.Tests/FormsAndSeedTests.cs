@@ -118,5 +118,16 @@ namespace ZenroLin.Tests
                 TestHost.DatabaseChanged();
             }
         }
+    
+        [Fact]
+        public void CreateVisitDocumentsMakesOneLinkedWorkItemPerDocument()
+        {
+            WorkItemRunner.Run(Item(146)).AssertCompleted("CustomerVisitDocuments");
+            // what it creates goes beside it, under Device tools
+            var made = DataAccess.ExecuteObjectArrayList(@"SELECT w.WorkItemName, d.DocumentID FROM WorkItems w LEFT JOIN CustomerVisitDocuments d ON d.WorkItemGuid = w.WorkItemGuid
+                WHERE w.ParentWorkItemGuid = '22222222-0000-4000-8000-000000000130' AND w.WorkItemTypeID = 41");
+            Assert.Equal(DataAccess.ExecuteScalar<int>("SELECT count(*) FROM CustomerVisitDocuments"), made.Count);
+            Assert.All(made, m => Assert.Equal(m[0], m[1]));
+        }
     }
 }

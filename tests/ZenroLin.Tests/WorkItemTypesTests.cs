@@ -33,7 +33,6 @@ namespace ZenroLin.Tests
         [InlineData("ValidateRemaingParcelsWorkItem", "053", null)]
         [InlineData("CollectionSummarySignWorkItem", "038", "Signatures")]
         [InlineData("ScanDriversLicenseDiskWorkItem", "085", "DriversLicenseDisks")]
-        [InlineData("CreateCustomerVisitDocumentsWorkItem", "146", "CustomerVisitDocuments")]
         [InlineData("RestBreakWorkItem", "047", "OdometerReadings")]
         [InlineData("GenericConfirmationShowHideWorkItem", "097", "WorkItemValues")]
         [InlineData("ConfirmSignatureWorkItem", "029", "Signatures")]
