@@ -722,6 +722,8 @@ CONSTRAINT [PK_AbsentBootStock] PRIMARY KEY ([AbsentBootStockGuid])
 -- WorkItemTypes: ID = the member's number in enumWorkItemTypes (Shared/Core/enums.cs, implicit numbering),
 -- which the work item classes name in their [WorkItemType] attribute. LookupItemMultiSelect has no class
 -- with that attribute; its row names the class by TypeFullName, as the client resolves a type name first.
+-- So does CustomerVisitCollectSelectProducts (the collection document SelectCustomerWorkItem creates): the
+-- products to collect are chosen by CollectProductsWorkItem.
 INSERT INTO WorkItemTypes (WorkItemTypeID, WorkItemTypeName, IsAutomatic, TypeFullName) VALUES
  (-1, 'Client Type', 0, NULL),
  (0, 'Manual', 0, NULL),
@@ -830,7 +832,7 @@ INSERT INTO WorkItemTypes (WorkItemTypeID, WorkItemTypeName, IsAutomatic, TypeFu
  (103, 'Customer Contacts Work Item', 0, NULL),
  (104, 'Scan Offload Documents', 0, NULL),
  (105, 'Add Adhoc Items Customer Visit', 0, NULL),
- (106, 'Customer Visit Collect Select Products', 0, NULL),
+ (106, 'Customer Visit Collect Select Products', 0, 'ZenroLin.Mobile.WorkItems.CollectProductsWorkItem'),
  (107, 'Dynamic Customer Detail View', 0, NULL),
  (108, 'Dynamic CIN Detail View', 0, NULL),
  (109, 'Check List Group Name Check Box And String Values', 0, NULL);

@@ -3,9 +3,11 @@ using System.Data;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 using static ZenroLin.Tests.WorkItemRunner;
+using ZenroLin.Mobile.Controller;
 using ZenroLin.Mobile.Controls;
 using ZenroLin.Mobile.Controls.WorkItemControls;
 using ZenroLin.Mobile.Core;
@@ -31,7 +33,7 @@ namespace ZenroLin.Tests
             r.AssertCompleted();
             Assert.Equal("DocumentBarcode,DocumentStatusCode: INV-5001,INV-5002", shown);
         }
-    
+
         private static readonly string scannerInput = Path.Combine(Path.GetTempPath(), "zenrolin-scan-" + Guid.NewGuid() + ".txt");
 
         [Fact]
@@ -61,7 +63,7 @@ namespace ZenroLin.Tests
             Assert.Equal(cases + 1, Convert.ToInt32(TestHost.ServerStore("SELECT count(*) FROM __Cases WHERE MembershipNumber = '0001'")));
             Assert.False(app.IntersectsWith(phone), app + " covers " + phone);
         }
-    
+
         [Fact]
         public void MemberDetailsSavesWhatIsTyped()
         {
@@ -75,7 +77,19 @@ namespace ZenroLin.Tests
             r.AssertCompleted("VehicleRecoveries");
             Assert.Equal("Piet +27825550199", DataAccess.ExecuteScalar<string>("SELECT FirstName + ' ' + ContactTel FROM VehicleRecoveries WHERE VehicleRecoveryID = 'VR-0001'"));
         }
-    
+
+        /// <summary>A user who fills each work item screen that opens and taps Next (WorkItemRunner.Fill),
+        /// for screens opened outside WorkItemRunner.Run.</summary>
+        private static IDisposable FillScreens() => new System.Threading.Timer(_ =>
+        {
+            try
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f is IWorkItemForm && f.Visible).ToArray())
+                    f.BeginInvoke(new Action(() => { if (!f.IsDisposed && f.Visible) WorkItemRunner.Fill(f); }));
+            }
+            catch (Exception) { } // a form closed meanwhile
+        }, null, 500, 1000);
+
         [Fact]
         public void WithTheAcceptanceTemplateSetTheLoginAsksForTheDevicesAcceptance()
         {
@@ -84,16 +98,7 @@ namespace ZenroLin.Tests
             TestHost.LoggedInDriver1();
             Type loginType = typeof(ZenroLinApplication).Assembly.GetType("ZenroLin.Mobile.Controls.LoginForm");
             var login = (Form)typeof(SingletonStyledForm<>).MakeGenericType(loginType).GetProperty("Instance").GetValue(null, null);
-            // the user: signs the acceptance screen and taps Next
-            var signer = new System.Threading.Timer(_ =>
-            {
-                try
-                {
-                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f is IWorkItemForm && f.Visible).ToArray())
-                        f.BeginInvoke(new Action(() => { if (!f.IsDisposed && f.Visible) WorkItemRunner.Fill(f); }));
-                }
-                catch (Exception) { } // a form closed meanwhile
-            }, null, 500, 1000);
+            var user = FillScreens(); // signs the acceptance screen, Next
             try
             {
                 using (TestHost.Setting("DeviceAcceptanceTemplateGuid", "77777777-0000-4000-8000-0000000000da"))
@@ -109,7 +114,7 @@ namespace ZenroLin.Tests
             }
             finally
             {
-                signer.Dispose();
+                user.Dispose();
                 foreach (var menu in StyledForm.GetStaticReferences(typeof(MainMenuForm)).Where(f => !f.IsDisposed))
                     menu.Close();
                 login.Close();
@@ -118,7 +123,7 @@ namespace ZenroLin.Tests
                 TestHost.DatabaseChanged();
             }
         }
-    
+
         [Fact]
         public void CreateVisitDocumentsMakesOneLinkedWorkItemPerDocument()
         {
@@ -128,6 +133,33 @@ namespace ZenroLin.Tests
                 WHERE w.ParentWorkItemGuid = '22222222-0000-4000-8000-000000000130' AND w.WorkItemTypeID = 41");
             Assert.Equal(DataAccess.ExecuteScalar<int>("SELECT count(*) FROM CustomerVisitDocuments"), made.Count);
             Assert.All(made, m => Assert.Equal(m[0], m[1]));
+        }
+
+        [Fact]
+        public void TheCollectionDocumentOfANewVisitOpensOnTheProductsToCollect()
+        {
+            WorkItemRunner.Run(Item(7001), form => // Acme Retail, as SelectCustomerStartsTheVisitOfTheChosenCustomer chooses it
+            {
+                var name = WorkItemRunner.Find<AutoCompleteTextBox>(form);
+                name.Focus();
+                name.Text = "Acme";
+                foreach (Keys key in new[] { Keys.Down, Keys.Enter })
+                    typeof(AutoCompleteTextBox).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(name, new object[] { new KeyEventArgs(key) });
+                ((IWorkItemForm)form).Next();
+                return true;
+            }).AssertCompleted("CustomerVisits");
+            // the visit's new document, tapped in the work list: trip, visit, document
+            var document = DataAccess.ExecuteScalar<Guid>("SELECT WorkItemGuid FROM WorkItems WHERE ParentWorkItemGuid = '" + Item(7000) + "' AND WorkItemTypeID = 106");
+            WIController.Current.Reload(null, true, false, Guid.Empty);
+            foreach (Guid row in new[] { TestHost.Trip, Item(7000), document })
+            {
+                if (row != TestHost.Trip) WIController.Current.Down();
+                WorkItemsData list = WIController.Current.CurrentWorkItemsData;
+                list.SetCurrentWorkItemDataIndex(list.WorkItems.FindIndex(w => w.WorkItemGuid == row), 0);
+            }
+            Assert.Equal("ZenroLin.Mobile.WorkItems.CollectProductsWorkItem", WIController.Current.CurrentWorkItem.GetType().FullName);
+            using (FillScreens()) WIController.Current.Work(); // the customer, no products yet, Next
+            Assert.Equal(5, TestHost.LocalStatus(document));
         }
     }
 }
