@@ -722,6 +722,8 @@ CONSTRAINT [PK_AbsentBootStock] PRIMARY KEY ([AbsentBootStockGuid])
 -- WorkItemTypes: ID = the member's number in enumWorkItemTypes (Shared/Core/enums.cs, implicit numbering),
 -- which the work item classes name in their [WorkItemType] attribute. LookupItemMultiSelect has no class
 -- with that attribute; its row names the class by TypeFullName, as the client resolves a type name first.
+-- So does CustomerVisitCollectSelectProducts (the collection document SelectCustomerWorkItem creates): the
+-- products to collect are chosen by CollectProductsWorkItem.
 INSERT INTO WorkItemTypes (WorkItemTypeID, WorkItemTypeName, IsAutomatic, TypeFullName) VALUES
  (-1, 'Client Type', 0, NULL),
  (0, 'Manual', 0, NULL),
@@ -830,7 +832,7 @@ INSERT INTO WorkItemTypes (WorkItemTypeID, WorkItemTypeName, IsAutomatic, TypeFu
  (103, 'Customer Contacts Work Item', 0, NULL),
  (104, 'Scan Offload Documents', 0, NULL),
  (105, 'Add Adhoc Items Customer Visit', 0, NULL),
- (106, 'Customer Visit Collect Select Products', 0, NULL),
+ (106, 'Customer Visit Collect Select Products', 0, 'ZenroLin.Mobile.WorkItems.CollectProductsWorkItem'),
  (107, 'Dynamic Customer Detail View', 0, NULL),
  (108, 'Dynamic CIN Detail View', 0, NULL),
  (109, 'Check List Group Name Check Box And String Values', 0, NULL);
@@ -942,7 +944,8 @@ INSERT INTO LookupItems (LookupItemGuid, GroupName, Code, Name, Sequence, Descri
 -- (SharedConfig._RefuelingTemplateItemGuid), Add Vehicle (RefuelingWorkItem, unknown vehicle), Trip
 -- (SharedConfig._TripTemplateGuid, WeighbridgeWorkItem), Route and Customer Visit (AppConfig defaults; the
 -- customer visit's top item is SharedConfig._CustomerVisitTemplateItemGuid), Customer Visit Document
--- (CreateCustomerVisitDocumentsWorkItem), Tank (TankLevelsWorkItem) and the vehicle types' inspection
+-- (CreateCustomerVisitDocumentsWorkItem), Tank (TankLevelsWorkItem), the vehicle types' inspection and the
+-- daily Device Acceptance at login (App.config's DeviceAcceptanceTemplateGuid)
 INSERT INTO WorkItemTemplates VALUES
  ('b2839ce7-952c-4cc0-bfc6-7efac62e409d', 'Refuel', 3),
  ('6bd498ef-ab56-45ab-a6cf-c6a9ef75a799', 'Add Vehicle', 1),
@@ -956,7 +959,8 @@ INSERT INTO WorkItemTemplates VALUES
  ('d6d5b136-055a-4ae9-801c-762cae9202db', 'Route', 1),
  ('d50bf82c-589c-4fb1-a47c-6e01d2df03e9', 'Customer Visit', 1),
  ('278d8932-0770-4d58-82db-2b714f6eb9e0', 'Customer Visit Document', 1),
- ('a84fd423-cb30-4418-bbd4-b04fa2feb778', 'Tank', 1);
+ ('a84fd423-cb30-4418-bbd4-b04fa2feb778', 'Tank', 1),
+ ('77777777-0000-4000-8000-0000000000da', 'Device Acceptance', 1);
 INSERT INTO WorkItemTemplateItems (WorkItemTemplateItemGuid, WorkItemTemplateGuid, ParentWorkItemTemplateItemGuid, Name, Description, WorkItemTypeID, WorkItemSystemTypeID, OrderIndex, CanReject, NotifyOnStatusChanged, Condition) VALUES
  ('78787878-0000-4000-8000-000000000001', 'b2839ce7-952c-4cc0-bfc6-7efac62e409d', NULL, 'Refuel', 'Refuel {DisplayName}''s vehicle', 28, 0, 0, 1, 1, NULL),
  ('78787878-0000-4000-8000-000000000002', '77777777-0000-4000-8000-000000000002', NULL, 'Odometer Reading', NULL, 15, 0, 0, 0, 1, NULL),
@@ -974,10 +978,10 @@ INSERT INTO WorkItemTemplateItems (WorkItemTemplateItemGuid, WorkItemTemplateGui
  ('78787878-0000-4000-8000-000000000014', '6bd498ef-ab56-45ab-a6cf-c6a9ef75a799', NULL, 'Add Vehicle', 'Enrol the scanned vehicle', 97, 0, 0, 1, 1, NULL),
  ('78787878-0000-4000-8000-000000000015', '82378844-206e-40ac-8e25-38bc3bc7afda', NULL, 'Weighbridge trip', NULL, 0, 78, 0, 1, 1, NULL),
  ('78787878-0000-4000-8000-000000000016', '82378844-206e-40ac-8e25-38bc3bc7afda', '78787878-0000-4000-8000-000000000015', 'Weighbridge ticket', NULL, 43, 0, 10, 1, 0, NULL),
- ('78787878-0000-4000-8000-000000000017', '278d8932-0770-4d58-82db-2b714f6eb9e0', NULL, 'Document', NULL, 41, 10, 0, 1, 0, NULL),
  ('78787878-0000-4000-8000-000000000018', 'a84fd423-cb30-4418-bbd4-b04fa2feb778', NULL, 'Tank levels', NULL, 85, 0, 0, 1, 0, NULL),
  ('78787878-0000-4000-8000-000000000019', '77777777-0000-4000-8000-000000000007', NULL, 'Vehicle inspection', 'Mark any damage on the vehicle', 24, 49, 0, 0, 0, NULL),
- ('c2e82059-6324-47a0-98bd-2b00fe8ef2ec', '278d8932-0770-4d58-82db-2b714f6eb9e0', NULL, 'Document', 'Parcels delivered', 41, 10, 0, 1, 0, NULL);
+ ('c2e82059-6324-47a0-98bd-2b00fe8ef2ec', '278d8932-0770-4d58-82db-2b714f6eb9e0', NULL, 'Document', 'Parcels delivered', 41, 10, 0, 1, 0, NULL),
+ ('78787878-0000-4000-8000-0000000000da', '77777777-0000-4000-8000-0000000000da', NULL, 'Device acceptance', 'Sign to accept the device for today', 8, 42, 0, 0, 0, NULL);
 INSERT INTO WorkItemTemplateItemProperties VALUES
  ('79797979-0000-4000-8000-000000000001', '78787878-0000-4000-8000-000000000006', 'AllowBrowseChildren', 'True'),
  ('79797979-0000-4000-8000-000000000002', '78787878-0000-4000-8000-000000000007', 'IsAddHoc', 'True'),
@@ -1066,7 +1070,7 @@ INSERT INTO WorkItems (WorkItemGuid, WorkItemName, WorkItemDescription, WorkItem
  ('22222222-0000-4000-8000-000000000066', 'Capture payment', NULL, 69, 25, 35, '11111111-0000-4000-8000-000000000001', '22222222-0000-4000-8000-000000000060', 1, 0, 0, 1, NULL, '2026-01-01 06:00:00'),
  ('22222222-0000-4000-8000-000000000067', 'Print assistance note', NULL, 73, 0, 40, '11111111-0000-4000-8000-000000000001', '22222222-0000-4000-8000-000000000060', 1, 0, 1, 0, NULL, '2026-01-01 06:00:00'),
  ('22222222-0000-4000-8000-000000000070', 'Vehicle delivery RA-0001', 'Deliver the vehicle to Bongani Motors', 6, 33, 21, '11111111-0000-4000-8000-000000000001', NULL, 1, 0, 1, 1, NULL, '2026-01-01 06:00:00'),
- ('22222222-0000-4000-8000-000000000071', 'Member details', NULL, 5, 0, 10, '11111111-0000-4000-8000-000000000001', '22222222-0000-4000-8000-000000000070', 1, 0, 0, 0, NULL, '2026-01-01 06:00:00'),
+ ('22222222-0000-4000-8000-000000000071', 'Member details', NULL, 5, 0, 12, '11111111-0000-4000-8000-000000000001', '22222222-0000-4000-8000-000000000060', 1, 0, 0, 0, NULL, '2026-01-01 06:00:00'),
  ('22222222-0000-4000-8000-000000000072', 'COD at delivery', NULL, 17, 0, 20, '11111111-0000-4000-8000-000000000001', '22222222-0000-4000-8000-000000000070', 1, 0, 0, 1, NULL, '2026-01-01 06:00:00'),
  ('22222222-0000-4000-8000-000000000080', 'Pre-trip checks', 'Vehicle, driver and load checks', 0, 0, 30, '11111111-0000-4000-8000-000000000001', NULL, 1, 0, 0, 1, NULL, '2026-01-01 06:00:00'),
  ('22222222-0000-4000-8000-000000000081', 'Vehicle type', NULL, 64, 0, 10, '11111111-0000-4000-8000-000000000001', '22222222-0000-4000-8000-000000000080', 1, 0, 0, 0, NULL, '2026-01-01 06:00:00'),

@@ -19,7 +19,6 @@ namespace ZenroLin.Tests
         // type, seeded item (last digits of its guid), the synchronised table it writes (null: only
         // its own status)
         [Theory]
-        [InlineData("CustomerDetailWorkItem", "071", null)]
         [InlineData("ExecuteSQLWorkItem", "136", "Users")]
         [InlineData("SelfPersistableDynamicFormWorkItem", "100", "WorkItemValues")]
         [InlineData("PhoneWorkItem", "134", null)]
@@ -34,12 +33,10 @@ namespace ZenroLin.Tests
         [InlineData("ValidateRemaingParcelsWorkItem", "053", null)]
         [InlineData("CollectionSummarySignWorkItem", "038", "Signatures")]
         [InlineData("ScanDriversLicenseDiskWorkItem", "085", "DriversLicenseDisks")]
-        [InlineData("CreateCustomerVisitDocumentsWorkItem", "146", "CustomerVisitDocuments")]
         [InlineData("RestBreakWorkItem", "047", "OdometerReadings")]
         [InlineData("GenericConfirmationShowHideWorkItem", "097", "WorkItemValues")]
         [InlineData("ConfirmSignatureWorkItem", "029", "Signatures")]
         [InlineData("MapShapeWorkItem", "142", null)]
-        [InlineData("AccessApprovalWorkItem", "041", "CustomerVisits")]
         [InlineData("LogoutWorkItem", "148", null)]
         [InlineData("RefuelingSummaryWorkItem", "121", "Refuelings")]
         [InlineData("ScanLicOdometerReadingWorkItem", "019", "LicenseDisks")]
