@@ -120,8 +120,7 @@ namespace ZenroLin.Mobile.Controls
 
             SetInputsEnabled(false);
 
-            if (KioskMode)
-                setStatusAction = this.SetStatusInternal;
+            setStatusAction = this.SetStatusInternal;
             StartCheckUpgrades();
             
         }
@@ -352,7 +351,7 @@ namespace ZenroLin.Mobile.Controls
                 {
                     // If a user has logged in already, pre-fill its username
                     object[] userNameAndPassword = DataAccess.ExecuteObjectArray(QueryHelper.LastLoggedInUser);
-                    if (userNameAndPassword != null)
+                    if (userNameAndPassword != null && string.IsNullOrEmpty(this.txtPassword.Text))
                     {
                         this.txtUserName.Text = userNameAndPassword[0].ToString();
                         this.txtPassword.Text = userNameAndPassword[1].ToString();

@@ -1,0 +1,104 @@
+using System;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+using ZenroLin.Mobile.Controls;
+using ZenroLin.Mobile.Core;
+using ZenroLin.Mobile.Core.Push;
+using ZenroLin.Mobile.Style;
+
+namespace ZenroLin.Tests
+{
+    // A session as the program starts it: the login form, what it logs in, and the end of the session.
+    public class LoginSessionTests
+    {
+        static LoginSessionTests() { TestHost.Init(); }
+
+        private static Form LoginForm() =>
+            (Form)typeof(SingletonStyledForm<>).MakeGenericType(typeof(ZenroLinApplication).Assembly.GetType("ZenroLin.Mobile.Controls.LoginForm"))
+                .GetProperty("Instance").GetValue(null, null);
+
+        private static void Until(Func<bool> done, int seconds)
+        {
+            for (DateTime end = DateTime.Now.AddSeconds(seconds); !done() && DateTime.Now < end; Thread.Sleep(50))
+                Application.DoEvents();
+        }
+
+        /// <summary>Runs the body with the login form shown, then ends what it opened.</summary>
+        private static void Session(Action<Form> body)
+        {
+            TestHost.LoggedInDriver1();
+            TestHost.TakeMessages();
+            Form login = LoginForm();
+            try
+            {
+                login.Show();
+                Application.DoEvents();
+                body(login);
+            }
+            finally
+            {
+                foreach (var menu in StyledForm.GetStaticReferences(typeof(MainMenuForm)).Where(f => !f.IsDisposed))
+                    menu.Close();
+                login.Close();
+                PushListener.Current.Stop();
+                GlobalData.LoginProcessComplete = false;
+                TestHost.DatabaseChanged();
+            }
+        }
+
+        private static void Login(Form login, string user, string password)
+        {
+            login.Controls["txtUserName"].Text = user;
+            login.Controls["txtPassword"].Text = password;
+            login.Menu.MenuItems.Cast<MenuItem>().Single(m => m.Text == "Login").PerformClick();
+        }
+
+        [Fact]
+        public void StartingWithANameAndPasswordLogsInThatUser()
+        {
+            Session(login =>
+            {
+                // driver1 is the last user of the day in the local database
+                DataAccess.ExecuteNonQuery(QueryHelper.SetLastLogin, TestHost.Driver1);
+                login.GetType().GetMethod("LoginWithCredentials").Invoke(login, new object[] { "driver2", "pass2" });
+                Until(() => GlobalData.LoginProcessComplete, 120);
+                Assert.True(GlobalData.LoginProcessComplete);
+                Assert.Equal("driver2", GlobalData.CurrentUser.UserName);
+            });
+        }
+
+        [Fact]
+        public void TheFirstLoginScreenChecksForUpdates()
+        {
+            Session(login =>
+            {
+                Until(() => login.Controls["lblStatus"].Text == "Connected", 30);
+                Assert.Equal("Connected", login.Controls["lblStatus"].Text);
+            });
+        }
+
+        [Fact]
+        public void ACancelledDeviceAcceptanceLeavesNoWorkItem()
+        {
+            using (TestHost.Setting("DeviceAcceptanceTemplateGuid", "77777777-0000-4000-8000-000000000002"))
+                Session(login =>
+                {
+                    var user = new Thread(() =>
+                    {
+                        for (int i = 0; i < 600; i++, Thread.Sleep(100))
+                        {
+                            var form = Application.OpenForms.Cast<Form>().OfType<IWorkItemForm>().FirstOrDefault(f => ((Form)f).Visible);
+                            if (form != null) { ((Form)form).BeginInvoke(new Action(form.Cancel)); return; }
+                        }
+                    }) { IsBackground = true };
+                    user.Start();
+                    Login(login, "driver1", "pass1");
+                    Assert.False(user.IsAlive, "no device acceptance screen");
+                    Assert.False(GlobalData.LoginProcessComplete);
+                    Assert.Equal(0, DataAccess.ExecuteScalar<int>("SELECT count(*) FROM WorkItems WHERE IsAdHoc = 1 AND WorkItemName = 'Odometer Reading'"));
+                });
+        }
+    }
+}
