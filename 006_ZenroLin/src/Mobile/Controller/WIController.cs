@@ -853,7 +853,7 @@ namespace ZenroLin.Mobile.Controller
                             }
                             else if (!ShowCompleted)
                             {
-                                Reload();
+                                Reload(RootFilter, false, ShowAdHoc, Guid.Empty);
                             }
                         }
                         break;
