@@ -1367,11 +1367,12 @@ namespace ZenroLin.Mobile.Controls
 
         /// <summary>
         /// Next stays enabled unless the work list tile is selected with no open items and neither
-        /// filter setting is configured.
+        /// filter setting is configured, or a custom menu control drives it.
         /// </summary>
         private void EnsureNext()
         {
             mnuNext.Enabled = 
+                CustomMenuControl != null ||
                 AppConfig.ShowCompletedFilterDefaultValue ||
                 AppConfig.EmptyWorkListWorkItemTemplateFilter != null ||
                 SelectedMenuItem != enumMainMenuItem.WorkList || 

@@ -1,8 +1,10 @@
 using System;
+using System.Drawing;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
+using ZenroLin.Mobile.Configuration;
 using ZenroLin.Mobile.Controls;
 using ZenroLin.Mobile.Core;
 using ZenroLin.Mobile.Core.Push;
@@ -99,6 +101,41 @@ namespace ZenroLin.Tests
                     Assert.False(GlobalData.LoginProcessComplete);
                     Assert.Equal(0, DataAccess.ExecuteScalar<int>("SELECT count(*) FROM WorkItems WHERE IsAdHoc = 1 AND WorkItemName = 'Odometer Reading'"));
                 });
+        }
+
+        [Fact]
+        public void TheRefuelingStationSubmitsARefueling()
+        {
+            StyleConfig.Config["CustomMenuControlType"] = "ZenroLin.Mobile.Controls.RefuelingStationControl, ZenroLin.Mobile.WorkItems";
+            try
+            {
+                Session(login =>
+                {
+                    Login(login, "attendant1", "pass6");
+                    var menu = (MainMenuForm)StyledForm.GetStaticReferences(typeof(MainMenuForm)).Single(f => !f.IsDisposed && f.Visible);
+                    Assert.True(menu.mnuNext.Enabled, "Next disabled");
+                    int refuelings = DataAccess.ExecuteScalar<int>("SELECT count(*) FROM Refuelings"), signatures = DataAccess.ExecuteScalar<int>("SELECT count(*) FROM Signatures");
+
+                    WorkItemRunner.Find<ComboBox>(menu, "cboVehicleBarcodes").SelectedIndex = 0;
+                    var tabs = WorkItemRunner.Find<TabControl>(menu);
+                    tabs.SelectedIndex = 1;
+                    Application.DoEvents();
+                    TextBox signatureBy = WorkItemRunner.Descendants(tabs.TabPages[1]).OfType<TextBox>().First(t => t.Name == "SignatureBy");
+                    ((ScrollableControl)signatureBy.Parent).ScrollControlIntoView(signatureBy);
+                    Rectangle seen = tabs.TabPages[1].RectangleToClient(signatureBy.RectangleToScreen(signatureBy.ClientRectangle));
+                    Assert.True(tabs.TabPages[1].ClientRectangle.Contains(seen), "Signature By not in view: " + seen);
+
+                    WorkItemRunner.Fill(menu);
+                    menu.mnuNext.PerformClick();
+                    Assert.Empty(TestHost.TakeMessages());
+                    Assert.Equal(refuelings + 1, DataAccess.ExecuteScalar<int>("SELECT count(*) FROM Refuelings"));
+                    Assert.Equal(signatures + 2, DataAccess.ExecuteScalar<int>("SELECT count(*) FROM Signatures"));
+                });
+            }
+            finally
+            {
+                StyleConfig.Config.Remove("CustomMenuControlType");
+            }
         }
     }
 }

@@ -96,6 +96,7 @@ namespace ZenroLin.Mobile.Controls
 				
 				attendantSignature = new SignatureControl(false);
 				attendantSignature.Load();
+				attendantSignature.Dock = DockStyle.Fill;
 				tabAttendantSignature.Controls.Add(attendantSignature);
 
 				driverSignature = new SignatureControl(false);
@@ -103,6 +104,7 @@ namespace ZenroLin.Mobile.Controls
 				// The driver's name comes from the driver selection, so this field is filled from
 				// code and cannot be edited.
 				driverSignature.SignatureByControl.Enabled = false;
+				driverSignature.Dock = DockStyle.Fill;
 				tabDriverSignature.Controls.Add(driverSignature);
 				
 				lblMessage = new Label { Height = 100, Width = 230 };
