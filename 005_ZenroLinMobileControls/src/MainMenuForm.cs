@@ -350,7 +350,8 @@ namespace ZenroLin.Mobile.Controls
                             CurrentListForm.ItemRejected += new EventHandler(wiForm_ItemRejected);
                             CurrentListForm.ShowDialog();
                         }
-                        //show main menu
+                        //show main menu, unless a logout from the list has closed it
+                        if (IsDisposed) break;
                         UpdateStatus();
                         this.Show();
                     }
@@ -370,6 +371,7 @@ namespace ZenroLin.Mobile.Controls
                     Cursor.Current = Cursors.WaitCursor;
                     TemplateItemListForm tl = new TemplateItemListForm();
                     tl.ShowDialog();
+                    if (IsDisposed) break;
                     UpdateStatus();
                     this.Show();
                     break;

@@ -137,5 +137,46 @@ namespace ZenroLin.Tests
                 StyleConfig.Config.Remove("CustomMenuControlType");
             }
         }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void YesToLogoutWhenTheServerChangedEndsAtTheLoginScreen(bool atTheSync)
+        {
+            Session(login =>
+            {
+                Login(login, "driver1", "pass1");
+                var menu = (MainMenuForm)StyledForm.GetStaticReferences(typeof(MainMenuForm)).Single(f => !f.IsDisposed && f.Visible);
+                TestHost.ServerStore("INSERT INTO DatabaseVersions (DatabaseVersionID, CreationDate) VALUES (13, '2030-01-01 00:00:00')");
+                try
+                {
+                    TestHost.YesNoAnswer = atTheSync ? DialogResult.Yes : DialogResult.No;
+                    menu.Sync();
+                    if (!atTheSync)
+                    {
+                        // Yes at the next status change: Next on the work list runs an item
+                        TestHost.AddLocalWorkItem("Logout check", null, -1);
+                        TestHost.YesNoAnswer = DialogResult.Yes;
+                        new Thread(() =>
+                        {
+                            Form list;
+                            while ((list = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f is WorkItemListForm && f.Visible)) == null) Thread.Sleep(100);
+                            list.BeginInvoke(new Action(() => list.Menu.MenuItems.Cast<MenuItem>().Single(m => m.Text == "Next").PerformClick()));
+                        }) { IsBackground = true }.Start();
+                        menu.Go();
+                    }
+                    Until(() => menu.IsDisposed, 10);
+                    Assert.True(menu.IsDisposed && login.Visible && login.Controls["txtUserName"].Visible, "not logged out");
+                    Assert.All(TestHost.TakeMessages(), m => Assert.StartsWith("The server has been modified", m));
+                    Assert.Empty(TestHost.TakeUiErrors());
+                }
+                finally
+                {
+                    TestHost.YesNoAnswer = DialogResult.Yes;
+                    TestHost.ServerStore("DELETE FROM DatabaseVersions WHERE DatabaseVersionID = 13");
+                    GlobalData.SchemaOutOfSync = Upgrade.NeedToLogout = false;
+                }
+            });
+        }
     }
 }

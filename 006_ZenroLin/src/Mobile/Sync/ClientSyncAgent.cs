@@ -1338,10 +1338,6 @@ namespace ZenroLin.Mobile.Sync
                     {
                         GlobalData.SchemaOutOfSync = !(GlobalData.ClientDatabaseVersionNo == DataAccess.ZenroLinServiceData.ServerDatabaseVersion());
                     }
-                    if (GlobalData.SchemaOutOfSync && DatabaseSchemaVersionHasChanged != null)
-                    {
-                        DatabaseSchemaVersionHasChanged(this, EventArgs.Empty);
-                    }
                 }
                 catch (Exception ex)
                 {
@@ -1370,6 +1366,18 @@ namespace ZenroLin.Mobile.Sync
             finally
             {
                 IsSyncing = false;
+                // Raised once the sync has ended, so a logout the user agrees to is not refused.
+                try
+                {
+                    if (GlobalData.SchemaOutOfSync && DatabaseSchemaVersionHasChanged != null)
+                    {
+                        DatabaseSchemaVersionHasChanged(this, EventArgs.Empty);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    ZenroLin.Exceptions.ExceptionHandling.HandleException(ex, false);
+                }
             }
 
             return ret;
