@@ -350,7 +350,8 @@ namespace ZenroLin.Mobile.Controls
                             CurrentListForm.ItemRejected += new EventHandler(wiForm_ItemRejected);
                             CurrentListForm.ShowDialog();
                         }
-                        //show main menu
+                        //show main menu, unless a logout from the list has closed it
+                        if (IsDisposed) break;
                         UpdateStatus();
                         this.Show();
                     }
@@ -370,6 +371,7 @@ namespace ZenroLin.Mobile.Controls
                     Cursor.Current = Cursors.WaitCursor;
                     TemplateItemListForm tl = new TemplateItemListForm();
                     tl.ShowDialog();
+                    if (IsDisposed) break;
                     UpdateStatus();
                     this.Show();
                     break;
@@ -1367,11 +1369,12 @@ namespace ZenroLin.Mobile.Controls
 
         /// <summary>
         /// Next stays enabled unless the work list tile is selected with no open items and neither
-        /// filter setting is configured.
+        /// filter setting is configured, or a custom menu control drives it.
         /// </summary>
         private void EnsureNext()
         {
             mnuNext.Enabled = 
+                CustomMenuControl != null ||
                 AppConfig.ShowCompletedFilterDefaultValue ||
                 AppConfig.EmptyWorkListWorkItemTemplateFilter != null ||
                 SelectedMenuItem != enumMainMenuItem.WorkList || 
