@@ -1,0 +1,59 @@
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+using ZenroLin.Mobile.Controller;
+using ZenroLin.Mobile.Configuration;
+using ZenroLin.Mobile.Controls;
+using ZenroLin.Mobile.Core;
+using ZenroLin.Mobile.Core.Push;
+
+namespace ZenroLin.Tests
+{
+    // What the screens show and what the devices and the server connection give (issue 18).
+    public class DisplayAndDevicesTests
+    {
+        private static Bitmap Draw(Control control)
+        {
+            var bitmap = new Bitmap(control.Width, control.Height);
+            using (Graphics g = Graphics.FromImage(bitmap)) g.Clear(Color.Red); // what was on the screen before
+            control.DrawToBitmap(bitmap, new Rectangle(0, 0, control.Width, control.Height));
+            return bitmap;
+        }
+
+        [Fact]
+        public void TheWorkListsUnselectedRowsAndTheMainMenuTilesCanBeRead()
+        {
+            TestHost.LoggedInDriver1();
+            WIController.Current.Reload(null, true, false, Guid.Empty);
+            using (var form = new Form { ClientSize = new Size(240, 300) })
+            {
+                var list = new WorkItemsControl { Dock = DockStyle.Fill };
+                form.Controls.Add(list);
+                form.Show();
+                Assert.True(list.LoadItems() && list.Items.Count > 1);
+                using (Bitmap shot = Draw(list))
+                {
+                    // the second row, unselected: its text stands out from its background
+                    var row = Enumerable.Range(0, 200).SelectMany(x => Enumerable.Range(StyleConfig.WorkListItemHeight, StyleConfig.WorkListItemHeight).Select(y => shot.GetPixel(x, y)));
+                    Assert.True(row.Distinct().Count() > 1, "the unselected row is one colour");
+                }
+            }
+            var menu = new MainMenuForm();
+            try
+            {
+                menu.Show();
+                Application.DoEvents();
+                foreach (MenuItemControl tile in menu.Controls.Cast<Control>().SelectMany(c => c.Controls.Cast<Control>()).OfType<MenuItemControl>())
+                    using (Bitmap shot = Draw(tile))
+                        Assert.False(shot.GetPixel(tile.Width - 5, tile.Height / 2).ToArgb() == Color.Red.ToArgb(), tile.Text + " leaves the old screen behind");
+            }
+            finally
+            {
+                menu.Close();
+                PushListener.Current.Stop();
+            }
+        }
+    }
+}
