@@ -8,6 +8,7 @@ using ZenroLin.Mobile.Configuration;
 using ZenroLin.Mobile.Controls;
 using ZenroLin.Mobile.Core;
 using ZenroLin.Mobile.Core.Push;
+using ZenroLin.Mobile.Sync;
 
 namespace ZenroLin.Tests
 {
@@ -54,6 +55,16 @@ namespace ZenroLin.Tests
                 menu.Close();
                 PushListener.Current.Stop();
             }
+        }
+
+        [Fact]
+        public void TheLocalDatabaseIsRebuiltWhenTheServersStoreHasChanged()
+        {
+            TestHost.LoggedInDriver1();
+            TestHost.DatabaseChanged();
+            TestHost.ServerStore("UPDATE __Server SET Epoch = @p0", Guid.NewGuid().ToString());
+            Assert.True(ClientSyncAgent.Current.SetupPushOrRequestSync());
+            Assert.NotNull(ClientSyncAgent.Current.SyncOrInitializeAndSync());
         }
     }
 }

@@ -74,7 +74,15 @@ namespace ZenroLin.Mobile.Core.WebCompression
                     web.Proxy = null;
                 }
 
-                response = (HttpWebResponse)request.GetResponse();
+                try
+                {
+                    response = (HttpWebResponse)request.GetResponse();
+                }
+                catch (WebException e) when (e.Response is HttpWebResponse)
+                {
+                    // An error's body (a SOAP fault) comes compressed too.
+                    throw new WebException(e.Message, e, e.Status, new ZHttpWebResponse(null, uri) { response = (HttpWebResponse)e.Response });
+                }
             }
         }
 
