@@ -1,6 +1,8 @@
 using System;
+using System.Data.SqlServerCe;
 using System.Drawing;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 using ZenroLin.Mobile.Controller;
@@ -8,6 +10,7 @@ using ZenroLin.Mobile.Configuration;
 using ZenroLin.Mobile.Controls;
 using ZenroLin.Mobile.Core;
 using ZenroLin.Mobile.Core.Push;
+using ZenroLin.Mobile.Devices.GPS;
 using ZenroLin.Mobile.Sync;
 
 namespace ZenroLin.Tests
@@ -65,6 +68,26 @@ namespace ZenroLin.Tests
             TestHost.ServerStore("UPDATE __Server SET Epoch = @p0", Guid.NewGuid().ToString());
             Assert.True(ClientSyncAgent.Current.SetupPushOrRequestSync());
             Assert.NotNull(ClientSyncAgent.Current.SyncOrInitializeAndSync());
+        }
+        [Fact]
+        public void AnOdometerReadingCarriesTheGPSDistanceTravelled()
+        {
+            TestHost.LoggedInDriver1();
+            Environment.SetEnvironmentVariable("ZENROLIN_GPS", "-33.9249,18.4241,25");
+            try
+            {
+                GPSUtil.Current.Open();
+                Thread.Sleep(2500);
+                Environment.SetEnvironmentVariable("ZENROLIN_GPS", "-33.9349,18.4241,25"); // 1.1 km on
+                Thread.Sleep(2500);
+                WorkItemRunner.Run(WorkItemRunner.Item(2)).AssertCompleted("OdometerReadings");
+                Assert.InRange(DataAccess.ExecuteScalarParams<double>("SELECT GPSDistanceTraveled FROM OdometerReadings WHERE WorkItemGuid = @WorkItemGuid",
+                    new SqlCeParameter("WorkItemGuid", WorkItemRunner.Item(2))), 1100, 1120);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("ZENROLIN_GPS", null);
+            }
         }
     }
 }
