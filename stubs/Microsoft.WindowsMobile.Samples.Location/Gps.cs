@@ -2,12 +2,16 @@
 // Microsoft.WindowsMobile.Samples.Location.Gps (sample source compiled into the app; here into
 // ZenroLin.Mobile.Core). This machine has no GPS device: the position is the one that the
 // environment variable ZENROLIN_GPS gives as "latitude,longitude[,altitude]" (decimal degrees,
-// metres above sea level, '.' as the decimal point), e.g. ZENROLIN_GPS="-33.9249,18.4241,25".
+// metres above sea level, '.' as the decimal point), e.g. ZENROLIN_GPS="-33.9249,18.4241,25", or
+// that the last line of the file it names gives (read at each fix, so a line written to the file
+// moves the GPS while the program runs). A fix carries the time it is read.
 // Without it (or unreadable) there is no fix: the position's Valid flags are false and no
 // satellites are in view. While opened, a timer raises LocationChanged about once a second, on a
 // thread-pool thread; after Exiting is set it raises nothing more.
 using System;
 using System.Globalization;
+using System.IO;
+using System.Linq;
 using System.Threading;
 using ZenroLin.Mobile.Devices.GPS;
 
@@ -58,7 +62,10 @@ namespace Microsoft.WindowsMobile.Samples.Location
         // The stand-in's position is always current, so maxAge never rules it out.
         public GpsPosition GetPosition(TimeSpan maxAge)
         {
-            string[] parts = (Environment.GetEnvironmentVariable(PositionVariable) ?? "").Split(',');
+            string position = Environment.GetEnvironmentVariable(PositionVariable) ?? "";
+            if (File.Exists(position))
+                position = File.ReadAllLines(position).LastOrDefault(line => line.Trim().Length > 0) ?? "";
+            string[] parts = position.Split(',');
             double latitude, longitude, altitude;
             if (parts.Length < 2
                 || !double.TryParse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out latitude)

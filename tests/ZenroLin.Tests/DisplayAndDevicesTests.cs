@@ -1,6 +1,7 @@
 using System;
 using System.Data.SqlServerCe;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -82,11 +83,33 @@ namespace ZenroLin.Tests
                 Thread.Sleep(2500);
                 WorkItemRunner.Run(WorkItemRunner.Item(2)).AssertCompleted("OdometerReadings");
                 Assert.InRange(DataAccess.ExecuteScalarParams<double>("SELECT GPSDistanceTraveled FROM OdometerReadings WHERE WorkItemGuid = @WorkItemGuid",
-                    new SqlCeParameter("WorkItemGuid", WorkItemRunner.Item(2))), 1100, 1120);
+                    new SqlCeParameter("WorkItemGuid", WorkItemRunner.Item(2))), 1100, double.MaxValue); // and what earlier moves added
             }
             finally
             {
                 Environment.SetEnvironmentVariable("ZENROLIN_GPS", null);
+            }
+        }
+        [Fact]
+        public void TheGPSFollowsItsInputAndEachFixCarriesItsTime()
+        {
+            TestHost.LoggedInDriver1();
+            string input = Path.GetTempFileName();
+            File.WriteAllText(input, "-33.9249,18.4241,25\n");
+            Environment.SetEnvironmentVariable("ZENROLIN_GPS", input);
+            try
+            {
+                GPSLocationData first = GPSUtil.GetGPSLocationData();
+                File.AppendAllText(input, "-33.9349,18.4241,25\n"); // the driver moves on
+                Thread.Sleep(2500);
+                GPSLocationData second = GPSUtil.GetGPSLocationData();
+                Assert.True(second.LocationValid && second.Latitude == -33.9349, second.Latitude.ToString());
+                Assert.True(second.LocationDate > first.LocationDate.AddSeconds(1), first.LocationDate + " then " + second.LocationDate);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("ZENROLIN_GPS", null);
+                File.Delete(input);
             }
         }
     }

@@ -189,6 +189,7 @@ namespace ZenroLin.Mobile.Devices.GPS
                         this.Longitude = args.Position.Longitude;
                         this.Latitude = args.Position.Latitude;
                         this.Altitude = args.Position.SeaLevelAltitude;
+                        this.LocationDate = args.Position.Time;
                         if (lastPosition != null)
                         {
                             var distance = Geographic.GetDistance(args.Position.Longitude, args.Position.Latitude, args.Position.SeaLevelAltitude,
