@@ -3,12 +3,14 @@ using System.Data.SqlServerCe;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 using ZenroLin.Mobile.Controller;
 using ZenroLin.Mobile.Configuration;
 using ZenroLin.Mobile.Controls;
+using ZenroLin.Mobile.Controls.WorkItemControls;
 using ZenroLin.Mobile.Core;
 using ZenroLin.Mobile.Core.Push;
 using ZenroLin.Mobile.Devices.GPS;
@@ -111,6 +113,27 @@ namespace ZenroLin.Tests
                 Environment.SetEnvironmentVariable("ZENROLIN_GPS", null);
                 File.Delete(input);
             }
+        }
+        [Fact]
+        public void TappingTheDeliveryAreaMapNamesTheArea()
+        {
+            string named = null;
+            var r = WorkItemRunner.Run(WorkItemRunner.Item(142), form =>
+            {
+                var map = WorkItemRunner.Find<MapShapeImageControl>(form);
+                var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+                for (int at = 5; at < Math.Min(map.Width, map.Height) && string.IsNullOrEmpty(named); at += 10)
+                {
+                    var tap = new MouseEventArgs(MouseButtons.Left, 1, at, at, 0);
+                    typeof(Control).GetMethod("OnMouseDown", flags).Invoke(map, new object[] { tap });
+                    typeof(Control).GetMethod("OnMouseUp", flags).Invoke(map, new object[] { tap });
+                    named = (string)typeof(MapShapeImageControl).GetField("lastGeomName", flags).GetValue(map);
+                }
+                ((IWorkItemForm)form).Next();
+                return true;
+            });
+            r.AssertCompleted();
+            Assert.Equal("Cape Town", named);
         }
     }
 }

@@ -72,6 +72,8 @@ namespace ZenroLin.Mobile.Controls.WorkItemControls
 
         public void Load(string shapeFile, int? srid)
         {
+            // SharpMap reads the shapes' names from the .dbf beside the .shp, so it is fetched too.
+            StyleManager.GetFile(System.IO.Path.ChangeExtension(shapeFile, ".dbf"));
             myLayer.DataSource = new ShapeFile(StyleManager.GetFile(shapeFile));
             if (srid.HasValue == false)
             {
