@@ -32,6 +32,7 @@ namespace ZenroLin.Tests
         {
             TestHost.LoggedInDriver1();
             TestHost.TakeMessages();
+            GlobalData.LoginProcessComplete = false; // a work item run leaves it set
             Form login = LoginForm();
             try
             {
