@@ -96,8 +96,7 @@ namespace ZenroLin.Tests
             TestHost.ServerStore("UPDATE Users SET LastDeviceAcceptanceDate = NULL WHERE UserGuid = @p0", TestHost.Driver1.ToString());
             TestHost.DatabaseChanged();
             TestHost.LoggedInDriver1();
-            Type loginType = typeof(ZenroLinApplication).Assembly.GetType("ZenroLin.Mobile.Controls.LoginForm");
-            var login = (Form)typeof(SingletonStyledForm<>).MakeGenericType(loginType).GetProperty("Instance").GetValue(null, null);
+            var login = TestHost.LoginForm();
             var user = FillScreens(); // signs the acceptance screen, Next
             try
             {
@@ -115,11 +114,7 @@ namespace ZenroLin.Tests
             finally
             {
                 user.Dispose();
-                foreach (var menu in StyledForm.GetStaticReferences(typeof(MainMenuForm)).Where(f => !f.IsDisposed))
-                    menu.Close();
-                login.Close();
-                ZenroLin.Mobile.Core.Push.PushListener.Current.Stop();
-                GlobalData.LoginProcessComplete = false;
+                TestHost.EndSession(login);
                 TestHost.DatabaseChanged();
             }
         }
@@ -138,16 +133,8 @@ namespace ZenroLin.Tests
         [Fact]
         public void TheCollectionDocumentOfANewVisitOpensOnTheProductsToCollect()
         {
-            WorkItemRunner.Run(Item(7001), form => // Acme Retail, as SelectCustomerStartsTheVisitOfTheChosenCustomer chooses it
-            {
-                var name = WorkItemRunner.Find<AutoCompleteTextBox>(form);
-                name.Focus();
-                name.Text = "Acme";
-                foreach (Keys key in new[] { Keys.Down, Keys.Enter })
-                    typeof(AutoCompleteTextBox).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(name, new object[] { new KeyEventArgs(key) });
-                ((IWorkItemForm)form).Next();
-                return true;
-            }).AssertCompleted("CustomerVisits");
+            // Acme Retail, as SelectCustomerStartsTheVisitOfTheChosenCustomer chooses it
+            WorkItemRunner.Run(Item(7001), WorkItemOutputsTests.ChooseAcme).AssertCompleted("CustomerVisits");
             // the visit's new document, tapped in the work list: trip, visit, document
             var document = DataAccess.ExecuteScalar<Guid>("SELECT WorkItemGuid FROM WorkItems WHERE ParentWorkItemGuid = '" + Item(7000) + "' AND WorkItemTypeID = 106");
             WIController.Current.Reload(null, true, false, Guid.Empty);

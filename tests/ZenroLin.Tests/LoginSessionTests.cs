@@ -17,10 +17,6 @@ namespace ZenroLin.Tests
     {
         static LoginSessionTests() { TestHost.Init(); }
 
-        private static Form LoginForm() =>
-            (Form)typeof(SingletonStyledForm<>).MakeGenericType(typeof(ZenroLinApplication).Assembly.GetType("ZenroLin.Mobile.Controls.LoginForm"))
-                .GetProperty("Instance").GetValue(null, null);
-
         private static void Until(Func<bool> done, int seconds)
         {
             for (DateTime end = DateTime.Now.AddSeconds(seconds); !done() && DateTime.Now < end; Thread.Sleep(50))
@@ -33,7 +29,7 @@ namespace ZenroLin.Tests
             TestHost.LoggedInDriver1();
             TestHost.TakeMessages();
             GlobalData.LoginProcessComplete = false; // a work item run leaves it set
-            Form login = LoginForm();
+            Form login = TestHost.LoginForm();
             try
             {
                 login.Show();
@@ -42,11 +38,7 @@ namespace ZenroLin.Tests
             }
             finally
             {
-                foreach (var menu in StyledForm.GetStaticReferences(typeof(MainMenuForm)).Where(f => !f.IsDisposed))
-                    menu.Close();
-                login.Close();
-                PushListener.Current.Stop();
-                GlobalData.LoginProcessComplete = false;
+                TestHost.EndSession(login);
                 TestHost.DatabaseChanged();
             }
         }

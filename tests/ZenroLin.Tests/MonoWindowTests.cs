@@ -22,8 +22,6 @@ namespace ZenroLin.Tests
     // window made only when first needed, forms run by Application.Run, sizes set through coredll.
     public class MonoWindowTests
     {
-        private static readonly Type loginType = typeof(ZenroLinApplication).Assembly.GetType("ZenroLin.Mobile.Controls.LoginForm");
-
         /// <summary>Whether Mono's window system lets input reach the control.</summary>
         private static bool TakesInput(Control control) =>
             (bool)typeof(Form).Assembly.GetType("System.Windows.Forms.XplatUI").GetMethod("IsEnabled", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { control.Handle });
@@ -34,7 +32,7 @@ namespace ZenroLin.Tests
             TestHost.LoggedInDriver1();
             using (TestHost.Setting("AutoLogin", "true"))
             {
-                var login = (Form)typeof(SingletonStyledForm<>).MakeGenericType(loginType).GetProperty("Instance").GetValue(null, null);
+                var login = TestHost.LoginForm();
                 bool? takesInput = null;
                 var timer = new System.Windows.Forms.Timer { Interval = 100, Enabled = true };
                 timer.Tick += (s, e) => { if (login.Enabled) { timer.Enabled = false; takesInput = TakesInput(login); login.Close(); } };
@@ -44,10 +42,7 @@ namespace ZenroLin.Tests
                 }
                 finally
                 {
-                    foreach (var menu in StyledForm.GetStaticReferences(typeof(MainMenuForm)).Where(f => !f.IsDisposed))
-                        menu.Close();
-                    PushListener.Current.Stop();
-                    GlobalData.LoginProcessComplete = false;
+                    TestHost.EndSession(null); // the timer closed the login form
                 }
                 Assert.True(takesInput);
             }

@@ -36,8 +36,7 @@ namespace ZenroLin.Tests
         {
             TestHost.LoggedInDriver1();
             TestHost.TakeMessages();
-            Type loginType = typeof(ZenroLinApplication).Assembly.GetType("ZenroLin.Mobile.Controls.LoginForm");
-            var login = (Form)typeof(SingletonStyledForm<>).MakeGenericType(loginType).GetProperty("Instance").GetValue(null, null);
+            var login = TestHost.LoginForm();
             using (serverReachable ? null : TestHost.Setting("ZenroLinServiceDataUrl", TestHost.UnreachableServiceUrl()))
             {
                 try
@@ -64,11 +63,7 @@ namespace ZenroLin.Tests
                 }
                 finally
                 {
-                    foreach (var menu in StyledForm.GetStaticReferences(typeof(MainMenuForm)).Where(f => !f.IsDisposed))
-                        menu.Close();
-                    login.Close();
-                    PushListener.Current.Stop();
-                    GlobalData.LoginProcessComplete = false;
+                    TestHost.EndSession(login);
                 }
             }
         }

@@ -10,8 +10,11 @@ using System.Windows.Forms;
 using Mono.Data.Sqlite;
 using Xunit;
 using ZenroLin.Mobile.Configuration;
+using ZenroLin.Mobile.Controls;
 using ZenroLin.Mobile.Core;
+using ZenroLin.Mobile.Core.Push;
 using ZenroLin.Mobile.Core.WebCompression;
+using ZenroLin.Mobile.Style;
 using ZenroLin.Mobile.Sync;
 using ZenroLin.Shared.Core;
 using CoreMessageBox = ZenroLin.Mobile.Core.MessageBox;
@@ -97,6 +100,21 @@ namespace ZenroLin.Tests
                 Provision("driver1", "pass1");
             else
                 Assert.True(DataAccess.Login("driver1", "pass1").Success());
+        }
+
+        /// <summary>The program's one login form.</summary>
+        public static Form LoginForm() =>
+            (Form)typeof(SingletonStyledForm<>).MakeGenericType(typeof(ZenroLinApplication).Assembly.GetType("ZenroLin.Mobile.Controls.LoginForm"))
+                .GetProperty("Instance").GetValue(null, null);
+
+        /// <summary>Ends what a login opened: the main menus, the login form (null: closed already), the push listener.</summary>
+        public static void EndSession(Form login)
+        {
+            foreach (var menu in StyledForm.GetStaticReferences(typeof(MainMenuForm)).Where(f => !f.IsDisposed))
+                menu.Close();
+            login?.Close();
+            PushListener.Current.Stop();
+            GlobalData.LoginProcessComplete = false;
         }
 
         /// <summary>Marks the local database as changed, so the next test provisions anew.</summary>

@@ -206,21 +206,24 @@ namespace ZenroLin.Tests
             Assert.Equal(new[] { "Missing Spare" }, r.Messages);
         }
 
+        /// <summary>The user of Select customer: types part of the name and takes the first suggestion (Down, Enter).</summary>
+        internal static bool ChooseAcme(Form form)
+        {
+            var name = WorkItemRunner.Find<AutoCompleteTextBox>(form);
+            name.Focus();
+            name.Text = "Acme";
+            foreach (Keys key in new[] { Keys.Down, Keys.Enter })
+                typeof(AutoCompleteTextBox).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(name, new object[] { new KeyEventArgs(key) });
+            ((IWorkItemForm)form).Next();
+            return true;
+        }
+
         [Fact]
         public void SelectCustomerStartsTheVisitOfTheChosenCustomer()
         {
             // A new visit on trip TRP-0001: the driver types part of the name and takes the
             // first suggestion (Down, Enter).
-            var r = WorkItemRunner.Run(Item(7001), form =>
-            {
-                var name = WorkItemRunner.Find<AutoCompleteTextBox>(form);
-                name.Focus();
-                name.Text = "Acme";
-                foreach (Keys key in new[] { Keys.Down, Keys.Enter })
-                    typeof(AutoCompleteTextBox).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(name, new object[] { new KeyEventArgs(key) });
-                ((IWorkItemForm)form).Next();
-                return true;
-            });
+            var r = WorkItemRunner.Run(Item(7001), ChooseAcme);
             r.AssertCompleted("CustomerVisits");
             Assert.Equal("C001", DataAccess.ExecuteScalarParams<string>("SELECT CustomerID FROM CustomerVisits WHERE WorkItemGuid = @WorkItemGuid",
                 new SqlCeParameter("WorkItemGuid", Item(7000))));
