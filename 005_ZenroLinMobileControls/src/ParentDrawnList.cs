@@ -147,7 +147,7 @@ namespace ZenroLin.Mobile.Controls
         public void EnsureVisible(int index)
         {
             // Scrolling up puts the item on the top row; scrolling down puts it on the bottom row
-            // of the visible page.
+            // of the visible page, or stops at the last page when a tap's handler left fewer rows.
             if(index < vs.Value)
             {
                 vs.Value = index;
@@ -155,7 +155,7 @@ namespace ZenroLin.Mobile.Controls
             }
             else if(index >= vs.Value + DrawCount)
             {
-                vs.Value = index - DrawCount + 1;
+                vs.Value = Math.Min(index - DrawCount + 1, items.Count - vs.LargeChange);
                 Refresh();
             }
         }

@@ -177,7 +177,7 @@ namespace ZenroLin.Mobile.WorkItems
 
         private void mnuDeleteWorkItem_Click(object sender, EventArgs e)
         {
-            if (WIController.Current.HasCurrentWorkItem &&
+            if (WIController.Current.CurrentWorkItem != null &&
                             MessageBox.Show("Delete item?", "Confirm", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.Yes)
             {
                 // Deleting is refused when the current step is this container, so only child steps
@@ -197,7 +197,7 @@ namespace ZenroLin.Mobile.WorkItems
             // The new steps go directly after the currently selected step: an OrderIndex of 4
             // gives 5.
             int orderIndex = DataAccess.ExecuteScalarParams<Int32>("SELECT OrderIndex + 1 FROM WorkItems WHERE WorkItemGuid = @WorkItemGuid",
-                new SqlCeParameter("WorkItemGuid", WIController.Current.CurrentWorkItem.WorkItemGuid));
+                new SqlCeParameter("WorkItemGuid", WIController.Current.CurrentWorkItemsData.CurrentWorkItemData.WorkItemGuid));
 
             WIController.Current.ExecuteAndReload(DataAccess.CreateWorkItemsFromTemplate(templateGuid, false, orderIndex, this.WorkItemGuid));
         }

@@ -133,7 +133,7 @@ namespace ZenroLin.Mobile.WorkItems
 
         private void mnuDeleteWorkItem_Click(object sender, EventArgs e)
         {
-            if (WIController.Current.HasCurrentWorkItem &&
+            if (WIController.Current.CurrentWorkItem != null &&
                             MessageBox.Show("Delete item?", "Confirm", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == DialogResult.Yes)
             {
                 if (WIController.Current.CurrentWorkItem.WorkItemGuid != this.WorkItemGuid)
@@ -151,7 +151,7 @@ namespace ZenroLin.Mobile.WorkItems
             // Steps from the chosen template are placed right after the selected step: an
             // OrderIndex of 2 gives 3.
             int orderIndex = DataAccess.ExecuteScalarParams<Int32>("SELECT OrderIndex + 1 FROM WorkItems WHERE WorkItemGuid = @WorkItemGuid",
-                new SqlCeParameter("WorkItemGuid", WIController.Current.CurrentWorkItem.WorkItemGuid));
+                new SqlCeParameter("WorkItemGuid", WIController.Current.CurrentWorkItemsData.CurrentWorkItemData.WorkItemGuid));
 
             WIController.Current.ExecuteAndReload(DataAccess.CreateWorkItemsFromTemplate(templateGuid, false, orderIndex, this.WorkItemGuid));
         }

@@ -524,7 +524,7 @@ namespace ZenroLin.Mobile.Controller
         {
             get
             {
-                if (currentWorkItem == null && HasCurrentWorkItem)
+                if (currentWorkItem == null && HasCurrentWorkItem && CurrentWorkItemsData.CurrentWorkItemData.WorkItemGuid.NotNew())
                 {
                     currentWorkItem = GetIWorkItem(CurrentWorkItemsData.CurrentWorkItemData.WorkItemGuid, CurrentWorkItemsData.ParentWorkItemGuid);
                 }
@@ -858,7 +858,7 @@ namespace ZenroLin.Mobile.Controller
                         }
                         break;
                     }
-                    if (!workItem.IsValid())
+                    if (!workItem.IsValid() && !workItem.ValidationConfirm)
                     {
                         break;
                     }
