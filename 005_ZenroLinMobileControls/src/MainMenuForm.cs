@@ -1132,13 +1132,14 @@ namespace ZenroLin.Mobile.Controls
         }
 
         /// <summary>
-        /// Prompts only once per session. NeedToLogout is set after the prompt, so a later schema
-        /// event is ignored until a logout clears the flag.
+        /// Prompts only once per session. NeedToLogout is set before the prompt, so a later schema
+        /// event is ignored until Yes or a logout clears the flag.
         /// </summary>
         private void Current_DatabaseSchemaVersionHasChanged(object sender, EventArgs e)
         {
             if (!Upgrade.NeedToLogout)
             {
+                Upgrade.NeedToLogout = true;
                 Action act = delegate
                 {
                     if (MessageBox.Show("The server has been modified and your device is out of sync. Your sync may fail until you have logged out and re-synchronized. Logout now?", "Full Sync Required", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button2) == DialogResult.Yes)
@@ -1155,7 +1156,6 @@ namespace ZenroLin.Mobile.Controls
                 {
                     act();
                 }
-                Upgrade.NeedToLogout = true;
             }
         }
 
@@ -1308,6 +1308,7 @@ namespace ZenroLin.Mobile.Controls
                 {
                 }
                 GlobalData.LoginProcessComplete = false;
+                WIController.Current.LoggingOut = true;
                 this.LoginForm.LoggedOut = true;
                 this.LoginForm.SetVisibility(true);
                 

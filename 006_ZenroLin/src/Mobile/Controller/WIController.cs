@@ -901,6 +901,9 @@ namespace ZenroLin.Mobile.Controller
                     else
                     {
                         CompleteWorkItem(workItem);
+                        // A logout asked for by the item or done at its status change ends the run.
+                        if (LoggingOut)
+                            break;
                         if (HasNextItem)
                         {
                             // A finished automatic row is removed instead of stepping past it, so

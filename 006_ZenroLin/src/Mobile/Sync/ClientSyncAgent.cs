@@ -1329,11 +1329,9 @@ namespace ZenroLin.Mobile.Sync
 
                 try
                 {
-                    // The server schema version is asked for only while the schema is believed to
-                    // be in sync, a local database exists and a client version is known. Once out
-                    // of sync, the flag stays set and the event is raised on every sync.
-                    if (GlobalData.SchemaOutOfSync == false
-                        && DataAccess.LocalDatabaseExists() == true
+                    // The server schema version is asked for while a local database exists and a
+                    // client version is known. While out of sync, the event is raised on every sync.
+                    if (DataAccess.LocalDatabaseExists() == true
                         && GlobalData.ClientDatabaseVersionNo > 0)
                     {
                         GlobalData.SchemaOutOfSync = !(GlobalData.ClientDatabaseVersionNo == DataAccess.ZenroLinServiceData.ServerDatabaseVersion());
