@@ -52,7 +52,7 @@ namespace ZenroLin.Mobile.WorkItems
                 // The handlers are attached only after every control is found, so Calculate never
                 // runs against a null field.
                 this.OldProductReturned.CheckStateChanged += new EventHandler(Txt_ValueChanged);
-                this.ProductQuantity.ValueChanged += new EventHandler(Txt_ValueChanged);
+                this.ProductQuantity.TextChanged += new EventHandler(Txt_ValueChanged);
 
                 // Fills the totals and the old-battery charge as soon as the form opens.
                 Calculate();
@@ -114,6 +114,7 @@ namespace ZenroLin.Mobile.WorkItems
                 this.VatAmount.Text = (totalCalc * 0.14).ToString("##.00");
                 this.TotalPrice.Text = totalCalc.ToString("##.00");
                 this.xmlRenderControl.AddChanged(this.TotalPrice);
+                this.xmlRenderControl.AddChanged(this.ProductQuantity);
             }
             catch(Exception ex) {
                 ExceptionHandling.HandleException(ex);

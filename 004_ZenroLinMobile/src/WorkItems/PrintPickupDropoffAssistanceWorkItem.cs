@@ -153,8 +153,10 @@ namespace ZenroLin.Mobile.WorkItems
                     if(diagnoses.Rows.Count > 0 && diagnoses.Rows[0]["ProductGuid"] != DBNull.Value) {
                         DataRow row = diagnoses.Rows[0];
                         // The joined Products row brings its own Amount (the product's price):
-                        // the note's amount is the sale's, the diagnosis' TotalPrice.
+                        // the note's amount is the sale's, the diagnosis' TotalPrice, and its VAT
+                        // is taken out of that amount as above.
                         ((Dictionary<string, object>)printVars.CustomData)["Amount"] = row["TotalPrice"];
+                        ((Dictionary<string, object>)printVars.CustomData)["VATAmount"] = Convert.ToDecimal(row["TotalPrice"]) - Convert.ToDecimal(row["TotalPrice"]) / 1.14M;
                         lines = new PrintHelper.PrintProductLine[] {
                             new PrintHelper.PrintProductLine() {
                                 LineNumber = 1,

@@ -1,0 +1,75 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+using Xunit;
+using static ZenroLin.Tests.WorkItemRunner;
+using ZenroLin.Mobile.Controls.WorkItemControls;
+using ZenroLin.Mobile.Core;
+
+namespace ZenroLin.Tests
+{
+    // The battery sale and its assistance note, the delivery area map, the signature pads (issue 23).
+    public class SaleMapSignatureTests
+    {
+        // The battery sale (Battery 652 at 1450) on to the assistance note, a printer in range:
+        // what the note printed. The user acts on the sale's screen, then Next.
+        private static string SaleAndNote(Action<Form> onSale)
+        {
+            string output = Path.GetTempFileName();
+            Environment.SetEnvironmentVariable("ZENROLIN_PRINTER_OUTPUT", output);
+            Environment.SetEnvironmentVariable("ZENROLIN_BT_DEVICES", "PR3 Printer=00:11:22:33:44:55");
+            try
+            {
+                Run(Item(64), form =>
+                {
+                    if (Descendants(form).Any(c => c.Name == "ProductQuantity")) onSale(form);
+                    return !Descendants(form).OfType<FindBTPrinter>().Any() || Find<Label>(form, "lblStatus").Text == "Done." ? Fill(form) : false;
+                }, new KeyValuePair<string, string>("ShowWorkListOnWorkItemCompletion", "false")).AssertCompleted("Diagnoses");
+                return File.ReadAllText(output, Encoding.GetEncoding(28591));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("ZENROLIN_PRINTER_OUTPUT", null);
+                Environment.SetEnvironmentVariable("ZENROLIN_BT_DEVICES", null);
+                File.Delete(output);
+            }
+        }
+
+        [Fact]
+        public void TheSaleKeepsTheQuantityShownAndTheNotePrintsIt()
+        {
+            // The quantity left at the 1 the form shows.
+            string printed = SaleAndNote(form => { });
+            Assert.Equal(1, DataAccess.ExecuteScalar<double>("SELECT ProductQuantity FROM Diagnoses WHERE WorkItemGuid = '22222222-0000-4000-8000-000000000060'"));
+            Assert.Contains("Battery 652", printed);
+        }
+
+        [Fact]
+        public void TheSalesTotalsFollowTheQuantityShown()
+        {
+            string shown = null;
+            Run(Item(64), form =>
+            {
+                Find<ComboBox>(form, "ProductGuid").SelectedIndex = 0; // Battery 652, 1450; the old one kept: -150
+                var quantity = Find<NumericUpDown>(form, "ProductQuantity");
+                for (int taps = 0; taps < 5 && quantity.Text != "2"; taps++) quantity.UpButton(); // the up arrow tapped until it shows 2
+                shown = Find<TextBox>(form, "TotalPrice").Text + " " + Find<TextBox>(form, "VatAmount").Text;
+                return Fill(form);
+            }).AssertCompleted("Diagnoses");
+            Assert.Equal("2750.00 385.00", shown);
+        }
+
+        [Fact]
+        public void TheNotesVATIsTheVATOfItsAmount()
+        {
+            // The old battery returned (a tap on the box): the sale is 1450, of which VAT 178.07.
+            string printed = SaleAndNote(form => typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(Find<CheckBox>(form, "OldProductReturned"), new object[] { EventArgs.Empty }));
+            Assert.Matches(@"Amount: 1450\s+VAT: 178\.07", printed);
+        }
+    }
+}
