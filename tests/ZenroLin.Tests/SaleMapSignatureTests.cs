@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -7,6 +8,7 @@ using System.Text;
 using System.Windows.Forms;
 using Xunit;
 using static ZenroLin.Tests.WorkItemRunner;
+using ZenroLin.Mobile.Controls;
 using ZenroLin.Mobile.Controls.WorkItemControls;
 using ZenroLin.Mobile.Core;
 
@@ -71,5 +73,22 @@ namespace ZenroLin.Tests
                 .Invoke(Find<CheckBox>(form, "OldProductReturned"), new object[] { EventArgs.Empty }));
             Assert.Matches(@"Amount: 1450\s+VAT: 178\.07", printed);
         }
+
+        [Fact]
+        public void TheDeliveryAreaMapShowsTheAreasName()
+        {
+            // The name is drawn at the map's top left: what lies there is the map, not the +/-/Me bar.
+            Control atName = null;
+            var r = Run(Item(142), form =>
+            {
+                var map = Find<MapShapeImageControl>(form);
+                atName = map.Parent.GetChildAtPoint(new Point(map.Left + 10, map.Top + 5));
+                ((IWorkItemForm)form).Next();
+                return true;
+            });
+            r.AssertCompleted();
+            Assert.IsType<MapShapeImageControl>(atName);
+        }
+
     }
 }

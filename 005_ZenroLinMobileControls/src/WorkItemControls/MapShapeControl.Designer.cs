@@ -76,8 +76,8 @@ namespace ZenroLin.Mobile.Controls.WorkItemControls
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
             resources.ApplyResources(this, "$this");
             this.BackColor = System.Drawing.SystemColors.AppWorkspace;
-            this.Controls.Add(this.panel1);
             this.Controls.Add(this.mapShape);
+            this.Controls.Add(this.panel1);
             this.Name = "MapShapeControl";
             ((System.ComponentModel.ISupportInitialize)(this.mapShape)).EndInit();
             this.panel1.ResumeLayout(false);
