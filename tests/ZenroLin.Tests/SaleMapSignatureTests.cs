@@ -90,5 +90,34 @@ namespace ZenroLin.Tests
             Assert.IsType<MapShapeImageControl>(atName);
         }
 
+        [Fact]
+        public void EachStrokeOnASignaturePadShowsAsItIsDrawn()
+        {
+            // Device acceptance: two strokes across the pad, the second along its foot; then what
+            // the screen shows along that foot.
+            int inked = 0, across = 0;
+            var r = Run(Item(137), form =>
+            {
+                Control pad = Descendants(form).First(c => c.GetType().Name == "DrawArea");
+                foreach (int y in new[] { 10, pad.Height - 10 })
+                {
+                    Pen(pad, "OnMouseDown", 10, y);
+                    for (int x = 10; x <= pad.Width - 10; x += 20) Pen(pad, "OnMouseMove", x, y);
+                    Pen(pad, "OnMouseUp", pad.Width - 10, y);
+                }
+                using (var shot = new Bitmap(pad.Width, pad.Height))
+                {
+                    using (Graphics g = Graphics.FromImage(shot)) g.CopyFromScreen(pad.PointToScreen(Point.Empty), Point.Empty, pad.Size);
+                    across = pad.Width - 20;
+                    inked = Enumerable.Range(10, across).Count(x => shot.GetPixel(x, pad.Height - 10).GetBrightness() < 0.25);
+                }
+                return Fill(form);
+            });
+            r.AssertCompleted();
+            Assert.True(inked > across * 9 / 10, inked + " of " + across + " pixels inked");
+        }
+
+        private static void Pen(Control pad, string what, int x, int y) =>
+            typeof(Control).GetMethod(what, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(pad, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
     }
 }

@@ -95,11 +95,13 @@ namespace ZenroLin.Mobile.Controls.WorkItemControls
         protected override void OnMouseDown(MouseEventArgs e)
         {
             // Starts a new stroke unless the last one is still empty. This avoids piling up empty
-            // lists from taps with no movement.
+            // lists from taps with no movement. The stroke is drawn on the pad as it is now, sized
+            // and shown.
             if (points.Count == 0 || currentPoints.Count > 0)
             {
                 points.Add(new List<PointAndColor>());
             }
+            graphics = this.CreateGraphics();
             base.OnMouseDown(e);
         }
 
