@@ -37,7 +37,7 @@ namespace ZenroLin.Tests
             finally
             {
                 TestHost.YesNoAnswer = DialogResult.Yes;
-                TestHost.ServerStore("DELETE FROM DatabaseVersions WHERE DatabaseVersionID = 13");
+                TestHost.ServerStore("DELETE FROM DatabaseVersions WHERE DatabaseVersionID >= 13");
                 GlobalData.SchemaOutOfSync = Upgrade.NeedToLogout = false;
                 TestHost.EndSession(login);
                 TestHost.DatabaseChanged();
@@ -88,7 +88,7 @@ namespace ZenroLin.Tests
         }
 
         [Fact]
-        public void AfterTheLogoutTheServersVersionIsNotAskedAbout()
+        public void AfterTheLogoutOnlyANewerServerVersionIsAskedAbout()
         {
             ServerModified((login, menu) =>
             {
@@ -100,6 +100,10 @@ namespace ZenroLin.Tests
                 TestHost.AddLocalWorkItem("First", null, -1);
                 NextOnTheWorkList(menu);
                 Assert.Empty(TestHost.TakeMessages());
+                TestHost.ServerStore("INSERT INTO DatabaseVersions (DatabaseVersionID, CreationDate) VALUES (14, '2030-01-02 00:00:00')");
+                TestHost.YesNoAnswer = DialogResult.No;
+                menu.Sync(); // a newer version, after the syncs that renewed the agent, is asked about
+                Assert.Contains(TestHost.TakeMessages(), m => m.StartsWith("The server has been modified"));
             });
         }
     }

@@ -26,8 +26,6 @@ namespace ZenroLin.Tests
             Environment.SetEnvironmentVariable("ZENROLIN_BT_DEVICES", "PR3 Printer=00:11:22:33:44:55");
             try
             {
-                // Run undoes its own setting of the key before the one given here: this puts it back.
-                using (TestHost.Setting("ShowWorkListOnWorkItemCompletion", null))
                 Run(Item(64), form =>
                 {
                     if (Descendants(form).Any(c => c.Name == "ProductQuantity")) onSale(form);

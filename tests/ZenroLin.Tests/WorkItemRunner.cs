@@ -86,6 +86,7 @@ namespace ZenroLin.Tests
             finally
             {
                 lock (sync) { user = null; current = null; }
+                undo.Reverse(); // a key given here that the runner sets too gets back its value from before
                 undo.ForEach(u => u.Dispose());
                 TestHost.DatabaseChanged();
             }

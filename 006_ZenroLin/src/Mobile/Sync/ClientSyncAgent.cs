@@ -300,6 +300,7 @@ namespace ZenroLin.Mobile.Sync
             Delegate[] zenroLinDatabaseSynchronizedDelegates;
             Delegate[] zenroLinDatabaseSynchronizingDelegates;
             Delegate[] zenroLinDatabaseSynchronizingProgressDelegates;
+            Delegate[] databaseSchemaVersionHasChangedDelegates;
 
 
             lock (syncLock)
@@ -315,6 +316,7 @@ namespace ZenroLin.Mobile.Sync
                 zenroLinDatabaseSynchronizedDelegates = ClientSyncAgent.current.Synchronized != null ? ClientSyncAgent.current.Synchronized.GetInvocationList() : new Delegate[] { };
                 zenroLinDatabaseSynchronizingDelegates = ClientSyncAgent.current.StateChanged != null ? ClientSyncAgent.current.StateChanged.GetInvocationList() : new Delegate[] { };
                 zenroLinDatabaseSynchronizingProgressDelegates = ClientSyncAgent.current.SessionProgress != null ? ClientSyncAgent.current.SessionProgress.GetInvocationList() : new Delegate[] { };
+                databaseSchemaVersionHasChangedDelegates = ClientSyncAgent.current.DatabaseSchemaVersionHasChanged != null ? ClientSyncAgent.current.DatabaseSchemaVersionHasChanged.GetInvocationList() : new Delegate[] { };
 
                 #endregion
 
@@ -367,6 +369,10 @@ namespace ZenroLin.Mobile.Sync
                 foreach (Delegate del in zenroLinDatabaseSynchronizingProgressDelegates)
                 {
                     ClientSyncAgent.current.SessionProgress += (EventHandler<SynchronizationProgressEventArgs>)del;
+                }
+                foreach (Delegate del in databaseSchemaVersionHasChangedDelegates)
+                {
+                    ClientSyncAgent.current.DatabaseSchemaVersionHasChanged += (EventHandler)del;
                 }
 
                 #endregion
