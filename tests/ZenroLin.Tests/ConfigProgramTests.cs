@@ -70,7 +70,7 @@ namespace ZenroLin.Tests
                 "System.Console.WriteLine(ZenroLin.Mobile.Core.Upgrade.DoUpgrades(p => { }, System.Console.WriteLine, args.Length > 0));", true);
             try
             {
-                Assert.Equal(new[] { "Checking Updates...", "Upgrades Available...", "Downloading (1/1)...", "Packaging...", "Running Installer...", "True",
+                Assert.Equal(new[] { "Checking Updates...", "Upgrades Available...", "Downloading (1/1)...", "Packaging...", "Running Installer...",
                     "Checking Updates...", "False" }, Start(folder));
                 Assert.Equal("upgraded", File.ReadAllText(Path.Combine(folder, "UpgradeTest.txt")));
                 XElement applied = XDocument.Load(Path.Combine(folder, "Upgrade.config")).Descendants("upgrade").Single();

@@ -121,6 +121,9 @@ namespace ZenroLin.Mobile.Core
 			// subscriber exception here escapes Exit and skips Application.Exit.
 			if (cleanupCompleted != null) cleanupCompleted(null, EventArgs.Empty);
 			Application.Exit();
+			// Mono's Application.Exit posts one quit, which only the innermost loop takes (e.g. the
+			// About box's ShowDialog); the loops beneath it, down to Application.Run, wait for ever.
+			Environment.Exit(0);
 		}
 	}
 }
