@@ -108,9 +108,10 @@ namespace ZenroLin.Mobile.Controls
         void scanner_BarcodeRead(object sender, BarcodeReadEventArgs e)
         {
             // The reader raises this on its own thread; the list, its handlers and their forms are the UI's.
+            // It is handed over without waiting, as a handler may open forms and the reader reads on.
             if (this.InvokeRequired)
             {
-                this.Invoke(new EventHandler<BarcodeReadEventArgs>(scanner_BarcodeRead), new object[] { sender, e });
+                this.BeginInvoke(new EventHandler<BarcodeReadEventArgs>(scanner_BarcodeRead), new object[] { sender, e });
                 return;
             }
             string text = e.Text;

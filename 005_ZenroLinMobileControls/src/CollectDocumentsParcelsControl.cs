@@ -1811,6 +1811,12 @@ namespace ZenroLin.Mobile.Controls
         /// </summary>
         void scanner_BarcodeRead(object sender, BarcodeReadEventArgs e)
         {
+            // The reader raises this on its own thread; the tabs and lists are the UI's.
+            if (this.InvokeRequired)
+            {
+                this.BeginInvoke(new Action<object, BarcodeReadEventArgs>(scanner_BarcodeRead), new object[] { sender, e });
+                return;
+            }
             if (!ReadOnly)
             {
                 if (tabs.SelectedIndex == 0)

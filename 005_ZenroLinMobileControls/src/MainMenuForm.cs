@@ -135,6 +135,8 @@ namespace ZenroLin.Mobile.Controls
                 // Brought to the front so it covers the standard tiles, which stay in pnlMain; key
                 // handling and Next are skipped whenever this control exists.
                 pnlCustomMenu.BringToFront();
+                // In front, pnlMain is docked last: below the user/date line, not under it.
+                pnlMain.BringToFront();
             }
 
             pnlMain.AutoScroll = false;

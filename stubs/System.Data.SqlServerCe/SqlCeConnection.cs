@@ -13,7 +13,8 @@
 // (TABLE_NAME, TABLE_TYPE, COLUMN_NAME, DATA_TYPE, AUTOINC_NEXT), [names], @params (any case, with or
 // without '@' in SqlCeParameter.ParameterName), CREATE TABLE with SQL CE types.
 // Values: text columns are created COLLATE NOCASE (uniqueidentifier too), so = and IN ignore case as
-// in SQL CE. Stored forms: GUID as text (Guid.ToString(), lower case), datetime as text
+// in SQL CE; number columns refuse text that is no number ('' too), as SQL CE fails that conversion.
+// Stored forms: GUID as text (Guid.ToString(), lower case), datetime as text
 // "yyyy-MM-dd HH:mm:ss[.fff]" (DateTime parameters, and text in the forms "yyyy/MM/dd HH:mm:ss" or
 // "yyyy-MMM-dd HH:mm:ss" in parameters and literals, are written in that form), bit as 1/0, decimal as
 // REAL. Read back by the declared column type: Guid, Int32, Int64, Int16, Byte, Boolean, DateTime,

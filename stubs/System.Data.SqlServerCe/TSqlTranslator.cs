@@ -485,8 +485,8 @@ namespace System.Data.SqlServerCe
             }
         }
 
-        // CREATE TABLE T (c type ..., ...): text columns compare without case, as in SQL CE; SQL
-        // CE-only words are dropped.
+        // CREATE TABLE T (c type ..., ...): text columns compare without case, as in SQL CE; number
+        // columns take no text; SQL CE-only words are dropped.
         private static void FixCreateTable(List<Tok> s)
         {
             Tok group = s.FirstOrDefault(t => t.Kind == K.Group);
@@ -500,6 +500,10 @@ namespace System.Data.SqlServerCe
         private static List<Tok> FixColumn(List<Tok> def)
         {
             if (def.Count < 2 || def[0].Kind != K.Word || IsKeyword(def[0]) || def[1].Kind != K.Word) return def;
+            // A number column refuses text that is no number, '' too: SQL CE fails that conversion.
+            Type type = SqlCeValues.ClrType(Unquote(def[1].Text));
+            if (type == typeof(decimal) || type != null && type.IsPrimitive && type != typeof(bool))
+                def.Add(new Tok(K.Raw, "CHECK (typeof(" + def[0].Text + ") <> 'text')"));
             if (!TextTypes.Contains(Unquote(def[1].Text)) || def.Any(t => Is(t, "COLLATE"))) return def;
             int at = def.Count > 2 && def[2].Kind == K.Group ? 3 : 2;
             def.InsertRange(at, new[] { new Tok(K.Word, "COLLATE"), new Tok(K.Word, "NOCASE") });

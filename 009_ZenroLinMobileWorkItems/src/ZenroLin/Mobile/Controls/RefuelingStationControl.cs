@@ -417,6 +417,9 @@ namespace ZenroLin.Mobile.Controls
 			values[@"VehicleRegNo"] = (string)cboVehicleBarcodes.SelectedTextOrEmpty();
 			values[@"CreationDate"] = CreationDate;
 			values[@"LastEditDate"] = DateTimeUtil.DateTimeUtcNow.ToString(@"yyyy/MM/dd HH:mm:ss");
+			// The optional Amount left empty is no amount: a money column takes no ''.
+			if((string)values[@"Amount"] == @"")
+				values[@"Amount"] = DBNull.Value;
 			
 			// Each signature is stored against its own sub-job, while the refuelling data goes on
 			// the parent job.
