@@ -283,15 +283,23 @@ void *mono_image_loaded(const char *name);
 void *mono_class_from_name(void *image, const char *name_space, const char *name);
 void *mono_class_get_method_from_name(void *klass, const char *name, int param_count);
 void *mono_runtime_invoke(void *method, void *obj, void **params, void **exc);
+void *mono_object_isinst(void *obj, void *klass);
+void *mono_object_unbox(void *obj);
 
 /* The control whose handle this is takes the bounds (Control.SetBounds), less what SWP_NOMOVE (2)
- * and SWP_NOSIZE (1) keep; the z-order and the show and hide flags are not followed. */
+ * and SWP_NOSIZE (1) keep; the z-order and the show and hide flags are not followed. A form's
+ * soft keys (its MainMenu) lie outside its window on the device, inside it here: a form with a
+ * menu is made taller by the menu bar's height. */
 int SetWindowPos(void *hWnd, int after, int x, int y, int cx, int cy, DWORD flags)
 {
-	void *control = mono_class_from_name(mono_image_loaded("System.Windows.Forms"), "System.Windows.Forms", "Control");
+	void *image = mono_image_loaded("System.Windows.Forms");
+	void *control = mono_class_from_name(image, "System.Windows.Forms", "Control");
+	void *form = mono_class_from_name(image, "System.Windows.Forms", "Form");
 	void *exc = 0, *args[5] = { &hWnd };
 	void *target = control ? mono_runtime_invoke(mono_class_get_method_from_name(control, "FromHandle", 1), 0, args, &exc) : 0;
 	int specified = (flags & 2 ? 0 : 3) | (flags & 1 ? 0 : 12);
+	if (target && !exc && mono_object_isinst(target, form) && mono_runtime_invoke(mono_class_get_method_from_name(form, "get_Menu", 0), target, 0, &exc))
+		cy += *(int *)mono_object_unbox(mono_runtime_invoke(mono_class_get_method_from_name(mono_class_from_name(image, "System.Windows.Forms", "SystemInformation"), "get_MenuHeight", 0), 0, 0, &exc));
 	args[0] = &x; args[1] = &y; args[2] = &cx; args[3] = &cy; args[4] = &specified;
 	if (target && !exc) mono_runtime_invoke(mono_class_get_method_from_name(control, "SetBounds", 5), target, args, &exc);
 	return 1;
