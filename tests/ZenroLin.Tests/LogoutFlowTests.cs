@@ -98,7 +98,8 @@ namespace ZenroLin.Tests
                 TestHost.TakeMessages();
                 menu.Sync();
                 TestHost.AddLocalWorkItem("First", null, -1);
-                NextOnTheWorkList(menu);
+                using (TestHost.Setting("ShowWorkListOnWorkItemCompletion", "true")) // not on into the trip, which the next sync would take up
+                    NextOnTheWorkList(menu);
                 Assert.Empty(TestHost.TakeMessages());
                 TestHost.ServerStore("INSERT INTO DatabaseVersions (DatabaseVersionID, CreationDate) VALUES (14, '2030-01-02 00:00:00')");
                 TestHost.YesNoAnswer = DialogResult.No;
