@@ -16,19 +16,20 @@ namespace ZenroLin.Tests
     // goes on as the body says. What they all write comes out once the last one has ended.
     public class ConfigProgramTests
     {
-        private static string Copy(string main, bool withConfigs)
+        /// <summary>members: more of the small program's class beside Main.</summary>
+        internal static string Copy(string main, bool withConfigs, string members = "")
         {
             string bin = Path.Combine(TestHost.RepositoryRoot, "bin");
             string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "zenrolin-" + Guid.NewGuid().ToString("N"))).FullName;
             foreach (string file in Directory.GetFiles(bin).Where(f => f.EndsWith(".dll") || f.EndsWith(".so") || f.EndsWith(".exe") || withConfigs && (f.EndsWith("/App.config") || f.EndsWith("/Style.config"))))
                 File.Copy(file, Path.Combine(folder, Path.GetFileName(file)), true);
-            var options = new CompilerParameters(Directory.GetFiles(folder, "ZenroLin.Mobile.*.dll").Concat(new[] { "System.dll" }).ToArray(), Path.Combine(folder, "Application.exe")) { GenerateExecutable = true };
-            var compiled = new CSharpCodeProvider().CompileAssemblyFromSource(options, "static class Program { static void Main(string[] args) { " + main + " } }");
+            var options = new CompilerParameters(Directory.GetFiles(folder, "ZenroLin.Mobile.*.dll").Concat(new[] { "System.dll", "System.Windows.Forms.dll" }).ToArray(), Path.Combine(folder, "Application.exe")) { GenerateExecutable = true };
+            var compiled = new CSharpCodeProvider().CompileAssemblyFromSource(options, "static class Program { " + members + " static void Main(string[] args) { " + main + " } }");
             Assert.Empty(compiled.Errors);
             return folder;
         }
 
-        private static string[] Start(string folder)
+        internal static string[] Start(string folder)
         {
             var start = new ProcessStartInfo("mono", "Application.exe first") { WorkingDirectory = folder, UseShellExecute = false, RedirectStandardOutput = true };
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
