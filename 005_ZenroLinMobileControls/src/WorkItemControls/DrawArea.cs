@@ -101,6 +101,7 @@ namespace ZenroLin.Mobile.Controls.WorkItemControls
             {
                 points.Add(new List<PointAndColor>());
             }
+            graphics.Dispose();
             graphics = this.CreateGraphics();
             base.OnMouseDown(e);
         }
