@@ -33,6 +33,8 @@ namespace ZenroLin.Tests
         {
             var start = new ProcessStartInfo("mono", "Application.exe first") { WorkingDirectory = folder, UseShellExecute = false, RedirectStandardOutput = true };
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            // The copy's named events are its own: the test host may hold the program's (MonoWindowTests).
+            start.EnvironmentVariables["XDG_RUNTIME_DIR"] = folder;
             using (Process app = Process.Start(start))
             {
                 Task<string> output = app.StandardOutput.ReadToEndAsync();

@@ -43,7 +43,7 @@ namespace ZenroLin.Tests
                     darkPixels = Enumerable.Range(4, ok.Width - 8).SelectMany(x => Enumerable.Range(4, ok.Height - 8).Select(y => shot.GetPixel(x, y)))
                         .Count(c => c.GetBrightness() < 0.3);
                 }
-                return WorkItemRunner.Fill(form);
+                return darkPixels > 0 && WorkItemRunner.Fill(form); // the form takes its style (font) from a timer once shown: looked at again
             });
             Assert.True(darkPixels > 0, "OK draws no text (" + darkPixels + ")");
         }
