@@ -1,12 +1,14 @@
 /*
  * Stand-in for the Windows CE system libraries (coredll.dll, aygshell.dll, toolhelp.dll,
- * phone.dll, sms.dll and Intermec's itc50.dll) that the program's [DllImport]s call.
- * Built as libcoredll.so; the other library names are links to it.
+ * phone.dll, sms.dll, ole32.dll and Intermec's itc50.dll) that the program's [DllImport]s call.
+ * Built as libcoredll.so; the other library names are links to it, except ole32.dll, which
+ * mscorlib calls and which this library maps to itself when it is loaded.
  * It reads this machine (processes and threads from /proc, power from /sys, idle time from
  * /proc/stat) but never changes its clock, time zone or power state: those calls only report
  * success. Of the windows (Mono's), SetWindowPos alone moves and sizes one. Strings arrive as
  * UTF-8 (Mono's default marshalling), except the UTF-16 fields of PROCESSENTRY.
  */
+#define _GNU_SOURCE
 #include <ctype.h>
 #include <dirent.h>
 #include <dlfcn.h>
@@ -368,6 +370,41 @@ int PhoneMakeCall(PHONEMAKECALLINFO *info)
 	return phone_log("CALL", number, 0);
 }
 int SmsSendMessage(const char *destination, const char *message) { return phone_log("SMS", destination, message); }
+
+/* ---- ole32: no COM class is here, so the object CoCreateInstance gives answers IUnknown alone ---- */
+typedef struct { uint32_t data1; uint16_t data2, data3; uint8_t data4[8]; } GUID;
+static const GUID IID_IUnknown = { 0, 0, 0, { 0xC0, 0, 0, 0, 0, 0, 0, 0x46 } };
+#define E_NOINTERFACE ((int32_t)0x80004002)
+typedef struct { void **vtable; int refs; } Unknown;
+static int32_t QueryInterface(Unknown *self, const GUID *iid, void **out)
+{
+	*out = memcmp(iid, &IID_IUnknown, sizeof(GUID)) ? 0 : self;
+	if (!*out) return E_NOINTERFACE;
+	__sync_add_and_fetch(&self->refs, 1);
+	return 0;
+}
+static uint32_t AddRef(Unknown *self) { return __sync_add_and_fetch(&self->refs, 1); }
+static uint32_t Release(Unknown *self) { int refs = __sync_sub_and_fetch(&self->refs, 1); if (!refs) free(self); return refs; }
+static void *unknown_vtable[] = { QueryInterface, AddRef, Release };
+int32_t CoCreateInstance(const GUID *clsid, void *outer, DWORD context, const GUID *iid, void **out)
+{
+	*out = 0;
+	if (memcmp(iid, &IID_IUnknown, sizeof(GUID))) return E_NOINTERFACE;
+	Unknown *object = malloc(sizeof(Unknown));
+	object->vtable = unknown_vtable;
+	object->refs = 1;
+	*out = object;
+	return 0;
+}
+
+/* Mono looks for mscorlib's ole32.dll beside mscorlib and on the system's library path, not beside
+ * the program: when Mono loads this library, ole32.dll is mapped to it for every assembly. */
+void mono_dllmap_insert(void *assembly, const char *dll, const char *func, const char *tdll, const char *tfunc) __attribute__((weak));
+__attribute__((constructor)) static void map_ole32(void)
+{
+	Dl_info info;
+	if (mono_dllmap_insert && dladdr((void *)map_ole32, &info) && info.dli_fname) mono_dllmap_insert(0, "ole32.dll", 0, info.dli_fname, 0);
+}
 
 /* ---- Intermec itc50: the device serial number, from this machine's id ---- */
 int ITCGetSerialNumber(char *buffer, int size)
