@@ -71,18 +71,19 @@ namespace ZenroLin.Tests
         }
 
         [Fact]
-        public void YesAtAStatusChangeRunsNoFurtherItem()
+        public void YesAsAnItemIsAcceptedRunsNeitherItNorAFurtherItem()
         {
             ServerModified((login, menu) =>
             {
                 TestHost.YesNoAnswer = DialogResult.No;
                 menu.Sync(); // No: asked again at the next status change, answered Yes
                 TestHost.YesNoAnswer = DialogResult.Yes;
-                TestHost.AddLocalWorkItem("First", null, -2);
+                Guid first = TestHost.AddLocalWorkItem("First", null, -2);
                 Guid second = TestHost.AddLocalWorkItem("Second", null, -1);
-                NextOnTheWorkList(menu);
+                NextOnTheWorkList(menu); // Yes as First is accepted
                 Until(() => menu.IsDisposed, 10);
                 Assert.True(menu.IsDisposed && login.Visible, "not logged out");
+                Assert.Equal(3, TestHost.LocalStatus(first)); // Accepted, not run on to Completed
                 Assert.Equal(1, TestHost.LocalStatus(second));
             });
         }

@@ -337,6 +337,12 @@ namespace ZenroLin.Mobile.Core
                         this,
                         enumWorkItemStatusses.Accepted);
                 }
+                // A logout answered Yes at that status change ends the item here, as cancelled.
+                if (WIController.Current.LoggingOut)
+                {
+                    Cancel = true;
+                    return;
+                }
                 try
                 {
                     // Sync is paused for the duration of DoWork so the item's rows are not
