@@ -376,14 +376,14 @@ typedef struct { uint32_t data1; uint16_t data2, data3; uint8_t data4[8]; } GUID
 static const GUID IID_IUnknown = { 0, 0, 0, { 0xC0, 0, 0, 0, 0, 0, 0, 0x46 } };
 #define E_NOINTERFACE ((int32_t)0x80004002)
 typedef struct { void **vtable; int refs; } Unknown;
+static uint32_t AddRef(Unknown *self) { return __sync_add_and_fetch(&self->refs, 1); }
 static int32_t QueryInterface(Unknown *self, const GUID *iid, void **out)
 {
 	*out = memcmp(iid, &IID_IUnknown, sizeof(GUID)) ? 0 : self;
 	if (!*out) return E_NOINTERFACE;
-	__sync_add_and_fetch(&self->refs, 1);
+	AddRef(self);
 	return 0;
 }
-static uint32_t AddRef(Unknown *self) { return __sync_add_and_fetch(&self->refs, 1); }
 static uint32_t Release(Unknown *self) { int refs = __sync_sub_and_fetch(&self->refs, 1); if (!refs) free(self); return refs; }
 static void *unknown_vtable[] = { QueryInterface, AddRef, Release };
 int32_t CoCreateInstance(const GUID *clsid, void *outer, DWORD context, const GUID *iid, void **out)
