@@ -54,7 +54,7 @@ namespace ZenroLin.Tests
         }
 
         /// <summary>Opens the work list, taps Next there, which runs its first item and on, and
-        /// leaves the list.</summary>
+        /// leaves the list by its Back To Menu, which unhooks it from the controller.</summary>
         private static void NextOnTheWorkList(MainMenuForm menu)
         {
             new Thread(() =>
@@ -64,7 +64,8 @@ namespace ZenroLin.Tests
                 list.BeginInvoke(new Action(() =>
                 {
                     list.Menu.MenuItems.Cast<MenuItem>().Single(m => m.Text == "Next").PerformClick();
-                    list.Close();
+                    list.Menu.MenuItems.Cast<MenuItem>().Single(m => m.Text == "Menu")
+                        .MenuItems.Cast<MenuItem>().Single(m => m.Text == "Back To Menu").PerformClick();
                 }));
             }) { IsBackground = true }.Start();
             menu.Go();
