@@ -86,6 +86,9 @@ namespace ZenroLin.Tests
         {
             LoginResult login = DataAccess.Login(user, password);
             Assert.True(login.Success(), login.Message);
+            // the backup is named by the second: an earlier test's provisioning may have taken the name
+            foreach (string backup in Directory.GetFiles(AppConfig.BackupDBPath, "ZenroLinDb_*.bak"))
+                File.Delete(backup);
             DataAccess.BackupDeleteDatabase();
             provisionedFor = null;
             Assert.True(new ClientDatabaseProvisioning().Provision(), "provisioning failed");
