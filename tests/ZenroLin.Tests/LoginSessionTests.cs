@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -55,12 +56,31 @@ namespace ZenroLin.Tests
         {
             Session(login =>
             {
-                // driver1 is the last user of the day in the local database
+                // driver1 is the last user of the day in the local database, which holds as many backups as it keeps
                 DataAccess.ExecuteNonQuery(QueryHelper.SetLastLogin, TestHost.Driver1);
-                login.GetType().GetMethod("LoginWithCredentials").Invoke(login, new object[] { "driver2", "pass2" });
-                Until(() => GlobalData.LoginProcessComplete, 120);
-                Assert.True(GlobalData.LoginProcessComplete);
-                Assert.Equal("driver2", GlobalData.CurrentUser.UserName);
+                string backups = Path.Combine(Path.GetTempPath(), "ZenroLinBackups" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(backups);
+                string[] kept = { "ZenroLinDb_02012025080000.bak", "ZenroLinDb_01022025080000.bak", "ZenroLinDb_03012025080000.bak", "ZenroLinDb_01012026080000.bak" };
+                foreach (string name in kept)
+                    File.WriteAllText(Path.Combine(backups, name), "");
+                try
+                {
+                    using (TestHost.Setting("BackupDBPath", backups))
+                    {
+                        login.GetType().GetMethod("LoginWithCredentials").Invoke(login, new object[] { "driver2", "pass2" });
+                        Until(() => GlobalData.LoginProcessComplete, 120);
+                    }
+                    Assert.True(GlobalData.LoginProcessComplete);
+                    Assert.Equal("driver2", GlobalData.CurrentUser.UserName);
+                    // driver1's database is the newest backup, in place of the oldest
+                    string[] now = Directory.GetFiles(backups).Select(Path.GetFileName).ToArray();
+                    Assert.Equal(AppConfig.MaxBackupDatabases, now.Length);
+                    Assert.Equal(kept.Skip(1).OrderBy(n => n), now.Where(kept.Contains).OrderBy(n => n));
+                }
+                finally
+                {
+                    Directory.Delete(backups, true);
+                }
             });
         }
 
