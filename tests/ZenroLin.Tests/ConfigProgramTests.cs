@@ -20,7 +20,7 @@ namespace ZenroLin.Tests
         internal static string Copy(string main, bool withConfigs, string members = "")
         {
             string bin = Path.Combine(TestHost.RepositoryRoot, "bin");
-            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "zenrolin-" + Guid.NewGuid().ToString("N"))).FullName;
+            string folder = TestHost.TempFolder();
             foreach (string file in Directory.GetFiles(bin).Where(f => f.EndsWith(".dll") || f.EndsWith(".so") || f.EndsWith(".exe") || withConfigs && (f.EndsWith("/App.config") || f.EndsWith("/Style.config"))))
                 File.Copy(file, Path.Combine(folder, Path.GetFileName(file)), true);
             var options = new CompilerParameters(Directory.GetFiles(folder, "ZenroLin.Mobile.*.dll").Concat(new[] { "System.dll", "System.Windows.Forms.dll" }).ToArray(), Path.Combine(folder, "Application.exe")) { GenerateExecutable = true };

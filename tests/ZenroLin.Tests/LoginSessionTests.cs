@@ -58,8 +58,7 @@ namespace ZenroLin.Tests
             {
                 // driver1 is the last user of the day in the local database, which holds as many backups as it keeps
                 DataAccess.ExecuteNonQuery(QueryHelper.SetLastLogin, TestHost.Driver1);
-                string backups = Path.Combine(Path.GetTempPath(), "ZenroLinBackups" + Guid.NewGuid().ToString("N"));
-                Directory.CreateDirectory(backups);
+                string backups = TestHost.TempFolder();
                 string[] kept = { "ZenroLinDb_02012025080000.bak", "ZenroLinDb_01022025080000.bak", "ZenroLinDb_03012025080000.bak", "ZenroLinDb_01012026080000.bak" };
                 foreach (string name in kept)
                     File.WriteAllText(Path.Combine(backups, name), "");

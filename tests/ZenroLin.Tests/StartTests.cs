@@ -27,8 +27,6 @@ namespace ZenroLin.Tests
             return Process.Start(start);
         }
 
-        private static string TempFolder() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "zenrolin-" + Guid.NewGuid().ToString("N"))).FullName;
-
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
@@ -71,7 +69,7 @@ namespace ZenroLin.Tests
         [Fact]
         public void RestoreEndsARunningApplicationExe()
         {
-            string folder = TempFolder();
+            string folder = TestHost.TempFolder();
             SleepingProgram(folder, "Application.exe");
             try
             {

@@ -151,6 +151,9 @@ namespace ZenroLin.Tests
             return "http://127.0.0.1:" + port + "/ZenroLinService/Data.asmx";
         }
 
+        /// <summary>A new empty folder under the temp folder.</summary>
+        public static string TempFolder() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "zenrolin-" + Guid.NewGuid().ToString("N"))).FullName;
+
         /// <summary>The root of the repository (it holds stubs/server).</summary>
         public static string RepositoryRoot =>
             Path.GetFullPath(Path.Combine(AppConfig.ApplicationStartupPath, "../../../../.."));
