@@ -86,13 +86,20 @@ namespace ZenroLin.Tests
         {
             LoginResult login = DataAccess.Login(user, password);
             Assert.True(login.Success(), login.Message);
-            // the backup is named by the second: an earlier test's provisioning may have taken the name
-            foreach (string backup in Directory.GetFiles(AppConfig.BackupDBPath, "ZenroLinDb_*.bak"))
-                File.Delete(backup);
+            // the backup is named by the second: an earlier backup may have taken the name, or this
+            // one may take the name of a login's backup that follows in the same second
+            DeleteBackups();
             DataAccess.BackupDeleteDatabase();
+            DeleteBackups();
             provisionedFor = null;
             Assert.True(new ClientDatabaseProvisioning().Provision(), "provisioning failed");
             provisionedFor = user;
+        }
+
+        private static void DeleteBackups()
+        {
+            foreach (string backup in Directory.GetFiles(AppConfig.BackupDBPath, "ZenroLinDb_*.bak"))
+                File.Delete(backup);
         }
 
         /// <summary>Driver1 logged in with the database the server issues (provisioned anew when a
