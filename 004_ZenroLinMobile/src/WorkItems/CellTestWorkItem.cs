@@ -86,7 +86,7 @@ namespace ZenroLin.Mobile.WorkItems
                                        .Select(p => new { p.Name, Value = Convert.ToDouble(p.Text) });
                 // Checking for end terminal.
                 //
-                var interCells = nums.Where(p => p.Name != "Cell1" && p.Name != "Cell7");
+                var interCells = nums.Where(p => p.Name != "Cell1" && p.Name != "Cell7" && p.Name != "Cell17");
 
                 // Copy End terminal to interCell
                 //
