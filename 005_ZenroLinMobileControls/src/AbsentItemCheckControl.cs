@@ -270,6 +270,12 @@ namespace ZenroLin.Mobile.Controls
                 return;
             }
             CheckItem selectedItem = lstItems.GetSelectedListViewItem<CheckItem>();
+            if (selectedItem == null)
+            {
+                pnlRemove.Visible = false;
+                lstItems.Enabled = true;
+                return;
+            }
             selectedItem.QuantityAbsent = quantityAbsent;
             ZenroLin.Mobile.Core.ComboBoxItem selectedSubItem = cboRemoveCode.SelectedItem as ZenroLin.Mobile.Core.ComboBoxItem;
             // An item saved without a reason gets an empty string, not null. Status treats both
@@ -333,6 +339,12 @@ namespace ZenroLin.Mobile.Controls
                 return;
             }
             CheckItem selectedItem = lstItems.GetSelectedListViewItem<CheckItem>();
+            if (selectedItem == null)
+            {
+                pnlUsed.Visible = false;
+                lstItems.Enabled = true;
+                return;
+            }
 
             ZenroLin.Mobile.Core.ComboBoxItem selectedSubItem = cboUseCode.SelectedItem as ZenroLin.Mobile.Core.ComboBoxItem;
             selectedItem.StatusCode = selectedSubItem == null ? "" : selectedSubItem.Value;
