@@ -138,10 +138,11 @@ namespace ZenroLin.Mobile.Controls
         }
         
         /// <summary>
-        /// base.OnTextChanged is not called, so TextChanged subscribers are not raised.
+        /// Raises TextChanged and then shows or refreshes the suggestion popup.
         /// </summary>
         protected override void OnTextChanged(EventArgs e)
         {
+            base.OnTextChanged(e);
             this.ShowPopup();
         }
 
