@@ -284,6 +284,8 @@ namespace ZenroLin.Mobile.Controls
             // Used to time out scanning after a given period of time
             TimerCallback timerDelegate = new TimerCallback(TimeOutCallback);
             // Period -1 means the timer fires once, TimeOut ms after scanning starts.
+            if (timeoutTimer != null)
+                timeoutTimer.Dispose();
             timeoutTimer = new System.Threading.Timer(timerDelegate, null, TimeOut, -1);
             if (StartScanning != null)
             {
@@ -318,6 +320,11 @@ namespace ZenroLin.Mobile.Controls
 
         protected virtual void OnEndScanning(EventArgs e)
         {
+            if (timeoutTimer != null)
+            {
+                timeoutTimer.Dispose();
+                timeoutTimer = null;
+            }
             if (EndScanning != null)
             {
                 EndScanning(this, e);
