@@ -174,7 +174,7 @@ namespace ZenroLin.Mobile.Controls
 
         private void mnuRemove_Click(object sender, EventArgs e)
         {
-            foreach (int id in lstDocuments.SelectedIndices)
+            foreach (int id in lstDocuments.SelectedIndices.Cast<int>().OrderByDescending(i => i).ToList())
             {
                 this.IsDirty = true;
                 lstDocuments.Items.RemoveAt(id);
