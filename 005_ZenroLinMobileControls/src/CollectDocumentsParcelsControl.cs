@@ -1040,10 +1040,10 @@ namespace ZenroLin.Mobile.Controls
             {
                 var controlHeight = 30;
                 controlHeight = Convert.ToInt32(Math.Round(controlHeight.ToFloat() * this.GetYScaleFactor()));
-                this.pnlParcels.Height = pnlParcelsHeightDefault + controlHeight;
+                this.pnlParcels.Height = Convert.ToInt32(Math.Round(pnlParcelsHeightDefault.ToFloat() * this.GetYScaleFactor())) + controlHeight;
             }
             else
-                this.pnlParcels.Height = pnlParcelsHeightDefault;
+                this.pnlParcels.Height = Convert.ToInt32(Math.Round(pnlParcelsHeightDefault.ToFloat() * this.GetYScaleFactor()));
         }
         /// <summary>
         /// Menu items are removed rather than disabled, so a later setting change will not bring
@@ -1336,7 +1336,7 @@ namespace ZenroLin.Mobile.Controls
             {
                 // A product info form takes 30 more scaled pixels at the top of the entry panel,
                 // and the quantity box is moved down by the same amount.
-                this.pnlParcelsHeightDefault += Convert.ToInt32(Math.Round((30f * this.GetYScaleFactor())));
+                this.pnlParcelsHeightDefault += 30;
                 this.txtParcelQuantity.Top += Convert.ToInt32(Math.Round((30f * this.GetYScaleFactor())));
                 this.pnlParcels.Height = Convert.ToInt32(Math.Round(pnlParcelsHeightDefault.ToFloat() * this.GetYScaleFactor()));
                 productInfo = new XmlRenderControl(StyleManager.GetXmlRenderDocument(ProductInfoXml), string.Empty);
@@ -1695,8 +1695,8 @@ namespace ZenroLin.Mobile.Controls
 
             if(this.AllowScanOnlyAddParcels)
                 this.contextParcels.MenuItems.Remove(this.mnuAddNewProduct);
-            else if(!this.contextParcels.MenuItems.Contains(this.mnuAddNewProduct))
-                this.contextParcels.MenuItems.Remove(this.mnuAddNewProduct);
+            else if(this.AllowAddEditParcels && !this.contextParcels.MenuItems.Contains(this.mnuAddNewProduct))
+                this.contextParcels.MenuItems.Add(this.mnuAddNewProduct);
 
             lblParcelCount.Text = string.Format("{0} of {1}", qa, qo);
             this.txtParcelQuantity.Maximum = 100000;
@@ -1720,8 +1720,7 @@ namespace ZenroLin.Mobile.Controls
                 // in UTC. The GPS position is kept only when the fix is valid, so an invalid fix
                 // leaves Longitude and Latitude untouched.
                 if (picStatusComplete.Visible
-                        && selectDocumentsWhenComplete && !doc.UnknownOrder
-                        && SpecifyCustomerForAdhoc)
+                        && selectDocumentsWhenComplete && !doc.UnknownOrder)
                 {
                     StyleConfig.PlaySound("DoneScanningAlert", true);
                     Thread.Sleep(50);
@@ -2163,9 +2162,11 @@ namespace ZenroLin.Mobile.Controls
                 
                 // Edits start at the ordered quantity, or 1 if none. With PreventIncrease set,
                 // that is also the maximum.
-                txtParcelQuantity.Value = this.SelectedParcel.QuantityOrdered > 0 ? this.SelectedParcel.QuantityOrdered : 1;
                 if (this.PreventIncrease)
                     txtParcelQuantity.Maximum = this.SelectedParcel.QuantityOrdered > 0 ? this.SelectedParcel.QuantityOrdered : 1;
+                else
+                    txtParcelQuantity.Maximum = 100000;
+                txtParcelQuantity.Value = this.SelectedParcel.QuantityOrdered > 0 ? this.SelectedParcel.QuantityOrdered : 1;
                 if (this.productInfo != null)
                     productInfo.Enabled = true;
             }
