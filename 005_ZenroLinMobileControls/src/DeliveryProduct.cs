@@ -53,7 +53,7 @@ namespace ZenroLin.Mobile.Controls
 		public int QuantityOrdered
 		{
 			get{ return CoreConvert.ToInt32EmptyToZero(SubItems[1].Text); }
-			set{ IsDirty =true;SubItems[1].Text = value.ToString(); }
+			set{ IsDirty =true;SubItems[1].Text = value.ToString(); ImageIndex = ImageStatus; }
 		}
 		/// <summary>
 		/// Gets/Sets the QuantityCollected
