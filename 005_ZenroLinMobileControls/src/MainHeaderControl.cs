@@ -71,6 +71,8 @@ namespace ZenroLin.Mobile.Controls
             {
                 components.Dispose();
             }
+            if (disposing && StyleConfig.ShowBatteryPerc)
+                PowerMonitor.Current.BatteryPercChanged -= new EventHandler(this.Current_BatteryPercChanged);
             base.Dispose(disposing);
         }
 
@@ -209,11 +211,14 @@ namespace ZenroLin.Mobile.Controls
         {
             try
             {
+                if (StyleConfig.ShowBatteryPerc)
+                    PowerMonitor.Current.BatteryPercChanged -= new EventHandler(this.Current_BatteryPercChanged);
                 // Unsubscribes by list position, which follows the order of the Add calls in the
                 // constructor.
                 if (this.stateList.Count > 0)
                 {
                     this.stateList[0].Changed -= new ChangeEventHandler(this.powerState_Changed);
+                    this.stateList[0].Changed -= new ChangeEventHandler(this.connState_Changed);
                     if (this.stateList.Count > 1)
                     {
                         this.stateList[1].Changed -= new ChangeEventHandler(this.connState_Changed);
