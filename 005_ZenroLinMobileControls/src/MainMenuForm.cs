@@ -637,6 +637,11 @@ namespace ZenroLin.Mobile.Controls
             catch (Exception exception)
             {
                 ZenroLin.Exceptions.ExceptionHandling.HandleException(exception, true);
+                if (loggingOff)
+                {
+                    TryToResolveConnectionIssues();
+                    throw;
+                }
                 MessageBox.Show(String.Format("Unable to synchronize right now... {0}{1}", Environment.NewLine, exception.Message), "Sync error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1, this, 30);
 
                 //this is very helpful way to get around errors that are transient.
