@@ -278,10 +278,14 @@ namespace ZenroLin.Mobile.Controls
 
 		private	void	mnuItemDelete_Click(object sender, EventArgs e)
 		{
+			List<int> indices = new List<int>();
 			foreach(int index in lstPallets.SelectedIndices)
+				indices.Add(index);
+			indices.Sort();
+			for (int i = indices.Count - 1; i >= 0; i--)
 			{
 				IsDirty = true;
-				lstPallets.Items.RemoveAt(index);
+				lstPallets.Items.RemoveAt(indices[i]);
 			}
 		}
 
