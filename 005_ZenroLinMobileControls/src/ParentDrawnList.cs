@@ -148,7 +148,7 @@ namespace ZenroLin.Mobile.Controls
         {
             // Scrolling up puts the item on the top row; scrolling down puts it on the bottom row
             // of the visible page, or stops at the last page when a tap's handler left fewer rows.
-            if(index < vs.Value)
+            if(index >= 0 && index < vs.Value)
             {
                 vs.Value = index;
                 Refresh();
