@@ -145,6 +145,8 @@ namespace ZenroLin.Mobile.Controls
                 // convert the DataCollection to dictionary so that it get tag replaced
                 Dictionary<string, object> fooVars = DataRowOrTableToDictionary(vars);
                 printDataTemplate = ReplaceTemplateFromObject(new object(), fooVars, printDataTemplate, false, true);
+                custom = fooVars;
+                vars = new object();
             }
             else if (vars is PrintHelper.DocumentPrintVariables)
             {
@@ -226,20 +228,20 @@ namespace ZenroLin.Mobile.Controls
 
             // {HEX|41} becomes the single character with code 0x41 (65). Text that is not hex
             // throws FormatException, and a value above 7FFF throws OverflowException; both escape
-            // Print. Replace writes this match's character over every {HEX|..} tag at once.
+            // Print. Each {HEX|..} tag is replaced with its own character.
             Regex hexRegex = new Regex(@"\{HEX\|(.[^\}]*)\}");
             foreach (Match m in hexRegex.Matches(printDataTemplate))
             {
                 if (m.Success)
                 {
                     string hex = m.Groups[1].Value;
-                    printDataTemplate = hexRegex.Replace(printDataTemplate, ((char)short.Parse(hex, System.Globalization.NumberStyles.AllowHexSpecifier)).ToString());
+                    printDataTemplate = printDataTemplate.Replace(m.Value, ((char)short.Parse(hex, System.Globalization.NumberStyles.AllowHexSpecifier)).ToString());
                 }
             }
 
             // Matches one <if[expr]> tag per pass. The first <endif> after it closes the block, so
             // blocks cannot nest, and a tag with no <endif> makes Substring throw.
-            Regex ifRegex = new Regex(@"\<if\[(.*)\]\>");
+            Regex ifRegex = new Regex(@"\<if\[(.*?)\]\>");
 
             Match mif = null;
             string matchLine;
@@ -562,8 +564,8 @@ namespace ZenroLin.Mobile.Controls
                 // cut.
                 if (with.Length < endLine && withTail.Length > replace.Length)
                 {
-                    tail = tail.Remove(0, whiteSpacesAfter);
-                    if (whiteSpacesAfter < withTail.Length)
+                    tail = tail.Remove(0, Math.Min(whiteSpacesAfter, withTail.Length - replace.Length));
+                    if (replace.Length + whiteSpacesAfter < withTail.Length)
                     {
                         withTail = withTail.Substring(0, replace.Length + whiteSpacesAfter);
                     }

@@ -141,10 +141,10 @@ namespace ZenroLin.Tests
             string output = Path.GetTempFileName();
             File.WriteAllText(template,
                 "Customer: {CustomerName} ({Driver})\r\n" +
-                "{ProductLines|[ProductCode] [QuantityAddressed]}\r\n" +
+                "{ProductLines|[ProductCode]     [QuantityAddressed]}\r\n" +
                 "<if[FirstDocument]>Original<endif>\r\n" +
                 "<if[LastDocument]>Last page<endif>\r\n" +
-                "{HEX|41}");
+                "{HEX|41}{HEX|42}");
             Environment.SetEnvironmentVariable("ZENROLIN_PRINTER_OUTPUT", output);
             using (TestHost.Setting("LockToPrinter", "FilePrinter")) // else a printer is chosen in a dialog
             {
@@ -152,7 +152,7 @@ namespace ZenroLin.Tests
                 {
                     CustomerName = "Acme Retail", FirstDocument = true, CustomData = new Dictionary<string, object> { { "Driver", "Thabo" } },
                 };
-                var lines = new[] { "PARCEL-S", "PARCEL-L", "BOX" }.Zip(new double[] { 2, 0, 1 },
+                var lines = new[] { "PARCEL-S", "PARCEL-L", "PARCEL-XXLARGE" }.Zip(new double[] { 2, 0, 1 },
                     (code, quantity) => new PrintHelper.PrintProductLine { ProductCode = code, QuantityAddressed = quantity }).ToArray();
 
                 Assert.True(PrintHelper.Print(vars, lines, @".\DeliveryNote.txt", false));
@@ -163,12 +163,14 @@ namespace ZenroLin.Tests
             File.Delete(template);
             Assert.Equal("Customer: Acme Retail    (Thabo   )", printed[0]);
             Assert.Equal(new[] { "PARCEL-S", "2" }, printed[1].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
-            Assert.Equal(new[] { "BOX", "1" }, printed[2].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
+            // a code longer than its tag eats into the padding, so the quantities stay in one column
+            Assert.Equal(new[] { "PARCEL-XXLARGE", "1" }, printed[2].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
+            Assert.Equal(printed[1].IndexOf('2'), printed[2].IndexOf('1'));
             Assert.Matches("^=+$", printed[3]);
             Assert.Equal(new[] { "Totals", "3" }, printed[4].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
             Assert.Equal("Original", printed[5]);
             Assert.Equal("", printed[6]);
-            Assert.Equal("A", printed[7].TrimEnd());
+            Assert.Equal("AB", printed[7].TrimEnd());
         }
     }
 }
