@@ -238,9 +238,9 @@ namespace ZenroLin.Mobile.Controls
         {
             if (lstvMessages.SelectedIndices.Count > 0)
             {
-                // Shows the column text, which is capped at 800 characters, rather than the full
-                // Tag.
-                ZenroLin.Mobile.Core.MessageBox.Show(lstvMessages.Items[lstvMessages.SelectedIndices[0]].SubItems[1].Text,
+                // Shows the full text kept in Tag, rather than the column text, which is capped at
+                // 800 characters.
+                ZenroLin.Mobile.Core.MessageBox.Show((string)lstvMessages.Items[lstvMessages.SelectedIndices[0]].Tag,
                     "Server Message", MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
             }
         }
