@@ -277,7 +277,8 @@ namespace ZenroLin.Mobile.Controls
                 else
                 {
                     // Unchecking a row that has no reason selects it and opens the edit panel so a
-                    // reason can be chosen. A row that already has a reason is left as it is.
+                    // reason can be chosen. A row that already has a reason keeps it.
+                    lstProducts.Items[e.Index].BackColor = EndorsedColor;
                     if (string.IsNullOrEmpty(lstProducts.Items[e.Index].SubItems[1].Text))
                     {
                         lstProducts.Items[e.Index].Selected = true;
