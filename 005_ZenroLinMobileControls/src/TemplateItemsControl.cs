@@ -110,10 +110,13 @@ namespace ZenroLin.Mobile.Controls
         private void wic_DoubleClick(object sender, EventArgs e)
         {
             // A double click first selects the item through the click handler, then creates from
-            // it.
+            // it unless the click handler already did so.
             this.wic_Click(sender, e);
 
-            this.CreateAndDoItems();
+            if (!ZenroLin.Mobile.Configuration.AppConfig.WorkItemListSingleClick)
+            {
+                this.CreateAndDoItems();
+            }
         }
 
         /// <summary>
