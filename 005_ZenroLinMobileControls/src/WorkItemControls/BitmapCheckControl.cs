@@ -164,8 +164,15 @@ namespace ZenroLin.Mobile.Controls.WorkItemControls
             {
                 e.Graphics.Clear(BackColor);
             }
-            // Only checkable points are redrawn; points added through the empty-list rule are not
-            // painted again here.
+            // Checked points outside the checkable list, such as those added through the
+            // empty-list rule, are drawn, then the checkable points are redrawn.
+            foreach (Point p in CheckedPoint)
+            {
+                if (!CheckablePoints.Contains(p))
+                {
+                    e.Graphics.DrawImage(checkedImage, p.X, p.Y);
+                }
+            }
             foreach (Point p in CheckablePoints)
             {
                 if (CheckedPoint.Contains(p))
