@@ -121,6 +121,7 @@ namespace ZenroLin.Mobile.Controls.WorkItemControls {
                         file = StyleManager.GetFile(resource);
                     }
                     if(!string.IsNullOrEmpty(file)) {
+                        text = null;
                         LoadImage(StyleManager.GetFileStream(resource));
                         FileName = file;
                     }
@@ -145,6 +146,7 @@ namespace ZenroLin.Mobile.Controls.WorkItemControls {
                                 if(Mode == CaptureMode.Still) {
                                     if(cameraCaptureDialog.FileName!=null) {
                                         pcbPhoto.Image = new Bitmap(cameraCaptureDialog.FileName);
+                                        text = null;
                                         FileName = cameraCaptureDialog.FileName;
                                         // Encodes at capture time. Without this option, the Text
                                         // getter encodes on first read, and only while text is
