@@ -129,6 +129,7 @@ namespace ZenroLin.Mobile.Controls.WorkItemControls
                         StyleConfig.PlaySound("DoneScanningAlert", true);
                         photoFileName = e.FileName;
                         LoadImage(e.Image);
+                        this.text = Convert.ToBase64String(e.Image);
                         SetStatus("Done.");
                     }
                     else
