@@ -274,7 +274,7 @@ namespace ZenroLin.Mobile.Controls.WorkItemControls
         /// </summary>
         public bool HasValue
         {
-            get { return drawArea1.Points.Count > 0; }
+            get { return drawArea1.Points.Any(stroke => stroke.Count > 0); }
         }
 
         public string RequiredMessage { get; set; }
