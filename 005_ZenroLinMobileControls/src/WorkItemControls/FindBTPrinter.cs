@@ -17,8 +17,8 @@ namespace ZenroLin.Mobile.Controls.WorkItemControls
     public partial class FindBTPrinter : UserControl, IRemoveHandlers, IWorkItemMainControl
     {
         /// <summary>
-        /// Set when each search starts; the discovery loop runs until 10 seconds have passed since
-        /// this moment.
+        /// Set when each search starts; the discovery loop runs until a printer is found or 10
+        /// seconds have passed since this moment.
         /// </summary>
         DateTime startSearching = DateTime.MinValue;
 
@@ -70,11 +70,10 @@ namespace ZenroLin.Mobile.Controls.WorkItemControls
                 {
                     using (BluetoothClient bc = new BluetoothClient())
                     {
-                        // The loop has no break on success, so it keeps scanning and re-pairing
-                        // until 10 seconds have passed, even after done is set. Each
+                        // The loop stops once done is set, or after 10 seconds have passed. Each
                         // DiscoverDevices call can take a while, so one pass can overrun the
                         // limit.
-                        while ((DateTimeUtil.DateTimeUtcNow - startSearching).TotalSeconds <= 10)
+                        while (!done && (DateTimeUtil.DateTimeUtcNow - startSearching).TotalSeconds <= 10)
                         {
                             ClearList();
 
