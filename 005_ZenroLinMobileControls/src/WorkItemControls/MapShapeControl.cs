@@ -12,6 +12,7 @@ using Microsoft.WindowsMobile.Forms;
 using System.Data.Common;
 using ZenroLin.Mobile.Core;
 using System.Drawing.Drawing2D;
+using System.Globalization;
 using Point = SharpMap.Geometries.Point;
 using ZenroLin.Mobile.Devices.GPS;
 using ZenroLin.Mobile.Configuration;
@@ -102,7 +103,7 @@ namespace ZenroLin.Mobile.Controls.WorkItemControls
         }
 
         /// <summary>
-        /// Text is "longitude,latitude", longitude first. The setter parses with the current
+        /// Text is "longitude,latitude", longitude first. The setter parses with the invariant
         /// culture. Fewer than two parts throws, and extra parts are ignored.
         /// </summary>
         public override string Text
@@ -115,14 +116,14 @@ namespace ZenroLin.Mobile.Controls.WorkItemControls
             set
             {
                 this.text = value;
-                this.lastLocation = new MapShapeImageControl.Point() { Longitude = Convert.ToDouble(this.text.Split(',')[0]), Latitude = Convert.ToDouble(text.Split(',')[1]) };
+                this.lastLocation = new MapShapeImageControl.Point() { Longitude = Convert.ToDouble(this.text.Split(',')[0], CultureInfo.InvariantCulture), Latitude = Convert.ToDouble(text.Split(',')[1], CultureInfo.InvariantCulture) };
             }
 
         }
 
         public override string ToString()
         {
-            return this.lastLocation.Longitude + "," + this.lastLocation.Latitude;
+            return this.lastLocation.Longitude.ToString(CultureInfo.InvariantCulture) + "," + this.lastLocation.Latitude.ToString(CultureInfo.InvariantCulture);
         }
 
         internal void SetDirty()
