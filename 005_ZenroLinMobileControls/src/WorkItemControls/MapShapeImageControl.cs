@@ -122,6 +122,8 @@ namespace ZenroLin.Mobile.Controls.WorkItemControls
                 if (dX > 5 || dY > 5)
                 {
                     this.Move(dX, dY);
+                    dX = 0;
+                    dY = 0;
                     // The reference point moves forward only after a move, so small steps add up
                     // until they pass the threshold.
                     lastMouse = new System.Nullable<System.Drawing.Point>(new System.Drawing.Point(e.X, e.Y));
@@ -374,7 +376,7 @@ namespace ZenroLin.Mobile.Controls.WorkItemControls
                 }
                 DataRow[] foundRows;
                 // don't need a SQL Server statement
-                foundRows = ds.Tables[0].Select("trim(1) = '" + description.Trim().Replace("'", "''") + "'");
+                foundRows = ds.Tables[0].Select("trim([" + ds.Tables[0].Columns[1].ColumnName.Replace("]", "\\]") + "]) = '" + description.Trim().Replace("'", "''") + "'");
                 if (foundRows.Length > 0)
                 {
                     SharpMap.Geometries.Geometry g = ((FeatureDataRow)foundRows[0]).Geometry;
