@@ -27,7 +27,7 @@ namespace ZenroLin.Mobile.Controls.WorkItemControls
             set
             {
                 destination = value;
-                DestinationDisplay = string.Format("Destination: {0}", destination);
+                DestinationDisplay = destination;
             }
         }
 
