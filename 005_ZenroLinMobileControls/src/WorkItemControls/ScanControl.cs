@@ -116,7 +116,7 @@ namespace ZenroLin.Mobile.Controls.WorkItemControls
 
         private void txtScanTextBox_KeyUp(object sender, KeyEventArgs e)
         {
-            if (e.KeyCode == Keys.Enter)
+            if (e.KeyCode == Keys.Enter && txtScanTextBox.Text.Length > 0)
                 Scanned();
         }
 
