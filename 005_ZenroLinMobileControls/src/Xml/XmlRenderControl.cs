@@ -154,7 +154,7 @@ namespace ZenroLin.Mobile.Controls.Xml
         }
 
         /// <summary>
-        /// Unlike Clear, a DateTimePicker gets default(DateTime) here, and changes and the dirty
+        /// Unlike Clear, a DateTimePicker gets its MinDate here, and changes and the dirty
         /// flag are reset.
         /// </summary>
         public void ResetValues()
@@ -165,6 +165,8 @@ namespace ZenroLin.Mobile.Controls.Xml
 
                 foreach (Control cntrl in this.Controls)
                 {
+                    if (cntrl is Label) { continue; }
+
                     if (cntrl is IMultiValueControl)
                     {
                         throw new NotImplementedException();
@@ -188,7 +190,7 @@ namespace ZenroLin.Mobile.Controls.Xml
                     }
                     else if (cntrl is DateTimePicker)
                     {
-                        ((DateTimePicker)cntrl).Value = default(DateTime);
+                        ((DateTimePicker)cntrl).Value = ((DateTimePicker)cntrl).MinDate;
                     }
                     else if (cntrl is NullableDateTimePicker)
                     { 
@@ -220,14 +222,15 @@ namespace ZenroLin.Mobile.Controls.Xml
                 Type type = typeof(object);
                 // The type of each attribute comes from a companion attribute named
                 // "_<name>_Type", as written by GetValuesXml. Without that attribute the value is
-                // converted with type object.
+                // converted with type object. An empty type name, written for a null value, gives
+                // null.
                 var typeAttrib = xml.Attributes("_" + attrib.Name.LocalName + "_Type").FirstOrDefault();
                 if (typeAttrib != null)
                 {
                     type = Type.GetType(typeAttrib.Value);
                 }
 
-                values.Add(attrib.Name.LocalName, CoreConvert.ChangeType(attrib.Value, type));
+                values.Add(attrib.Name.LocalName, type == null ? null : CoreConvert.ChangeType(attrib.Value, type));
             }
 
             Values = values;
@@ -241,7 +244,7 @@ namespace ZenroLin.Mobile.Controls.Xml
         public XElement GetValuesXml()
         {
             return new XElement("Values", 
-                this.Values.Select(p => new XAttribute(p.Key, p.Value))
+                this.Values.Select(p => new XAttribute(p.Key, p.Value ?? ""))
                 .Union(
                     this.Values.Select(p => new XAttribute("_" + p.Key + "_Type", (p.Value == null ? "" : p.Value.GetType().FullName)) 
                     )
@@ -392,6 +395,7 @@ namespace ZenroLin.Mobile.Controls.Xml
 	    {
             InitializeComponent();
             Init(tableName);
+            this.getSavedControlValueAction = new Action(GetSavedControlValues);
         }
 
         /// <summary>
@@ -814,7 +818,7 @@ namespace ZenroLin.Mobile.Controls.Xml
                                 else
                                 {
                                     ZenroLin.Mobile.Core.MessageBox.Show(ti.RequiredMessage, "Required", MessageBoxButtons.OK,
-                                        MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, ParentWorkItem.UIOwner as Form, 30);
+                                        MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, ParentWorkItem == null ? null : ParentWorkItem.UIOwner as Form, 30);
                                 } 
 
                                 return false;
