@@ -176,7 +176,10 @@ namespace ZenroLin.Mobile.Controls
 
 				// The style applies only when MappingName equals the bound table's TableName.
 				this.dataGridTableStyle1.MappingName = this.DataTable.TableName;
-				this.dataGrid1.TableStyles.Add(this.dataGridTableStyle1);
+				if (!this.dataGrid1.TableStyles.Contains(this.dataGridTableStyle1))
+				{
+					this.dataGrid1.TableStyles.Add(this.dataGridTableStyle1);
+				}
 				// Columns are rebuilt from the XML on each load.
 				this.dataGridTableStyle1.GridColumnStyles.Clear();
 
@@ -287,7 +290,7 @@ namespace ZenroLin.Mobile.Controls
 				{
 					tableWorkItem.NewRow();
 					// This selects the new row only when NewRow appends it to DataTable.
-					this.dataGrid1.CurrentRowIndex = this.DataTable.Rows.Count - 1;
+					this.dataGrid1.CurrentRowIndex = this.DataTable.DefaultView.Count - 1;
 				}
 			}
 			catch (Exception x)
@@ -319,7 +322,7 @@ namespace ZenroLin.Mobile.Controls
 			{
 				// A row added since the last AcceptChanges is removed. Any other row stays in the
 				// table marked Deleted.
-				this.DataTable.Rows[this.dataGrid1.CurrentRowIndex].Delete();
+				this.DataTable.DefaultView[this.dataGrid1.CurrentRowIndex].Delete();
 				this.EnsureDeleteButton();
 			}
 			catch (Exception x)
