@@ -193,7 +193,8 @@ namespace ZenroLin.Mobile.Controls
 
         private void mnuClose_Click(object sender, EventArgs e)
         {
-            DialogResult = System.Windows.Forms.DialogResult.None;
+            DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            this.Hide();
         }
 
         private void InitDisplay()
