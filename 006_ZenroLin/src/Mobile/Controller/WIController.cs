@@ -1013,6 +1013,11 @@ namespace ZenroLin.Mobile.Controller
                             }
                         }
                     }
+                    else
+                    {
+                        currentWorkItem = null;
+                        break;
+                    }
 					// The cache is cleared so the next pass loads the item now at this index.
 					currentWorkItem = null;
 				}
