@@ -251,7 +251,7 @@ namespace ZenroLin.Mobile.Controller
 				{
 					string wiType = DataAccess.ExecuteScalar<string>(String.Format(QueryHelper.WorkItem_Select_WorkItemType,
 						CurrentWorkItemData.WorkItemGuid));
-					if (WorkItemProvider.Lookup.ContainsKey(wiType))
+					if (!string.IsNullOrEmpty(wiType) && WorkItemProvider.Lookup.ContainsKey(wiType))
                         currentWIType = WorkItemProvider.Lookup[wiType];
 					else
 						currentWIType = new WIType();
@@ -306,6 +306,7 @@ namespace ZenroLin.Mobile.Controller
                     _currentWorkItemDataIndexChanging(this, new WorkItemsDataIndexEventArgs(currentWorkItemDataIndex));
 
                 currentWorkItemDataIndex = index+ automaticCounter;
+                currentWIType = null;
 
                 if (_currentWorkItemDataIndexChanged != null && this.SuppressCurrentWorkItemDataIndexEvents == false)
                     _currentWorkItemDataIndexChanged(this, new WorkItemsDataIndexEventArgs(currentWorkItemDataIndex));
@@ -320,7 +321,7 @@ namespace ZenroLin.Mobile.Controller
             if (CurrentWorkItemDataIndex == 0)
                 return null;
 
-            CurrentWorkItemDataIndex -= 1;
+            SetCurrentWorkItemDataIndex(CurrentWorkItemDataIndex - 1, 0);
 
             return CurrentWorkItemData;
         }
@@ -330,7 +331,7 @@ namespace ZenroLin.Mobile.Controller
             if (CurrentWorkItemDataIndex == this.WorkItems.Count - 1)
                 return null;
 
-            CurrentWorkItemDataIndex += 1;
+            SetCurrentWorkItemDataIndex(CurrentWorkItemDataIndex + 1, 0);
 
             return CurrentWorkItemData;
         }
@@ -353,7 +354,7 @@ namespace ZenroLin.Mobile.Controller
 
         public WorkItemsData Down(string filter)
         {
-            if (HasChildren(filter) == false && CurrentWIType.ManualComplete == false)
+            if (HasChildren(filter) == false && (CurrentWIType == null || CurrentWIType.ManualComplete == false))
                 return null;
             
             WorkItemsData wis = new WorkItemsData(QueryHelper.WorkItems_Select_Child_WorkItemData.Replace("{ParentWorkItemGuid}",
