@@ -103,13 +103,13 @@ namespace ZenroLin.Mobile.Controls
         {
             base.OnKeyDown(e);
 
-            // Enter and Escape both give OK only when ControlBox is on, and neither sets
+            // Enter and Escape both give Cancel only when ControlBox is on, and neither sets
             // SelectedItemValue.
             if (ControlBox == true)
             {
                 if (e.KeyCode == Keys.Enter || e.KeyCode == Keys.Escape)
                 {
-                    this.DialogResult = DialogResult.OK;
+                    this.DialogResult = DialogResult.Cancel;
                 }
             }
         }
