@@ -115,9 +115,10 @@ namespace ZenroLin.Mobile.Core
                     LED.LEDOff(LEDIndex);
                 }
 
-                // Only the instance flag is reset; runningAlert still refers to this alert until
-                // StopActiveAlert, blocking new alerts.
+                // Reset the instance flag and release runningAlert if it still refers to this
+                // alert, so new alerts can start.
                 this.running = false;
+                Interlocked.CompareExchange(ref runningAlert, null, this);
             }
             catch (Exception ex)
             {
