@@ -250,6 +250,8 @@ namespace ZenroLin.Tests
                 Assert.Equal(driver2, GlobalData.CurrentUser.UserGuid);
                 // the hand-over reached the server: the item is the relief driver's
                 Assert.Equal(driver2, new Guid(TestHost.ServerStore("SELECT UserGuid FROM WorkItems WHERE WorkItemGuid = @p0", Item(55).ToString()).ToString()));
+                // and so is the trip itself, the root of the hand-over
+                Assert.Equal(driver2, new Guid(TestHost.ServerStore("SELECT UserGuid FROM WorkItems WHERE WorkItemGuid = @p0", trip.ToString()).ToString()));
             }
             finally
             {

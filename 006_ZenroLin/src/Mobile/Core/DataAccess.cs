@@ -151,7 +151,7 @@ namespace ZenroLin.Mobile.Core
                 {
                     while (deleting && !ApplicationExitHandler.AppExiting)
                     {
-                        Thread.Sleep(500);
+                        Monitor.Wait(syncLock, 500);
                     }
                     conn = new SqlCeConnection(AppConfig.LocalConnectionString);
                     connections[key] = conn;
@@ -169,8 +169,11 @@ namespace ZenroLin.Mobile.Core
 
         public static void FlushConnection()
         {
-            SqlCeConnection conn = Connection;
-            FlushConnection(ref conn, ConnectionKey);
+            lock (syncLock)
+            {
+                SqlCeConnection conn = Connection;
+                FlushConnection(ref conn, ConnectionKey);
+            }
         }
 
         private static void FlushConnection(ref SqlCeConnection conn, string key)
@@ -305,9 +308,9 @@ namespace ZenroLin.Mobile.Core
                             result.Add(row);
                         }
                     }
-                    catch (Exception e)
+                    catch
                     {
-                        ExceptionHandling.HandleException(e, commandText);
+                        throw;
                     }
                     finally
                     {
@@ -911,16 +914,16 @@ namespace ZenroLin.Mobile.Core
 
         public static int GetNextOrderIndex(bool prepend, Guid? parentWorkItemGuid)
         {
-            int min;
+            int orderIndex;
             if (parentWorkItemGuid == null)
             {
-                min = ExecuteScalar<int>(@"SELECT min(OrderIndex) FROM WorkItems WHERE ParentWorkItemGuid IS NULL");
+                orderIndex = ExecuteScalar<int>((prepend ? "SELECT min" : "SELECT max") + @"(OrderIndex) FROM WorkItems WHERE ParentWorkItemGuid IS NULL");
             }
             else
             {
-                min = ExecuteScalarParams<int>(@"SELECT min(OrderIndex) FROM WorkItems WHERE ParentWorkItemGuid = @ParentWorkItemGuid", new SqlCeParameter("ParentWorkItemGuid", parentWorkItemGuid.Value));
+                orderIndex = ExecuteScalarParams<int>((prepend ? "SELECT min" : "SELECT max") + @"(OrderIndex) FROM WorkItems WHERE ParentWorkItemGuid = @ParentWorkItemGuid", new SqlCeParameter("ParentWorkItemGuid", parentWorkItemGuid.Value));
             }
-            return prepend ? min - 5 : min + 5;
+            return prepend ? orderIndex - 5 : orderIndex + 5;
         }
 
         /// <summary>
@@ -1414,7 +1417,7 @@ namespace ZenroLin.Mobile.Core
 
             Guid[] relatedWorkItems = null;
             if(rootWorkItemGuid!=Guid.Empty){
-                relatedWorkItems = DataAccess.GetWorkitemTree(rootWorkItemGuid);
+                relatedWorkItems = new Guid[] { rootWorkItemGuid }.Concat(DataAccess.GetWorkitemTree(rootWorkItemGuid)).ToArray();
             }
             else{
                 relatedWorkItems = DataAccess.GetWorkitemsByUser(GlobalData.CurrentUser.UserGuid);
