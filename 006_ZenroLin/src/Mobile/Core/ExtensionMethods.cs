@@ -358,8 +358,8 @@ namespace ZenroLin.Mobile.Core
 
         public static void ClearSelection(this ListView listview)
         {
-            // Deselecting an item changes SelectedIndices during enumeration.
-            foreach (int i in listview.SelectedIndices)
+            // The indices are copied first, as deselecting an item changes SelectedIndices.
+            foreach (int i in listview.SelectedIndices.ToEnumarable().ToList())
                 listview.Items[i].Selected = false;
         }
 
