@@ -214,7 +214,7 @@ namespace ZenroLin.Mobile.Core.Push
 
         private void Run()
         {
-            while(Running && !ApplicationExitHandler.AppExiting)
+            while(Running && lThread == Thread.CurrentThread && !ApplicationExitHandler.AppExiting)
             {
                 try
                 {
@@ -245,7 +245,7 @@ namespace ZenroLin.Mobile.Core.Push
                             while(!GlobalData.LoginProcessComplete && !ApplicationExitHandler.AppExiting)
                                 Thread.Sleep(50);
                             
-                            if (!Running)
+                            if (!Running || lThread != Thread.CurrentThread)
                                 break;
 
                             //kick of the gps tracking, if its required
@@ -279,7 +279,7 @@ namespace ZenroLin.Mobile.Core.Push
                                     ProcessSocket();
                                 }
 
-                                if (!Running)
+                                if (!Running || lThread != Thread.CurrentThread)
                                     break;
 
                                 ProcessClientSyncQueue();
@@ -289,7 +289,7 @@ namespace ZenroLin.Mobile.Core.Push
                             }
                             catch (Exception)
                             {
-                                if (!Running)
+                                if (!Running || lThread != Thread.CurrentThread)
                                     break;
 
                                 //something went wrong at this point, shut down the connection, build it again and then rebill the notification service
@@ -416,7 +416,10 @@ namespace ZenroLin.Mobile.Core.Push
 
                     if (Current.LastStartFullSync != DateTime.MinValue)
                     {
-                        lastSyncMS = Convert.ToInt32((Current.LastStartFullSync - DateTime.UtcNow.Date).TotalMilliseconds);
+                        double syncMS = (Current.LastStartFullSync - DateTime.UtcNow.Date).TotalMilliseconds;
+
+                        if (syncMS > 0 && syncMS <= Int32.MaxValue)
+                            lastSyncMS = Convert.ToInt32(syncMS);
                     }
 
 
@@ -454,8 +457,8 @@ namespace ZenroLin.Mobile.Core.Push
             //not done anything for a while, do a quick sync to keep the client database up to date...
             if (!isSyncThreadRunning && !ClientSyncAgent.IsSyncing && serverSyncQueue.Count > 0)
             {
-                if (startSyncDelay == null || (startSyncDelay != null && AppConfig.DelaySyncTimeout > 0 &&
-                    (DateTime.UtcNow - startSyncDelay.Value).TotalMinutes > AppConfig.DelaySyncTimeout))
+                if (startSyncDelay == null || (AppConfig.DelaySyncTimeout > 0 &&
+                    (DateTime.UtcNow - startSyncDelay.Value).TotalMinutes <= AppConfig.DelaySyncTimeout))
                 {
                     if (AppConfig.MonitorCPUAndDelaySync && CPUUsage.Current.LastCPUPercentage >= AppConfig.DelaySyncAtCPUPercentage)
                     {
@@ -590,8 +593,8 @@ namespace ZenroLin.Mobile.Core.Push
 
             if (queueSyncTime.TotalMilliseconds >= AppConfig.ClientSyncFrequency)
             {
-                if (startSyncDelay == null || (startSyncDelay != null && AppConfig.DelaySyncTimeout > 0 &&
-                    (DateTime.UtcNow - startSyncDelay.Value).TotalMinutes > AppConfig.DelaySyncTimeout))
+                if (startSyncDelay == null || (AppConfig.DelaySyncTimeout > 0 &&
+                    (DateTime.UtcNow - startSyncDelay.Value).TotalMinutes <= AppConfig.DelaySyncTimeout))
                 {
                     if (AppConfig.MonitorCPUAndDelaySync && CPUUsage.Current.LastCPUPercentage >= AppConfig.DelaySyncAtCPUPercentage)
                     {
