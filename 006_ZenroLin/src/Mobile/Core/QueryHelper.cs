@@ -1363,7 +1363,7 @@ namespace ZenroLin.Mobile.Core
         {
             foreach (object[] childGuid in DataAccess.ExecuteObjectArrayList(string.Format(@"SELECT WorkItemGuid FROM WorkItems WHERE ParentWorkItemGuid = '{0}'", workItemGuid)))
             {
-                DeleteSingleWorkItem((Guid)childGuid[0]);
+                DeleteSingleWorkItemRecursive((Guid)childGuid[0]);
             }
             DataAccess.ExecuteNonQuery(string.Format(@"DELETE FROM WorkItems WHERE WorkItemGuid = '{0}'", workItemGuid)); 
         }
