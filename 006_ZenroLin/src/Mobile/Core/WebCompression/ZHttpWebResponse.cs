@@ -70,7 +70,7 @@ namespace ZenroLin.Mobile.Core.WebCompression
                     // properties cannot change once the request is sent.
                     web.KeepAlive = false;
                     web.ProtocolVersion = HttpVersion.Version11;
-                    web.SendChunked = true;
+                    web.SendChunked = false;
                     web.Proxy = null;
                 }
 
