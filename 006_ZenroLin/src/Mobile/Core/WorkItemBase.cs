@@ -384,6 +384,7 @@ namespace ZenroLin.Mobile.Core
         public virtual bool Reject(bool confirm)
         {
             bool result = false;
+            bool authorised = false;
 
             try
             {
@@ -427,17 +428,18 @@ namespace ZenroLin.Mobile.Core
                         if (wirli.ShowDialog() == DialogResult.OK)
                         {
                             RejectReason = wirli.RejectCode;
+                            authorised = !RejectWithAuthorization || SupervisorAuthorised();
 
                             // A customer visit records the chosen reason code as its status code
                             // on its CustomerVisits row.
-                            if (WorkItemSystemType == enumWorkItemSystemTypes.CustomerVisit)
+                            if (authorised && WorkItemSystemType == enumWorkItemSystemTypes.CustomerVisit)
                             {
                                 List<KeyValuePair<string, object>> lkvp = new List<KeyValuePair<string, object>>();
                                 lkvp.Add("CustomerVisitStatusCode".ToKeyValuePair(RejectReason));
 
                                 DataAccess.Update(lkvp, "CustomerVisits", "WorkItemGuid".ToKeyValuePair(this.WorkItemGuid));
                             }
-                            else if (WorkItemSystemType == enumWorkItemSystemTypes.Collection)
+                            else if (authorised && WorkItemSystemType == enumWorkItemSystemTypes.Collection)
                             {
                                 // For a collection, the linked delivery work item is found through
                                 // the vehicle recovery and marked Rejected with the completion
@@ -461,11 +463,12 @@ namespace ZenroLin.Mobile.Core
                                     new SqlCeParameter("WorkItemStatusID", (int)enumWorkItemStatusses.Rejected));
                             }
 
-                            result = true;
+                            result = authorised;
 
-                            // The reject code also replaces Data, overwriting whatever data the
-                            // item held.
-                            this.Data = wirli.RejectCode;
+                            // Once authorised, the reject code also replaces Data, overwriting
+                            // whatever data the item held.
+                            if (authorised)
+                                this.Data = wirli.RejectCode;
                         }
                     }
                     else
@@ -487,7 +490,7 @@ namespace ZenroLin.Mobile.Core
 
                 if (result)
                 {
-                    if (RejectWithAuthorization)
+                    if (RejectWithAuthorization && !authorised)
                     {
                         // The supervisor form is created by name through reflection, so renaming
                         // that type or assembly breaks this only at run time.
@@ -528,9 +531,11 @@ namespace ZenroLin.Mobile.Core
                     }
 
                     
-                    // The reject template runs whenever the user confirmed, even if supervisor
-                    // authorisation then failed.
-                    DoRejectWorkItemTemplateGuid();
+                    // The reject template runs only once the rejection has been authorised.
+                    if (result)
+                    {
+                        DoRejectWorkItemTemplateGuid();
+                    }
                 }
             }
             catch (Exception ex)
@@ -538,6 +543,13 @@ namespace ZenroLin.Mobile.Core
                 ExceptionHandling.HandleException(ex);
             }
             return result;
+        }
+
+        private bool SupervisorAuthorised()
+        {
+            System.Reflection.Assembly auth = System.Reflection.Assembly.Load("ZenroLin.Mobile.Controls");
+            Form frm = (Form)auth.GetType("ZenroLin.Mobile.Controls.SupervisorAuthorization").Assembly.CreateInstance("ZenroLin.Mobile.Controls.SupervisorAuthorization");
+            return frm.ShowDialog() == DialogResult.OK;
         }
 
         protected virtual void DoRejectWorkItemTemplateGuid()
