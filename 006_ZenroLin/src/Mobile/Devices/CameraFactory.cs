@@ -55,7 +55,7 @@ namespace ZenroLin.Mobile.Devices
                         // null.
                         type = lib.GetType(AppConfig.ScannerProviderType, true);
                     }
-                    else
+                    if (type == null || !typeof(ICameraProvider).IsAssignableFrom(type))
                     {
                         // Takes the first type assignable to ICameraProvider in whatever order
                         // GetTypes returns them, so an assembly with several providers should name
