@@ -38,7 +38,7 @@ namespace ZenroLin.Shared.Exceptions
                     sb.AppendFormat("UserGuid:{0}{1}", ((ZenroLinException)exception).UserId, Environment.NewLine);
                 }
 
-                String extraInfo = ZenroLin.Exceptions.ExceptionHelper.VersionSpecificFormatException(ex);
+                String extraInfo = ZenroLin.Exceptions.ExceptionHelper.VersionSpecificFormatException(exception);
                 if (String.IsNullOrEmpty(extraInfo))
                     sb.AppendLine(exception.Message);
                 else
