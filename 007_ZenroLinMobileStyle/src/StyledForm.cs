@@ -18,6 +18,7 @@ namespace ZenroLin.Mobile.Style
         bool? isDesignTime = null;
         private bool closing;
         private bool TopMostOverride { get; set; }
+        private bool topMostSet;
         private Timer loadTimer;
         private internalMessageWindow mw;
         private MainMenu lMenu;
@@ -156,7 +157,7 @@ namespace ZenroLin.Mobile.Style
                 WindowState = FormWindowState.Maximized;
                 ControlBox = false;
                 // Stays off the top-most layer if SetTopMost was last called with false.
-                TopMost = !TopMostOverride;
+                TopMost = !topMostSet || TopMostOverride;
             }
             else
             {
@@ -174,6 +175,7 @@ namespace ZenroLin.Mobile.Style
             // After dispose, both the override and TopMost are left unchanged.
             if (IsDisposed == false)
             {
+                this.topMostSet = true;
                 this.TopMostOverride = kiosk;
                 TopMost = kiosk;
             }
@@ -499,7 +501,7 @@ namespace ZenroLin.Mobile.Style
         public static void CloseAll()
         {
             // Forms whose type is named LoginForm stay open; the match is on the simple name only.
-            forms.Where(t => t != null && t.GetType().Name != "LoginForm").ForEach(f => f.Close());
+            forms.Where(t => t != null && t.GetType().Name != "LoginForm").ToList().ForEach(f => f.Close());
         }
         #endregion
 
