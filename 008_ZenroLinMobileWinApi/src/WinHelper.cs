@@ -80,8 +80,10 @@ namespace ZenroLin.Mobile.WinApi { public static class WinHelper {
 				using (Graphics gd = Graphics.FromHdc(desktop))
 				using (Graphics gs = Graphics.FromImage(BmpScreenshot)) {
 					// The source offset is rect.Left and rect.Top, so the area is copied to (0,0)
-					// of the bitmap. The bitmap's HDC is never released here.
-					Functions.BitBlt(gs.GetHdc(), 0, 0, rect.Width, rect.Height, desktop, rect.Left, rect.Top, SRCCOPY);
+					// of the bitmap. The bitmap's HDC is released after the copy.
+					IntPtr hdc = gs.GetHdc();
+					try { Functions.BitBlt(hdc, 0, 0, rect.Width, rect.Height, desktop, rect.Left, rect.Top, SRCCOPY); }
+					finally { gs.ReleaseHdc(hdc); }
 				}
 				return BmpScreenshot;
 			}
