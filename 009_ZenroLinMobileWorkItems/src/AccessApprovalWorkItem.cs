@@ -274,6 +274,7 @@ namespace ZenroLin.Mobile.WorkItems
             }
             catch (Exception ex)
             {
+                timer.Enabled = false;
                 ExceptionHandling.HandleException(ex);
                 this.SetStatus(false, "Error");
                 return;
@@ -308,6 +309,7 @@ namespace ZenroLin.Mobile.WorkItems
                     {
                         continue;
                     }
+                    timer.Enabled = false;
                 }
                 break;
             }
@@ -367,7 +369,9 @@ namespace ZenroLin.Mobile.WorkItems
             }
             catch (Exception ex)
             {
+                timer.Enabled = false;
                 ExceptionHandling.HandleException(ex);
+                this.SetStatus(false, "Error");
             }
         }
 
