@@ -161,8 +161,8 @@ namespace ZenroLin.Mobile.WorkItems
                 // silently.
                 if (!string.IsNullOrEmpty(txtScanner.Text) && txtScanner.Text != lastServiceCode && txtScanner.Text.Length == 5)
                 {
-                    // The code is recorded before the call, so a failed or timed-out lookup of the
-                    // same code is not resent.
+                    // The code is recorded before the call, so the same code is not resent unless
+                    // its lookup timed out or failed to send.
                     lastServiceCode = txtScanner.Text;
 
                     Cursor.Current = Cursors.WaitCursor;
@@ -263,6 +263,13 @@ namespace ZenroLin.Mobile.WorkItems
         protected void TimeOut()
         {
             this.SetStatus(false, "Timeout");
+            lastServiceCode = "";
+            Cursor.Current = Cursors.Default;
+            if (txtScanner != null && !txtScanner.IsDisposed)
+            {
+                txtScanner.Enabled = true;
+                txtScanner.TryFocus();
+            }
         }
 
         /// <summary>
