@@ -72,15 +72,15 @@ namespace ZenroLin.Mobile.WorkItems {
         EnsureInsertAndUpdate();
 
         foreach (CheckBoxListItem item in lookupCheckboxes.Items) {
-          // Rows already stored are updated only when their state changed; every other row is
-          // inserted when its effective checked value is true.
+          // Rows already stored are updated only when their state changed; rows not yet stored are
+          // inserted when their effective checked value is true.
           if (item.HasDbValue && item.Checked != item.DbChecked) {
             //update
             ZenroLin.Mobile.Core.DataAccess.ExecuteNonQueryParams(UpdateSql, UpdateParameters.Union(new[] {
               new SqlCeParameter("ID", new Guid(item.Name)),
               new SqlCeParameter("Checked", (item.Checked == InvertUnchecked) ? false : true)
             }).ToArray());
-          } else if ((item.Checked == InvertUnchecked) == false)
+          } else if (!item.HasDbValue && (item.Checked == InvertUnchecked) == false)
           {
             //insert
             DataAccess.ExecuteNonQueryParams(InsertSql, InsertParameters.Union(new[] {
