@@ -117,9 +117,10 @@ namespace ZenroLin.Mobile.WorkItems
 
 				}
 
-				// An answer counts as ideal when it equals IdealResult or is -1. Items with
+				// An answer counts as ideal when it equals IdealResult (1 when none is stored, as on
+				// the check form) or is -1. Items with
 				// RiskIndex 0 or less are left out, so they never affect the average.
-				Results = DataAccess.ExecuteObjectArrayList((string.Format(@"select wi.WorkItemDescription, ci.RiskIndex, CASE WHEN ci.IdealResult = wiv.Int1 or wiv.Int1 = -1 THEN 1 ELSE 0 END as IsIdeal, wiv.Int1 as Result from WorkItems wi 
+				Results = DataAccess.ExecuteObjectArrayList((string.Format(@"select wi.WorkItemDescription, ci.RiskIndex, CASE WHEN COALESCE(ci.IdealResult, 1) = wiv.Int1 or wiv.Int1 = -1 THEN 1 ELSE 0 END as IsIdeal, wiv.Int1 as Result from WorkItems wi 
 	INNER JOIN CheckingItems ci
 		on wi.WorkItemGuid = ci.WorkItemGuid
 		AND wi.WorkItemTypeID = 93
