@@ -733,6 +733,7 @@ namespace ZenroLin.Mobile.WorkItems
                     {
                         DataAccess.Insert("WorkItems",
                                 new KeyValuePair<string, object>("WorkItemGuid", Guid.NewGuid()),
+                                new KeyValuePair<string, object>("ParentWorkItemGuid", workItemGuid.Value),
                                 new KeyValuePair<string, object>("WorkItemName", "Delivery"),
                                 new KeyValuePair<string, object>("UserGuid", GlobalData.CurrentUser.UserGuid),
                                 new KeyValuePair<string, object>("WorkItemTypeID", enumWorkItemTypes.DeliverDocumentsAndParcels),
