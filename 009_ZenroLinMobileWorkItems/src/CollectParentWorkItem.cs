@@ -59,7 +59,7 @@ namespace ZenroLin.Mobile.WorkItems
                 string workitemName = DataAccess.ExecuteScalar<String>("SELECT WorkItemName FROM WorkItems WHERE ParentWorkItemGuid = '{0}' AND WorkItemTypeID = 41", this.WorkItemGuid);
                 // Replace removes every "_c" in the name, not just the suffix; "a_c_c" becomes "a"
                 // and is looked up as "a_d".
-                if (workitemName.EndsWith("_c"))
+                if (workitemName != null && workitemName.EndsWith("_c"))
                 {
                     Guid customerWorkItemGuid = DataAccess.ExecuteScalarParams<Guid>("SELECT ParentWorkItemGuid FROM WorkItems WHERE WorkItemName = @WorkItemName",
                         new SqlCeParameter("WorkItemName", workitemName.Replace("_c", "") + "_d"));
