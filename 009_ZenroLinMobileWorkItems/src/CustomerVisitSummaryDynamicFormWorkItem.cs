@@ -65,9 +65,19 @@ FROM CustomerVisitDocuments doc
 		AND wi.ParentWorkItemGuid = @WorkItemGuid", 
                         new System.Data.SqlServerCe.SqlCeParameter("WorkItemGuid", this.PersistanceGuid));
 
-                    // The barcode is the key, so duplicate barcodes among the child documents make
-                    // setting it throw.
-                    dataTable.PrimaryKey = new DataColumn[] { dataTable.Columns[0] };
+                    // The barcode is the key only when it is unique and present among the child
+                    // documents.
+                    try
+                    {
+                        dataTable.PrimaryKey = new DataColumn[] { dataTable.Columns[0] };
+                    }
+                    catch (System.ArgumentException)
+                    {
+                    }
+                    catch (DataException)
+                    {
+                        dataTable.PrimaryKey = null;
+                    }
 
                     this.dataTable.TableName = "CustomerVisitDocuments";
                 }

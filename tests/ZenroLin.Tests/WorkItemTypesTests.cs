@@ -77,6 +77,16 @@ namespace ZenroLin.Tests
                 Assert.Contains(table, run.Changed);
         }
 
+        [Fact]
+        public void TheVisitSummaryShowsADocumentThatHasNoBarcode()
+        {
+            // a document added on the device has no barcode, the summary grid's key column
+            TestHost.ServerStore("INSERT INTO CustomerVisitDocuments (DocumentID, WorkItemGuid, ReferenceID, QuantityOrdered, QuantityDelivered, DocumentTypeID) VALUES (@p0, @p1, 'CV-1001', 1, 0, 3)",
+                "ADHOC-1_d", Item("004").ToString());
+            try { WorkItemRunner.Run(Item("027")).AssertCompleted(); }
+            finally { TestHost.ServerStore("DELETE FROM CustomerVisitDocuments WHERE DocumentID = @p0", "ADHOC-1_d"); }
+        }
+
         // Containers: the item is not completed, the controller goes down to its children (created
         // from a template by the vehicle select).
         [Theory]
