@@ -170,6 +170,8 @@ namespace ZenroLin.Mobile.WorkItems
                 {
                     imageBase64 = cc.Text;
                 }
+                else
+                    imageBase64 = null;
             }
             else
                 this.Cancel = true;
