@@ -417,7 +417,7 @@ namespace ZenroLin.Mobile.WorkItems
                     newWorkItemGuid, EscapeSql(ReferenceID), EscapeSql(document.CollectionDocumentID), document.Ordered, document.Products.AllProductLines().Sum(p => p.TotalCollected), document.DocumentType, string.Empty));
             }
 
-            foreach (CollectionDocument Document in docsControl.Where((p) => p.Products.AllProductLines().Count(p1 => p1.Added) > 0))
+            foreach (CollectionDocument Document in docsControl.Where((p) => p.Added == true && p.Products.AllProductLines().Count(p1 => p1.Added) > 0))
             {
                 // Added new parcels here
 
@@ -455,7 +455,7 @@ namespace ZenroLin.Mobile.WorkItems
 
                 DataAccess.ExecuteNonQuery(string.Format(
                 "UPDATE CustomerVisitDocuments SET [QuantityOrdered] = {2}, [QuantityDelivered] = {3} WHERE [WorkItemGuid] = '{0}' AND [DocumentID] = '{1}'",
-                document.WorkItemGuid, EscapeSql(document.CollectionDocumentID), document.Ordered, document.Products.AllProductLines().Sum(p => p.QuantityCollected)));
+                document.WorkItemGuid, EscapeSql(document.CollectionDocumentID), document.Ordered, document.Products.AllProductLines().Sum(p => p.TotalCollected)));
 
                 int count = DataAccess.ExecuteScalar<int>("SELECT Max(LineNumber) FROM CustomerVisitDocumentProducts Where DocumentID = '{0}' ", EscapeSql(document.CollectionDocumentID));
 
