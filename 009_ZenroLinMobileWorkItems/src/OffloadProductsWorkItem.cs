@@ -172,7 +172,7 @@ namespace ZenroLin.Mobile.WorkItems
                     base.Cancel = true;
                     return;
                 }
-            } while (ctrl.SignatureControl.Print && !Print() && ZenroLin.Mobile.Core.MessageBox.Show("Do you want to continue anyway?", "Continue", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.Yes);
+            } while (ctrl.SignatureControl.Print && !Print() && ZenroLin.Mobile.Core.MessageBox.Show("Do you want to continue anyway?", "Continue", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.No);
         }
 
         public override bool IsValid()
