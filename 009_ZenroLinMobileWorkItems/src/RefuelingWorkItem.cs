@@ -462,9 +462,19 @@ namespace ZenroLin.Mobile.WorkItems
                     if (!String.IsNullOrEmpty(txtPreviousOdometerReading.Text) && !String.IsNullOrEmpty(txtOdometerReading.Text))
                     {
                         // Both odometer values must be whole numbers. Non-numeric or decimal text
-                        // throws from Convert.ToInt32.
-                        int previous = Convert.ToInt32(txtPreviousOdometerReading.Text);
-                        int current = Convert.ToInt32(txtOdometerReading.Text);
+                        // produces a validation message.
+                        int previous;
+                        int current;
+                        try
+                        {
+                            previous = Convert.ToInt32(txtPreviousOdometerReading.Text);
+                            current = Convert.ToInt32(txtOdometerReading.Text);
+                        }
+                        catch (FormatException)
+                        {
+                            ValidationError = "Odometer Reading must be a whole number";
+                            return false;
+                        }
 
                         // An odometer below the previous reading is accepted only with a reason of
                         // at least 5 characters. The reason box and its label are shown so it can
