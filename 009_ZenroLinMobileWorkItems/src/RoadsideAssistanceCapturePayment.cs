@@ -88,13 +88,13 @@ namespace ZenroLin.Mobile.WorkItems {
 
             xmlRenderControl.Controls.Find("Amount").Text = val;
 
-            // Call Base at the very end cause we just changed the Values and let base update the Controls
+            // base.BeforeDialog is empty; the Amount box is set directly above.
             base.BeforeDialog();
         }
 
         public override bool IsValid()
         {
-            base.IsValid();
+            if (!base.IsValid()) return false;
 
             if (xmlRenderControl == null) return false;
 
