@@ -49,10 +49,10 @@ namespace ZenroLin.Mobile.WorkItems
 
                 var dValues = keyValueDisplay.GetDecodedValues();
 
-                // Unlike the trailer check, a null value makes ToString throw here.
+                // Unlike the trailer check, a null value is treated as an empty engine number here.
                 if(dValues.ContainsKey("Vehicle_EngineNum")) {
 
-                    string engineNum = dValues["Vehicle_EngineNum"].ToString() ?? "";
+                    string engineNum = (dValues["Vehicle_EngineNum"] ?? "").ToString();
 
                     if (engineNum.Trim().Length <= 1) {
                         this.ValidationError = "It seems that you didn't scan a vehicle, but a trailer.";
