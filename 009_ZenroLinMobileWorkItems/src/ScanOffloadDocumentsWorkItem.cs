@@ -142,11 +142,10 @@ namespace ZenroLin.Mobile.WorkItems
                 }
                 else if (original.Quantity != consignment.Quantity)
                 {
-                    // This targets CustomerVisitDocumentProducts, while the originals were read
-                    // from CustomerVisitDocuments. A quantity change is therefore not visible in
-                    // the next OriginalConsignments load.
+                    // This targets CustomerVisitDocuments, the table the originals were read
+                    // from, so a quantity change is visible in the next OriginalConsignments load.
                     Core.DataAccess.ExecuteNonQueryParams(
-@"UPDATE CustomerVisitDocumentProducts SET [QuantityOrdered] = @QuantityOrdered, [QuantityDelivered] = 0 WHERE [WorkItemGuid] = @WorkItemGuid AND [DocumentID] = @DocumentID",
+@"UPDATE CustomerVisitDocuments SET [QuantityOrdered] = @QuantityOrdered, [QuantityDelivered] = 0 WHERE [WorkItemGuid] = @WorkItemGuid AND [DocumentID] = @DocumentID",
                         new SqlCeParameter("WorkItemGuid", PersistanceWorkItemGuid.ToString()),
                         new SqlCeParameter("DocumentID", consignment.DocumentNumber ?? string.Empty),
                         new SqlCeParameter("QuantityOrdered", consignment.Quantity));
