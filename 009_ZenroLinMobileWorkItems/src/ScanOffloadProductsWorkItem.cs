@@ -108,9 +108,9 @@ namespace ZenroLin.Mobile.WorkItems
             List<ScanProductsControl.Product> products = scanProductsCtrl.Items;
             foreach (ScanProductsControl.Product product in products)
             {
-                // Matched on product code only, so the same code on two documents always compares
-                // against the first original found.
-                ScanProductsControl.Product original = OriginalScanProducts.FirstOrDefault(p => p.ProductCode == product.ProductCode);
+                // Matched on document and product code, so each line compares against its own
+                // original.
+                ScanProductsControl.Product original = OriginalScanProducts.FirstOrDefault(p => p.DocumentID == product.DocumentID && p.ProductCode == product.ProductCode);
                 if (original == null)
                 {
                     Core.MessageBox.Show(String.Format("Unexpected exception. Procuct not found: {0}", product.ProductCode));
@@ -124,14 +124,6 @@ namespace ZenroLin.Mobile.WorkItems
                     DataAccess.ExecuteNonQuery(
                         String.Format(@"UPDATE CustomerVisitDocumentProducts SET [QuantityDelivered] = {2}, [QuantityStatusCode] = '{3}' WHERE [DocumentID] = '{0}' AND [ProductCode] = '{1}'", EscapeSql(product.DocumentID), EscapeSql(product.ProductCode), product.Scanned ? 1 : 0, EscapeSql(product.Reason)));
                 }
-            }
-            // Overwrites every line of each document with that document's scanned count, so the
-            // per-line values written above remain only in the status codes.
-            foreach (string documentID in products.Select(p => p.DocumentID).Distinct())
-            {
-                int scannedCount = products.Where(p => p.DocumentID == documentID).Sum(p => CoreConvert.ToInt32(p.Scanned));
-                DataAccess.ExecuteNonQuery(
-                    String.Format(@"UPDATE CustomerVisitDocumentProducts SET [QuantityDelivered] = {1} WHERE [DocumentID] = '{0}'", EscapeSql(documentID), scannedCount));
             }
         }
 

@@ -139,6 +139,8 @@ namespace ZenroLin.Tests
                 return true;
             });
             r.AssertCompleted("CustomerVisitDocumentProducts");
+            // each carton's own count, not its document's (INV-5001 has two)
+            Assert.Equal(1, DataAccess.ExecuteScalar<int>("SELECT QuantityDelivered FROM CustomerVisitDocumentProducts WHERE DocumentID = 'INV-5001_d' AND ProductCode = 'PARCEL-L'"));
         }
 
         [Fact]
