@@ -198,8 +198,8 @@ namespace ZenroLin.Mobile.WorkItems
                         SRouteInfo sRouteInfo = new SRouteInfo();
                         // Waits up to 5000 ms for the route info.
                         CApplicationAPI.GetRouteInfo(out eError, out sRouteInfo, 5000);
-                        // Route info is raised only when the call does not report ErrorOk.
-                        if (eError.nCode == ErrorOk)
+                        // Route info is raised only when the call reports ErrorOk.
+                        if (eError.nCode != ErrorOk)
                             break;
                         _RouteCalculated(null, new RouteInfoEventArgs(sRouteInfo));
                     }
@@ -288,9 +288,11 @@ namespace ZenroLin.Mobile.WorkItems
             {
                 SError eError = null;
                 LONGPOSITION stLocation;
-                // The position found here is not used afterwards. On success no navigation is
-                // opened from this branch.
+                // On success navigation is opened to the position found here.
                 CApplicationAPI.LocationFromAddress(out eError, out stLocation, Address, false, 5000);
+
+                if (eError.nCode == ErrorOk)
+                    OpenNavigation(stLocation.Latitude / 100000d, stLocation.Longitude / 100000d);
 
                 if (eError.nCode != ErrorOk && MessageBox.Show("Location cannot be found. Open Navigation anyway?", MessageBoxButtons.YesNo) == DialogResult.Yes)
                     // Unable to find location then open standard navigation
@@ -311,6 +313,9 @@ namespace ZenroLin.Mobile.WorkItems
             SError eError = null;
             LONGPOSITION stLocation;
             CApplicationAPI.LocationFromAddress(out eError, out stLocation, address, false, 5000);
+
+            if (eError.nCode == ErrorOk)
+                OpenNavigation(stLocation.Latitude / 100000d, stLocation.Longitude / 100000d);
 
             if (eError.nCode != ErrorOk)
             {

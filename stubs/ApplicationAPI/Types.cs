@@ -18,8 +18,8 @@ namespace ApplicationAPI
 
     public struct LONGPOSITION
     {
-        internal readonly int Longitude;
-        internal readonly int Latitude;
+        public readonly int Longitude;
+        public readonly int Latitude;
 
         public LONGPOSITION(int longitude, int latitude)
         {
