@@ -131,7 +131,7 @@ namespace ZenroLin.Mobile.WorkItems
         public override void Save()
         {
             DataAccess.FlushConnection();
-            if (photoBase64 == null && !string.IsNullOrEmpty(photoFileName))
+            if ((photoBase64 == null || !Base64EncodeToText) && !string.IsNullOrEmpty(photoFileName))
             {
                 photoBase64 = StyleManager.BinaryToBase64String(photoFileName);
             }
