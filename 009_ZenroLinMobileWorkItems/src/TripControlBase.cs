@@ -12,8 +12,11 @@ namespace ZenroLin.Mobile.WorkItems
         {
             get
             {
-                dataService = new wsTripDataService.TripDataService();
-                dataService.Url = Configuration.AppConfig.ZenroLinServiceDataUrl.ToLower().Replace("/sync", "/services").Replace("/data.asmx", "/TripData.asmx");
+                if (dataService == null)
+                {
+                    dataService = new wsTripDataService.TripDataService();
+                    dataService.Url = Configuration.AppConfig.ZenroLinServiceDataUrl.ToLower().Replace("/sync", "/services").Replace("/data.asmx", "/TripData.asmx");
+                }
                 return dataService;
             }
         }
