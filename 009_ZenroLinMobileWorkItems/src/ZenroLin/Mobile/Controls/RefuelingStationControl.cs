@@ -445,7 +445,7 @@ namespace ZenroLin.Mobile.Controls
 			if(cboVehicleBarcodes.SelectedIndex == -1)
 				return;
 
-			DoNext();
+			Ensure();
 		}
 		
 		private void btnClearVehicleRegNo_Click(object sender, EventArgs e)
@@ -480,6 +480,9 @@ namespace ZenroLin.Mobile.Controls
 			ClientSyncAgent.Current.SessionProgress -= Current_SessionProgress;
 			
 			Push.PushListener.Current.ConnectedStatusChanged -= Current_ConnectedStatusChanged;
+			
+			if(parentMainMenuForm != null)
+				parentMainMenuForm.mnuNext.Click -= mnuNext_Click;
 		}
 		#endregion
 	}
