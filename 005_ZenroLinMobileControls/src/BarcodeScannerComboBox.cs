@@ -213,8 +213,9 @@ namespace ZenroLin.Mobile.Controls
         {
             TimerCallback timerCB = new TimerCallback(TimeOutCallback);
             // A one-shot timer: due after TimeOut milliseconds, with period -1 so it never
-            // repeats. Each start creates a new timer and replaces the reference to any earlier
-            // one.
+            // repeats. Each start disposes any earlier timer and creates a new one.
+            if (timeoutTimer != null)
+                timeoutTimer.Dispose();
             timeoutTimer = new System.Threading.Timer(timerCB, null, TimeOut, -1);
             if (StartScanning != null)
                 StartScanning(this, e);
@@ -238,6 +239,11 @@ namespace ZenroLin.Mobile.Controls
         /// <param name="e">EventArgs.Empty</param>
         protected virtual void OnEndScanning(EventArgs e)
         {
+            if (timeoutTimer != null)
+            {
+                timeoutTimer.Dispose();
+                timeoutTimer = null;
+            }
             if (EndScanning != null)
                 EndScanning(this, e);
         }
