@@ -391,7 +391,7 @@ namespace ZenroLin.Mobile.Controls
         /// </summary>
         private void btnSignatureCancel_Click(object sender, EventArgs e)
         {
-            foreach (int i in lstDocuments.SelectedIndices)
+            foreach (int i in lstDocuments.SelectedIndices.ToEnumarable().ToList())
             {
                 lstDocuments.Items[i].Selected = false;
 

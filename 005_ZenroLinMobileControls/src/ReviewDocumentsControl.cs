@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel;
 using System.Windows.Forms;
 using ZenroLin.Mobile.Core;
@@ -283,7 +284,7 @@ namespace ZenroLin.Mobile.Controls
                 
         private void btnSignatureCancel_Click(object sender, EventArgs e)
         {
-            foreach (int i in lstDocuments.SelectedIndices)
+            foreach (int i in lstDocuments.SelectedIndices.ToEnumarable().ToList())
             {
                 ListViewItem item = lstDocuments.Items[i];
                 item.Selected = false;
