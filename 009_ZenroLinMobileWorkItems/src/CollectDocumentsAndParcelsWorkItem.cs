@@ -492,7 +492,7 @@ namespace ZenroLin.Mobile.WorkItems
 
                     DataAccess.ExecuteNonQueryParams(@"UPDATE CustomerVisitDocuments SET [QuantityOrdered] = @QuantityOrdered, [QuantityDelivered] = @QuantityDelivered WHERE [WorkItemGuid] = @WorkItemGuid AND [DocumentID] = @DocumentID",
                         new SqlCeParameter("@QuantityOrdered", doc.Ordered),
-                        new SqlCeParameter("@QuantityDelivered", doc.Products.AllProductLines().Sum(p => p.QuantityCollected)),
+                        new SqlCeParameter("@QuantityDelivered", doc.Products.AllProductLines().Sum(p => p.TotalCollected)),
                         new SqlCeParameter("@WorkItemGuid", doc.WorkItemGuid),
                         new SqlCeParameter("@DocumentID", doc.CollectionDocumentID ?? string.Empty));
 
