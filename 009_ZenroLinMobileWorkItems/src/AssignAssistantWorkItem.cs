@@ -64,7 +64,7 @@ namespace ZenroLin.Mobile.WorkItems
 
         public override bool IsValid()
         {
-            base.IsValid();
+            if (!base.IsValid()) return false;
 
             // Accepting the allocated assistant needs no selection.
             if (!chkAcceptAssistant.Checked)

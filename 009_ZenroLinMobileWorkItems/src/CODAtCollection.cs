@@ -13,8 +13,8 @@ namespace ZenroLin.Mobile.WorkItems {
     public class CODAtCollection : RootPersistableDynamicFormWorkItem {
         public override bool IsValid()
         {
-            // The base result is ignored. Only the two COD fields decide validity here.
-            base.IsValid();
+            // The base form's checks come first, then the two COD fields.
+            if (!base.IsValid()) return false;
 
             if (xmlRenderControl == null) return false;
 

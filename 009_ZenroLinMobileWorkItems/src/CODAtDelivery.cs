@@ -61,7 +61,7 @@ namespace ZenroLin.Mobile.WorkItems
 
         public override bool IsValid()
         {
-            base.IsValid();
+            if (!base.IsValid()) return false;
 
             if (xmlRenderControl == null)
                 return false;
