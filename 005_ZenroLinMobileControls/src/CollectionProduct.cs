@@ -66,6 +66,7 @@ namespace ZenroLin.Mobile.Controls
 					SubItems[1].Text = "?";
 				else
 					SubItems[1].Text = value.ToString(); 
+				ImageIndex = ImageStatus;
 			}
 		}
 		/// <summary>
