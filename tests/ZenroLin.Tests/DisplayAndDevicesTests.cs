@@ -18,7 +18,7 @@ using ZenroLin.Mobile.Sync;
 
 namespace ZenroLin.Tests
 {
-    // What the screens show and what the devices and the server connection give (issue 18).
+    // What the screens show and what the devices and the server connection give.
     public class DisplayAndDevicesTests
     {
         private static Bitmap Draw(Control control)

@@ -14,7 +14,7 @@ using ZenroLin.Mobile.Core;
 
 namespace ZenroLin.Tests
 {
-    // The battery sale and its assistance note, the delivery area map, the signature pads (issue 23).
+    // The battery sale and its assistance note, the delivery area map, the signature pads.
     public class SaleMapSignatureTests
     {
         // The battery sale (Battery 652 at 1450) on to the assistance note, a printer in range:
