@@ -320,13 +320,13 @@ namespace ZenroLin.Mobile.Controls
         /// </summary>
         public Boolean ProductsValid()
         {
-            var unvalidProductsIgnoringStatusLines = Products.AllProductLines()
+            var invalidProductsIgnoringStatusLines = Products.AllProductLines()
                 .Where<CollectionProduct>(p => String.IsNullOrEmpty(p.StatusCode) || p.StatusCode.StartsWith("[*]"))
                 .Where<CollectionProduct>(p => !p.AllCollected).Count();
            
             if (Products.AllProductLines().Sum(p => p.QuantityOrdered) >= Ordered)
             {//we dont know if we have received stock.
-                if (unvalidProductsIgnoringStatusLines == 0)
+                if (invalidProductsIgnoringStatusLines == 0)
                 {
                     return Products.Values.Count(pl => pl.Count(p => !p.LineValid) > 0) == 0;
                 }

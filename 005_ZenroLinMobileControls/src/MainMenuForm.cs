@@ -38,7 +38,7 @@ namespace ZenroLin.Mobile.Controls
         /// </summary>
         private bool doneSync;
         private SynchronizingProgressForm syncForm;
-        private delegate void LogoutDelegate(bool renLogout);
+        private delegate void LogoutDelegate(bool backupDeleteDB);
         private LogoutDelegate lDelegate;
         #endregion Private members
         #region Properties

@@ -143,9 +143,9 @@ namespace ZenroLin.Mobile.Controls
             if (vars is System.Data.DataRow || vars is System.Data.DataTable)
             {
                 // convert the DataCollection to dictionary so that it get tag replaced
-                Dictionary<string, object> fooVars = DataRowOrTableToDictionary(vars);
-                printDataTemplate = ReplaceTemplateFromObject(new object(), fooVars, printDataTemplate, false, true);
-                custom = fooVars;
+                Dictionary<string, object> columnValues = DataRowOrTableToDictionary(vars);
+                printDataTemplate = ReplaceTemplateFromObject(new object(), columnValues, printDataTemplate, false, true);
+                custom = columnValues;
                 vars = new object();
             }
             else if (vars is PrintHelper.DocumentPrintVariables)
@@ -158,10 +158,10 @@ namespace ZenroLin.Mobile.Controls
                 printDataTemplate = ReplaceTemplateFromObject(vars, null, printDataTemplate, false, true);
             }
 
-            System.IO.StringReader strr = new System.IO.StringReader(printDataTemplate);
+            System.IO.StringReader reader = new System.IO.StringReader(printDataTemplate);
             // The width of the first rendered line sets the length of the '=' rule printed above
             // the totals row.
-            int maxLen = strr.ReadLine().Length;
+            int maxLen = reader.ReadLine().Length;
 
             // Captures the line template up to the first closing brace, so a line template cannot
             // contain '}'.
@@ -383,14 +383,14 @@ namespace ZenroLin.Mobile.Controls
         private static string StripUnreplacedLineTags(string line)
         {
             string ret = line;
-            Regex spaceMe = new Regex(@"\[\w+\]"); // \w refers to any word character, this is not ^, just \w
+            Regex lineTagRegex = new Regex(@"\[\w+\]"); // \w refers to any word character, this is not ^, just \w
 
             Match m = null;
 
             while (m == null || m.Success)
             {
                 string matchLine = "";
-                m = spaceMe.Match(ret);
+                m = lineTagRegex.Match(ret);
                 if (m.Success)
                 {
                     string retainHead = ret.Substring(0, m.Index);

@@ -245,10 +245,10 @@ namespace ZenroLin.Mobile.Controls
             // twice keeps the earlier names.
             Customers = customers.ToList();
 
-            var lstActualProducts = new List<AutoCompleteItem>();
-            Customers.ForEach(f => lstActualProducts.Add(new AutoCompleteItem(f.Name, f)));
+            var autoCompleteItems = new List<AutoCompleteItem>();
+            Customers.ForEach(f => autoCompleteItems.Add(new AutoCompleteItem(f.Name, f)));
 
-            this.autoCompleteTextBox1.AutoCompleteItems.AddRange(lstActualProducts);
+            this.autoCompleteTextBox1.AutoCompleteItems.AddRange(autoCompleteItems);
         }
 
         /// <summary>

@@ -37,9 +37,9 @@ namespace ZenroLin.Mobile.Controls {
             // 65 pixels.
             int x = Convert.ToInt32(43 * xScale);
 
-            int ssize = StyleManager.GetBarSafeFontSize(Style.ControlType.Menu);
+            int fontSize = StyleManager.GetBarSafeFontSize(Style.ControlType.Menu);
 
-            using(Font font = new Font(FontName, ssize - 2, FontStyle.Bold)) {
+            using(Font font = new Font(FontName, fontSize - 2, FontStyle.Bold)) {
                 float h = (float)graphics.MeasureString(Display, font).Height;
                 // Centres the text vertically. For example, a dRect at Y 100 with height 40 and a
                 // text height of 14 gives y = 113.

@@ -16,7 +16,7 @@ namespace ZenroLin.Mobile.Controls
     {
         public int currentTemplateItem;
 
-        private TemplateItemControlItem lwic;
+        private TemplateItemControlItem lastItem;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="TemplateItemsControl"/> class.
@@ -37,7 +37,7 @@ namespace ZenroLin.Mobile.Controls
         {
             // Clearing the items and the last item reference first means a reload never appends to
             // an earlier list.
-            this.lwic = null;
+            this.lastItem = null;
             this.Items.Clear();
 
             List<object[]> result = GetData();
@@ -69,7 +69,7 @@ namespace ZenroLin.Mobile.Controls
             wic.ForeColor = i == 0 ? ZenroLin.Mobile.Style.StyleManager.WorkItemTemplateSelectedColor : ZenroLin.Mobile.Style.StyleManager.WorkItemTemplateUnSelectedColor;
 
             this.Items.Add(wic);
-            this.lwic = wic;
+            this.lastItem = wic;
 
             return i;
         }

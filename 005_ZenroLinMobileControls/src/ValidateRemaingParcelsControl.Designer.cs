@@ -8,7 +8,7 @@ namespace ZenroLin.Mobile.Controls
         private System.Windows.Forms.ListView lstProducts;
         private System.Windows.Forms.ColumnHeader colProduct;
         private System.Windows.Forms.ColumnHeader colStatusCode;
-        private System.Windows.Forms.ColumnHeader colQuanityRemaining;
+        private System.Windows.Forms.ColumnHeader colQuantityRemaining;
 
         protected override void Dispose(bool disposing)
         {
@@ -38,7 +38,7 @@ namespace ZenroLin.Mobile.Controls
             this.imgStates = new System.Windows.Forms.ImageList();
             this.lstProducts = new System.Windows.Forms.ListView();
             this.colProduct = new System.Windows.Forms.ColumnHeader();
-            this.colQuanityRemaining = new System.Windows.Forms.ColumnHeader();
+            this.colQuantityRemaining = new System.Windows.Forms.ColumnHeader();
             this.colStatusCode = new System.Windows.Forms.ColumnHeader();
             this.SuspendLayout();
             // 
@@ -54,7 +54,7 @@ namespace ZenroLin.Mobile.Controls
             // lstProducts
             // 
             this.lstProducts.Columns.Add(this.colProduct);
-            this.lstProducts.Columns.Add(this.colQuanityRemaining);
+            this.lstProducts.Columns.Add(this.colQuantityRemaining);
             this.lstProducts.Columns.Add(this.colStatusCode);
             this.lstProducts.Dock = System.Windows.Forms.DockStyle.Fill;
             this.lstProducts.FullRowSelect = true;
@@ -70,11 +70,11 @@ namespace ZenroLin.Mobile.Controls
             this.colProduct.Text = "Parcel";
             this.colProduct.Width = 177;
             // 
-            // colQuanityRemaining
+            // colQuantityRemaining
             // 
-            this.colQuanityRemaining.Text = "R";
-            this.colQuanityRemaining.TextAlign = System.Windows.Forms.HorizontalAlignment.Center;
-            this.colQuanityRemaining.Width = 30;
+            this.colQuantityRemaining.Text = "R";
+            this.colQuantityRemaining.TextAlign = System.Windows.Forms.HorizontalAlignment.Center;
+            this.colQuantityRemaining.Width = 30;
             // 
             // colStatusCode
             // 

@@ -145,13 +145,13 @@ namespace ZenroLin.Mobile.Controls
 
                 int x = System.Convert.ToInt32((padding.X * xScale));
 
-                int fontDelta = StyleManager.GetBarSafeFontSize(ControlType.Grid);
+                int fontSize = StyleManager.GetBarSafeFontSize(ControlType.Grid);
 
                 if (HasChildren || !string.IsNullOrEmpty(this.Description))
                 {
-                    using (Font titleFont = new Font(FontName, fontDelta - 2, System.Drawing.FontStyle.Bold))
-                    using (Font smallFont = new Font(FontName, fontDelta - 3, System.Drawing.FontStyle.Regular))
-                    using (Font dataFont = new Font(FontName, fontDelta - 3, System.Drawing.FontStyle.Regular))
+                    using (Font titleFont = new Font(FontName, fontSize - 2, System.Drawing.FontStyle.Bold))
+                    using (Font smallFont = new Font(FontName, fontSize - 3, System.Drawing.FontStyle.Regular))
+                    using (Font dataFont = new Font(FontName, fontSize - 3, System.Drawing.FontStyle.Regular))
                     {
                         // The small line is measured with the title text, not the description, so
                         // only its line height is used.
@@ -189,7 +189,7 @@ namespace ZenroLin.Mobile.Controls
                 }
                 else
                 {
-                    using (Font titleFont = new Font(FontName, fontDelta - 2, System.Drawing.FontStyle.Bold))
+                    using (Font titleFont = new Font(FontName, fontSize - 2, System.Drawing.FontStyle.Bold))
                     {
                         var titleHeight = graphics.MeasureString(this.Display, titleFont).Height;
 

@@ -304,9 +304,9 @@ namespace ZenroLin.Mobile.Style
                         Cursor.Current = Cursors.Default;
                     }
 
-                    var foo = Functions.FindWindow("MS_SIPBUTTON", "MS_SIPBUTTON");
-                    if (foo != IntPtr.Zero)
-                        Functions.ShowWindow(foo, ShowWindow.Show);
+                    var sipButton = Functions.FindWindow("MS_SIPBUTTON", "MS_SIPBUTTON");
+                    if (sipButton != IntPtr.Zero)
+                        Functions.ShowWindow(sipButton, ShowWindow.Show);
 
                     if (KioskMode && CapturePhoneButtons)
                     {
@@ -368,9 +368,9 @@ namespace ZenroLin.Mobile.Style
             {
                 // A missing taskbar window is reported through ExceptionHandling and never thrown
                 // to the caller.
-                var foo = Functions.FindWindow("HHTaskBar", null);
-                if (foo != IntPtr.Zero)
-                    Functions.SetWindowPos(foo, 0, 0, 0, 0, 0, SWP.HIDEWINDOW);
+                var taskbar = Functions.FindWindow("HHTaskBar", null);
+                if (taskbar != IntPtr.Zero)
+                    Functions.SetWindowPos(taskbar, 0, 0, 0, 0, 0, SWP.HIDEWINDOW);
                 else
                     throw new Exception("Could not find start menu by API class name - HIDE");
             }
@@ -384,9 +384,9 @@ namespace ZenroLin.Mobile.Style
         {
             try
             {
-                var foo = Functions.FindWindow("HHTaskBar", null);
-                if (foo != IntPtr.Zero)
-                    Functions.SetWindowPos(foo, 0, 0, 0, Screen.PrimaryScreen.Bounds.Width, taskbarHeight, SWP.SHOWWINDOW);
+                var taskbar = Functions.FindWindow("HHTaskBar", null);
+                if (taskbar != IntPtr.Zero)
+                    Functions.SetWindowPos(taskbar, 0, 0, 0, Screen.PrimaryScreen.Bounds.Width, taskbarHeight, SWP.SHOWWINDOW);
                 else
                     throw new Exception("Could not find start menu by API class name - SHOW");
             }
@@ -460,7 +460,7 @@ namespace ZenroLin.Mobile.Style
 
         protected override void OnClosed(EventArgs e)
         {
-            RemoveHanlders(Controls);
+            RemoveHandlers(Controls);
 
             if(forms != null && forms.Contains(this))
                 forms.Remove(this);
@@ -472,7 +472,7 @@ namespace ZenroLin.Mobile.Style
         /// Walks the whole control tree depth-first, so nested controls that implement
         /// IRemoveHandlers are reached too.
         /// </summary>
-        void RemoveHanlders(Control.ControlCollection cc)
+        void RemoveHandlers(Control.ControlCollection cc)
         {
             foreach (Control c in cc)
             {
@@ -481,7 +481,7 @@ namespace ZenroLin.Mobile.Style
                     ((IRemoveHandlers)c).RemoveHandlers();
                 }
 
-                RemoveHanlders(c.Controls);
+                RemoveHandlers(c.Controls);
             }
         }
 

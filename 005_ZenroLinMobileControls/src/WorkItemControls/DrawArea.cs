@@ -191,9 +191,9 @@ namespace ZenroLin.Mobile.Controls.WorkItemControls
                 {
                     using (MemoryStream compressedStream = new MemoryStream(Convert.FromBase64String(pointString)))
                     {
-                        GZipStream compressor = new GZipStream(compressedStream, CompressionMode.Decompress);
-                        decompressed = new StreamReader(compressor).ReadToEnd();
-                        compressor.Close();
+                        GZipStream decompressor = new GZipStream(compressedStream, CompressionMode.Decompress);
+                        decompressed = new StreamReader(decompressor).ReadToEnd();
+                        decompressor.Close();
                         compressedStream.Close();
                     }
                 }

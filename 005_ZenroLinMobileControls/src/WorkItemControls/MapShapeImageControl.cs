@@ -162,15 +162,15 @@ namespace ZenroLin.Mobile.Controls.WorkItemControls
                     // checked against the data.
                     bbox = SharpMap.CoordinateSystems.Transformations.GeometryTransform.TransformBox(bbox, myLayer.CoordinateTransformation.MathTransform.Inverse());
                 }
-                FeatureDataSet feaureReturned = new FeatureDataSet();
+                FeatureDataSet featuresReturned = new FeatureDataSet();
                 myLayer.DataSource.Open();
-                myLayer.DataSource.ExecuteIntersectionQuery(bbox, feaureReturned);
+                myLayer.DataSource.ExecuteIntersectionQuery(bbox, featuresReturned);
                 myLayer.DataSource.Close();
-                if (feaureReturned.Tables.Count > 0 && feaureReturned.Tables[0].Rows.Count > 0)
+                if (featuresReturned.Tables.Count > 0 && featuresReturned.Tables[0].Rows.Count > 0)
                 {
                     // The second column of the first feature hit gives the label drawn in the
                     // top-left corner.
-                    this.lastGeomName = Convert.ToString(feaureReturned.Tables[0][0][1]);
+                    this.lastGeomName = Convert.ToString(featuresReturned.Tables[0][0][1]);
 
                 }
                 else
@@ -319,9 +319,9 @@ namespace ZenroLin.Mobile.Controls.WorkItemControls
             {
                 e.Graphics.DrawString(lastGeomName, new Font(System.Drawing.FontFamily.GenericSerif, 10, FontStyle.Regular), new SolidBrush(Color.Blue), 2, 0);
             }
-            foreach (Point p7 in this.PlotPoints)
+            foreach (Point plotPoint in this.PlotPoints)
             {
-                SharpMap.Geometries.Point p1 = new SharpMap.Geometries.Point(p7.Longitude, p7.Latitude);
+                SharpMap.Geometries.Point p1 = new SharpMap.Geometries.Point(plotPoint.Longitude, plotPoint.Latitude);
                 if (myLayer.CoordinateTransformation != null)
                 {
                     p1 = SharpMap.CoordinateSystems.Transformations.GeometryTransform.TransformPoint(p1, myLayer.CoordinateTransformation.MathTransform.Inverse());
@@ -330,7 +330,7 @@ namespace ZenroLin.Mobile.Controls.WorkItemControls
                 // Each plotted point gets a 12-pixel dot centred on its image position.
                 System.Drawing.Point p = myMap.WorldToImage(p1);
 
-                e.Graphics.FillEllipse(new SolidBrush(p7.Color), p.X - 6, p.Y - 6, 12, 12);
+                e.Graphics.FillEllipse(new SolidBrush(plotPoint.Color), p.X - 6, p.Y - 6, 12, 12);
             }
 
 

@@ -292,9 +292,9 @@ namespace ZenroLin.Mobile.Controls.Xml
                         {
                             if (((IMultiValueControl)cntrl).Values != null)
                             {
-                                var IControlValues = ((IMultiValueControl)cntrl).Values.Keys;
-                                var IMultiControlKeys = IControlValues.Where(k => value.ContainsKey(k)).ToList();
-                                IMultiControlKeys.ForEach(k => ((IMultiValueControl)cntrl).Values[k] = value[k]);
+                                var controlKeys = ((IMultiValueControl)cntrl).Values.Keys;
+                                var sharedKeys = controlKeys.Where(k => value.ContainsKey(k)).ToList();
+                                sharedKeys.ForEach(k => ((IMultiValueControl)cntrl).Values[k] = value[k]);
                                 multiValueControls.Add((IMultiValueControl)cntrl);
                             }
                         }
