@@ -201,12 +201,12 @@ namespace ZenroLin.Mobile.Controller
             if (parentWorkItemAllowBrowseChildren != null)
                 return;
 
-            object[] pwiGuid = DataAccess.ExecuteObjectArray(QueryHelper.WorkItem_Select_ParentWorkItemGuid_And_ParentWorkItemAllowBrowseChildren,
+            object[] parentRow = DataAccess.ExecuteObjectArray(QueryHelper.WorkItem_Select_ParentWorkItemGuid_And_ParentWorkItemAllowBrowseChildren,
                                   new System.Data.SqlServerCe.SqlCeParameter("WorkItemGuid", this.WorkItems[0].WorkItemGuid));
 
             if (parentWorkItemAllowBrowseChildren == null)
             {
-                parentWorkItemAllowBrowseChildren = CoreConvert.ChangeType<bool?>(pwiGuid[1]);
+                parentWorkItemAllowBrowseChildren = CoreConvert.ChangeType<bool?>(parentRow[1]);
 
                 if (parentWorkItemAllowBrowseChildren == null)
                 {

@@ -24,15 +24,15 @@ namespace ZenroLin.Mobile.Core
             float hscalefactor = (float)newSize.Height / (float)img.Height;
             float vscalefactor = (float)newSize.Width / (float)img.Width;
             float scalefactor = Math.Min(hscalefactor, vscalefactor);
-            int newheight = (int)(img.Width * scalefactor);
-            int newwidth = (int)(img.Height * scalefactor);
+            int newwidth = (int)(img.Width * scalefactor);
+            int newheight = (int)(img.Height * scalefactor);
             // The Graphics must be disposed even if DrawImage throws; the Bitmap itself belongs to
             // the caller.
-            Image bm = new Bitmap(newheight, newwidth);
+            Image bm = new Bitmap(newwidth, newheight);
             Graphics g = Graphics.FromImage(bm);
             try
             {
-                g.DrawImage(img, new Rectangle(0, 0, newheight, newwidth), new Rectangle(0, 0, img.Width, img.Height), GraphicsUnit.Pixel);
+                g.DrawImage(img, new Rectangle(0, 0, newwidth, newheight), new Rectangle(0, 0, img.Width, img.Height), GraphicsUnit.Pixel);
             }
             finally
             {

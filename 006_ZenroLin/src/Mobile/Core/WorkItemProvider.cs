@@ -369,12 +369,12 @@ namespace ZenroLin.Mobile.Core
         {
             // The string.Empty argument fills an extra placeholder in the query format, if it has
             // one.
-            bool hasCalls =
+            bool hasChildren =
                         DataAccess.ExecuteScalar<bool>(
                             string.Format(QueryHelper.WorkItem_Select_HasChildren,
                             parentWorkItemGuid, string.Empty), new object[] { });
 
-            if (hasCalls)
+            if (hasChildren)
             {
                 List<object[]> list = DataAccess.ExecuteObjectArrayList(
                     QueryHelper.WorkItem_Select_WorkItemGuids_From_ParentWorkItemGuid,

@@ -56,8 +56,8 @@ namespace ZenroLin.Mobile.Sync
         {
 			this.dl = new DownloadHelper();
 
-            var x2 = new Action<int>( ((p) => { if (null != cb) { cb(this, new SynchronizationProgressEventArgs { PercentCompleted = p, SyncStage = (p > 1) ? "Downloading" : "Provisioning" }); } }));
-            this.dl.DownloadAsync(this.ProvisioningUrl, AppConfig.LocalDatabaseLocalFullPath, x2, completionHandler);
+            var progressHandler = new Action<int>( ((p) => { if (null != cb) { cb(this, new SynchronizationProgressEventArgs { PercentCompleted = p, SyncStage = (p > 1) ? "Downloading" : "Provisioning" }); } }));
+            this.dl.DownloadAsync(this.ProvisioningUrl, AppConfig.LocalDatabaseLocalFullPath, progressHandler, completionHandler);
         }
 
 		/// <summary>
@@ -79,9 +79,9 @@ namespace ZenroLin.Mobile.Sync
 
 				DataAccess.ExecuteNonQuery(String.Format(QueryHelper.UserSelect, GlobalData.CurrentUser.UserGuid));
 
-				int userID = GlobalData.ClientDatabaseVersionNo;
+				int databaseVersionNo = GlobalData.ClientDatabaseVersionNo;
 
-				if (userID > -1)
+				if (databaseVersionNo > -1)
 				{
 					try
 					{

@@ -542,9 +542,9 @@ namespace ZenroLin.Mobile.Core.Push
                 Thread.Sleep(100);
 
                 client.Send(GetLoginData());
-                DateTime Timeout = DateTime.UtcNow;
+                DateTime waitStart = DateTime.UtcNow;
 
-                while (client.Available == 0 && (DateTime.UtcNow - Timeout).TotalSeconds <= 5 && !ApplicationExitHandler.AppExiting)
+                while (client.Available == 0 && (DateTime.UtcNow - waitStart).TotalSeconds <= 5 && !ApplicationExitHandler.AppExiting)
                     Thread.Sleep(100);
 
                 if (client.Available > 0)

@@ -42,16 +42,16 @@ namespace ZenroLin.Mobile.Devices.GPS
         /// Subscribers are called from gps_LocationChanged for every non-null position, before any
         /// distance work.
         /// </summary>
-        private LocationChangedEventHandler du;
+        private LocationChangedEventHandler locationChanged;
 
         public event LocationChangedEventHandler LocationChanged
         {
             // Synchronized makes add and remove lock on the instance so concurrent subscribers do
             // not lose each other.
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add { du += value; }
+            add { locationChanged += value; }
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove { du -= value; }
+            remove { locationChanged -= value; }
         }
 
         private bool locationValid = false;
@@ -173,9 +173,9 @@ namespace ZenroLin.Mobile.Devices.GPS
                     return;
                 }
 
-                if (du != null)
+                if (locationChanged != null)
                 {
-                    du(sender, args);
+                    locationChanged(sender, args);
                 }
 
                 if (AppConfig.TrackDistance)
@@ -544,9 +544,9 @@ namespace ZenroLin.Mobile.Devices.GPS
                             }
                         }
 
-                        GPSSearch test = new GPSSearch();
+                        GPSSearch searchForm = new GPSSearch();
 
-                        using (test)
+                        using (searchForm)
                         {
                             start = DateTime.UtcNow;
                             while (!this.LocationValid && !ApplicationExitHandler.AppExiting)
@@ -554,11 +554,11 @@ namespace ZenroLin.Mobile.Devices.GPS
                                 var position = gps.GetPosition(TimeSpan.FromHours(4));
                                 if (position == null)
                                 {
-                                    test.SatelliteCount = "Found 0 Satellites";
+                                    searchForm.SatelliteCount = "Found 0 Satellites";
                                 }
                                 else
                                 {
-                                    test.SatelliteCount = string.Format("Found {0} Satellites", position.SatellitesInViewCount);
+                                    searchForm.SatelliteCount = string.Format("Found {0} Satellites", position.SatellitesInViewCount);
                                     // Fewer than three satellites in view is not accepted as a
                                     // fix.
                                     if (position.SatellitesInViewCount >= 3)
@@ -601,14 +601,14 @@ namespace ZenroLin.Mobile.Devices.GPS
                                         }
                                         else
                                         {
-                                            test.Status = "Awaiting Better Accuracy";
+                                            searchForm.Status = "Awaiting Better Accuracy";
                                         }
                                     }
                                 }
 
-                                if (!this.LocationValid && !test.Visible)
+                                if (!this.LocationValid && !searchForm.Visible)
                                 {
-                                    test.Show();
+                                    searchForm.Show();
                                     Application.DoEvents();
                                 }
 
@@ -622,7 +622,7 @@ namespace ZenroLin.Mobile.Devices.GPS
 
                                 Application.DoEvents();
                             }
-                            test.Close();
+                            searchForm.Close();
                             Application.DoEvents();
                         }
                     }
