@@ -68,12 +68,12 @@ namespace ZenroLin.Mobile.Style
         /// </summary>
         public float XScaleFactor
         {
-            get { return CurrentAutoScaleDimensions.Width / 96f; }
+            get { return CurrentAutoScaleDimensions.Width / StyleManager.DefaultDPI; }
         }
 
         public float YScaleFactor
         {
-            get { return CurrentAutoScaleDimensions.Height / 96f; }
+            get { return CurrentAutoScaleDimensions.Height / StyleManager.DefaultDPI; }
         }
 
         public bool KioskMode { get; set; }

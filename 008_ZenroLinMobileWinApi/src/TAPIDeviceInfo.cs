@@ -47,7 +47,7 @@ namespace ZenroLin.Mobile.WinApi {
 			InitParams.hCompletionPort = IntPtr.Zero;
 
 			LineErrReturn returnvalue = Functions.lineInitializeEx(out hLineApp, IntPtr.Zero, IntPtr.Zero, null, out NumberOfDevicesAvailable, ref ApiVersion, ref InitParams);
-			if (returnvalue != 0) {
+			if (returnvalue != LineErrReturn.LINE_OK) {
 				return;
 			}
 			int rtnValue = 0;
@@ -74,17 +74,17 @@ namespace ZenroLin.Mobile.WinApi {
 			byte[] lpBuff = new byte[lineGenInfoSize];
 			// The first 4 bytes, dwTotalSize, tell the API how large the buffer is. The first call
 			// only fills dwNeededSize at offset 4.
-			byte[] TT = BitConverter.GetBytes(lineGenInfoSize);
-			int TT0;
-			for (TT0 = 0; TT0 < TT.Length; TT0++) { lpBuff[TT0] = TT[TT0]; }
+			byte[] sizeBytes = BitConverter.GetBytes(lineGenInfoSize);
+			int i;
+			for (i = 0; i < sizeBytes.Length; i++) { lpBuff[i] = sizeBytes[i]; }
 			rtnValue = Functions.lineGetGeneralInfo(hLine, lpBuff);
 			int lineGenInfoSizeTotal = System.BitConverter.ToInt32(lpBuff, 4);
 			// now lpBuff is updated to real size
 			lpBuff = new byte[lineGenInfoSizeTotal];
 			// The buffer is allocated again with the needed size, and the new total size is
 			// written to its header before the real call.
-			TT = BitConverter.GetBytes(lineGenInfoSizeTotal);
-			for (TT0 = 0; TT0 < TT.Length; TT0++) { lpBuff[TT0] = TT[TT0]; }
+			sizeBytes = BitConverter.GetBytes(lineGenInfoSizeTotal);
+			for (i = 0; i < sizeBytes.Length; i++) { lpBuff[i] = sizeBytes[i]; }
 			// the real lineGetGeneralInfo call
 			rtnValue = Functions.lineGetGeneralInfo(hLine, lpBuff);
 			if (rtnValue != 0) {

@@ -774,8 +774,8 @@ namespace ZenroLin.Mobile.Controller
 
                     if (!String.IsNullOrEmpty(this.CurrentWorkItem.WorkItemStartConfirmation))
                     {
-                        var startConfqirmationMessage = this.CurrentWorkItem.ExtractAndReplace(this.CurrentWorkItem.WorkItemStartConfirmation);
-                        var result = MessageBox.Show(startConfqirmationMessage, MessageBoxButtons.OKCancel);
+                        var startConfirmationMessage = this.CurrentWorkItem.ExtractAndReplace(this.CurrentWorkItem.WorkItemStartConfirmation);
+                        var result = MessageBox.Show(startConfirmationMessage, MessageBoxButtons.OKCancel);
                         if (result == DialogResult.Cancel)
                             return false;
                     }
@@ -992,7 +992,6 @@ namespace ZenroLin.Mobile.Controller
                 // Doet alle workitems totdat de eerste workitem met dit ander type.
 				while (CurrentWorkItemDataIndex < Count && CurrentWorkItemsData.WorkItems[CurrentWorkItemDataIndex].IsAutomatic)
 				{
-					var temp = CurrentWorkItem;
                     CurrentWorkItem.DoWorkItem();
                     if (!CurrentWorkItem.Cancel)
                     {

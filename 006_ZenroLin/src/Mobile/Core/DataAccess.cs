@@ -974,7 +974,7 @@ namespace ZenroLin.Mobile.Core
         /// </summary>
         public static Guid[] CreateWorkItemsFromTemplate(Guid templateGuid, bool isAdHoc, int orderIndex, Guid parentWorkItemGuid, Dictionary<string, bool> conditions, Dictionary<string, string> replaceValues)
         {
-            var parentWorkItemTemplateItemGuids = new List<Guid>();
+            var createdWorkItemGuids = new List<Guid>();
             var result = ExecuteObjectArrayList(String.Format(QueryHelper.WorkItemTemplateItemsSelect, templateGuid, "IS NULL"));
             foreach (object[] dataLine in result)
             {
@@ -984,10 +984,10 @@ namespace ZenroLin.Mobile.Core
 
                 Guid newWorkItemGuid = InsertWorkItems(isAdHoc, orderIndex, ref parentWorkItemGuid, replaceValues, dataLine);
                 CreatePropsAndChildWorkItems(templateGuid, (Guid)dataLine[0], newWorkItemGuid, isAdHoc, conditions, replaceValues);
-                parentWorkItemTemplateItemGuids.Add(newWorkItemGuid);
+                createdWorkItemGuids.Add(newWorkItemGuid);
             }
-            OnTemplateCreated(new TemplateCreatedEventArgs() { WorkItemGuids = parentWorkItemTemplateItemGuids });
-            return parentWorkItemTemplateItemGuids.ToArray();
+            OnTemplateCreated(new TemplateCreatedEventArgs() { WorkItemGuids = createdWorkItemGuids });
+            return createdWorkItemGuids.ToArray();
         }
 
         private static void CreatePropsAndChildWorkItems(Guid templateGuid, Guid parentWorkItemTemplateItemGuid, Guid parentWorkItemGuid, bool isAdHoc,
@@ -998,9 +998,9 @@ namespace ZenroLin.Mobile.Core
                 replaceValues.Add("WorkItemTemplateGuid", templateGuid.ToString());
             foreach (object[] dataLine in propResult)
             {
-                Guid workItemGuid = Guid.NewGuid();
+                Guid workItemPropertyGuid = Guid.NewGuid();
                 DataAccess.ExecuteNonQueryParams(QueryHelper.WorkItemPropertyInsert
-                    , new SqlCeParameter("WorkItemPropertyGuid", workItemGuid)
+                    , new SqlCeParameter("WorkItemPropertyGuid", workItemPropertyGuid)
                     , new SqlCeParameter("WorkItemGuid", parentWorkItemGuid)
                     , new SqlCeParameter("WorkItemPropertyName", dataLine[0])
                     , new SqlCeParameter("WorkItemPropertyValue", dataLine[1].ToString().DoReplace(replaceValues)));
@@ -1035,7 +1035,7 @@ namespace ZenroLin.Mobile.Core
             workItemsData["OrderIndex"] = orderIndex + Convert.ToInt32(dataLine[5]);
             workItemsData["UserGuid"] = GlobalData.CurrentUser.UserGuid;
             workItemsData["ParentWorkItemGuid"] = parentWorkItemGuid.IsNew() ? (Guid?)null : parentWorkItemGuid;
-            workItemsData["WorkItemStatusID"] = 3;
+            workItemsData["WorkItemStatusID"] = (int)ZenroLin.Shared.Enums.enumWorkItemStatusses.Accepted;
             workItemsData["IsAdHoc"] = isAdHoc;
             workItemsData["CanReject"] = dataLine[6].ChangeType<bool>();
             workItemsData["NotifyOnStatusChanged"] = dataLine[7].ChangeType<bool>();

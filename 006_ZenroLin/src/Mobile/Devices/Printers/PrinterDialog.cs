@@ -206,17 +206,15 @@ namespace ZenroLin.Mobile.Devices.Printers
         protected override void OnResize(EventArgs e)
         {
             SizeF scaleFactors = base.CurrentAutoScaleDimensions;
-            // X and Y factors are swapped, but since AutoScaleDimensions uses equal DPI values
-            // both are normally the same.
-            double scaleFactorY = scaleFactors.Width / DefaultDPI;
-            double scaleFactorX = base.CurrentAutoScaleDimensions.Height / DefaultDPI;
+            double scaleFactorX = scaleFactors.Width / DefaultDPI;
+            double scaleFactorY = base.CurrentAutoScaleDimensions.Height / DefaultDPI;
 
             // Because of scalin autoscale we need to set the correct size for the form to accomdate the dpi's of the device.
-            int width = (int)(225);
+            int width = 225;
             // Base size 225 by 97 is scaled by device DPI, e.g. at 192 DPI it becomes 450 by 194.
-            width = Convert.ToInt32(width * scaleFactorY);
-            int height = (int)(97);
-            height = Convert.ToInt32(height * scaleFactorX);
+            width = Convert.ToInt32(width * scaleFactorX);
+            int height = 97;
+            height = Convert.ToInt32(height * scaleFactorY);
             ////recalculate the center according to new size
             int x;
             int y;
