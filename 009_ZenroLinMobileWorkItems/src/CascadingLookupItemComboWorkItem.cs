@@ -15,18 +15,17 @@ namespace ZenroLin.Mobile.WorkItems
     [WorkItemTypeAttribute(enumWorkItemTypes.CascadingLookupItemCombo)]
     public class CascadingLookupItemComboWorkItem : DynamicFormWorkItem
     {
-        //Task#5141 - Start - Created a constructor to assign values to the properties
+        // Created a constructor to assign values to the properties
         public CascadingLookupItemComboWorkItem()
         {
             this.XmlForm = "ZenroLin.Mobile.WorkItems.DynamicForms.CascadingLookupItemComboWorkItem.xml";
             this.TableName = "WorkItemValues";
             this.SelfPersist = true;
         }
-        //Task#5141 - End
         public string GroupName { get; set; }
         public string GroupTitle { get; set; }
         public string Title { get; set; }
-        //Task#5141- Start - Reading the ComboBox controls 'Varchar2' and 'Varchar1' and attaching a SelectedIndexChanged event handler with 'Varchar2' control
+        // Reading the ComboBox controls 'Varchar2' and 'Varchar1' and attaching a SelectedIndexChanged event handler with 'Varchar2' control
         protected XmlDocument xmlDoc;
         protected ComboBox cboGroupNames;
         protected ComboBox cboLookupItem;
@@ -53,13 +52,12 @@ namespace ZenroLin.Mobile.WorkItems
                 ExceptionHandling.HandleException(ex);
             }
         }
-        //Task#5141 - End
 
         private void groupCbo_SelectedIndexChanged(object sender, EventArgs e)
         {
             DoGroupIndexChanged();
         }
-        //Task#5141 - Start - Fetching the lookupitems linked to the selected GroupName
+        // Fetching the lookupitems linked to the selected GroupName
         protected void DoGroupIndexChanged()
         {
             try
@@ -75,7 +73,6 @@ namespace ZenroLin.Mobile.WorkItems
                 ExceptionHandling.HandleException(ex);
             }
         }
-        //Task#5141 - End
         public override void Save()
         {
             try
@@ -93,7 +90,7 @@ namespace ZenroLin.Mobile.WorkItems
             base.Save();
         }
 
-        //Task#5141 - Start - Creating the xml document based on the values assigned to GroupName, Title & GroupTitle columns
+        // Creating the xml document based on the values assigned to GroupName, Title & GroupTitle columns
         protected override XmlDocument GetXMLDocument()
         {
             // The document is built once and cached in xmlDoc, so GroupName, GroupTitle and Title
@@ -104,18 +101,18 @@ namespace ZenroLin.Mobile.WorkItems
                 {
                     xmlDoc = base.GetXMLDocument();
 
-                    XmlNode val1Node = xmlDoc.SelectSingleNode("/Form/Control[@Name='Varchar2']");
+                    XmlNode groupNode = xmlDoc.SelectSingleNode("/Form/Control[@Name='Varchar2']");
                     // The group combo's GroupName attribute is always overwritten, while its Title
                     // is replaced only when GroupTitle is set, so the form's own title stays
                     // otherwise.
-                    val1Node.Attributes["GroupName"].Value = this.GroupName;
+                    groupNode.Attributes["GroupName"].Value = this.GroupName;
                     if (!String.IsNullOrEmpty(GroupTitle))
-                        val1Node.Attributes["Title"].Value = GroupTitle;
+                        groupNode.Attributes["Title"].Value = GroupTitle;
 
                     if (!String.IsNullOrEmpty(Title))
                     {
-                        XmlNode val2Node = xmlDoc.SelectSingleNode("/Form/Control[@Name='Varchar1']");
-                        val2Node.Attributes["Title"].Value = this.Title;
+                        XmlNode lookupItemNode = xmlDoc.SelectSingleNode("/Form/Control[@Name='Varchar1']");
+                        lookupItemNode.Attributes["Title"].Value = this.Title;
                     }
                 }
                 catch (Exception ex)
@@ -127,6 +124,5 @@ namespace ZenroLin.Mobile.WorkItems
             }
             return xmlDoc;
         }
-        //Task#5141 - End
     }
 }
