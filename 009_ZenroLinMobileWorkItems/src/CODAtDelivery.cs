@@ -18,10 +18,10 @@ namespace ZenroLin.Mobile.WorkItems
         protected override string GetSelectStatement(Controls.Xml.XmlRenderControl rc, string tableName, string[] columns)
         {
             string.Join(",", rc.ValuesBoundKeys.ToArray());
-            string wSQLVRI = string.Format("SELECT VehicleRecoveryID FROM VehicleRecoveryInspections WHERE WorkItemGuid = '{0}'", this.PersistanceWorkItemGuid);
-            VehicleRecoveryID = DataAccess.ExecuteScalar<string>(wSQLVRI);
+            string vehicleRecoveryIdSql = string.Format("SELECT VehicleRecoveryID FROM VehicleRecoveryInspections WHERE WorkItemGuid = '{0}'", this.PersistanceWorkItemGuid);
+            VehicleRecoveryID = DataAccess.ExecuteScalar<string>(vehicleRecoveryIdSql);
             if (string.IsNullOrEmpty(VehicleRecoveryID))
-                throw new Exception("VehicleRecoveryID not found : " + wSQLVRI);
+                throw new Exception("VehicleRecoveryID not found : " + vehicleRecoveryIdSql);
             VehicleRecoveryID = VehicleRecoveryID.Replace("_d", "");
 
             CODReason = DataAccess.ExecuteScalar<string>(
@@ -66,18 +66,18 @@ namespace ZenroLin.Mobile.WorkItems
             if (xmlRenderControl == null)
                 return false;
 
-            if (((Dictionary<string, object>)xmlRenderControl.Values)["CODAmountAtCollection"].ToString() == string.Empty |
-                ((Dictionary<string, object>)xmlRenderControl.Values)["CODAmountAtDelivery"].ToString() == string.Empty |
-                ((Dictionary<string, object>)xmlRenderControl.Values)["CODAmount"].ToString() == string.Empty)
+            if (xmlRenderControl.Values["CODAmountAtCollection"].ToString() == string.Empty |
+                xmlRenderControl.Values["CODAmountAtDelivery"].ToString() == string.Empty |
+                xmlRenderControl.Values["CODAmount"].ToString() == string.Empty)
             {
                 ValidationError = "Please enter a CODAmount.";
                 return false;
             }
 
-            double CODAmtColl = Convert.ToDouble(((Dictionary<string, object>)xmlRenderControl.Values)["CODAmountAtCollection"]);
-            double CODAmtDell = Convert.ToDouble(((Dictionary<string, object>)xmlRenderControl.Values)["CODAmountAtDelivery"]);
-            double CODAmt = Convert.ToDouble(((Dictionary<string, object>)xmlRenderControl.Values)["CODAmount"]);
-            string CODReason = Convert.ToString(((Dictionary<string, object>)xmlRenderControl.Values)["CODShortageReason"]);
+            double CODAmtColl = Convert.ToDouble(xmlRenderControl.Values["CODAmountAtCollection"]);
+            double CODAmtDell = Convert.ToDouble(xmlRenderControl.Values["CODAmountAtDelivery"]);
+            double CODAmt = Convert.ToDouble(xmlRenderControl.Values["CODAmount"]);
+            string CODReason = Convert.ToString(xmlRenderControl.Values["CODShortageReason"]);
 
             if ((CODAmtColl + CODAmtDell >= CODAmt) | CODReason != string.Empty)
                 return true;

@@ -113,14 +113,14 @@ namespace ZenroLin.Mobile.WorkItems
             // longer be read.
             if (isValid && ValidateRequired && !((Control)cc).IsDisposed)
             {
-                if (!((IDirty)cc).IsDirty)
+                if (!cc.IsDirty)
                 {
                     ValidationError = UIOwner.WorkItem.Name + " is required.";
                     return false;
                 }
 
                 // In plate mode a photo with no recognised text counts as missing.
-                if (ANPR && String.IsNullOrEmpty(((IDocumentImagingControl)cc).OCRText))
+                if (ANPR && String.IsNullOrEmpty(cc.OCRText))
                 {
                     ValidationError = UIOwner.WorkItem.Name + " is required.";
                     return false;
@@ -128,10 +128,10 @@ namespace ZenroLin.Mobile.WorkItems
 
                 // When text is read but no country is found, the user is asked to confirm the text
                 // instead of getting a hard failure.
-                if (ANPR && String.IsNullOrEmpty(((IDocumentImagingControl)cc).CountryCode))
+                if (ANPR && String.IsNullOrEmpty(cc.CountryCode))
                 {
                     ValidationConfirm = true;
-                    ValidationError = String.Format("Are you sure '{0}' is correct. Press NO to Retake", ((IDocumentImagingControl)cc).OCRText);
+                    ValidationError = String.Format("Are you sure '{0}' is correct. Press NO to Retake", cc.OCRText);
                     return false;
                 }
             }
@@ -160,10 +160,10 @@ namespace ZenroLin.Mobile.WorkItems
                 //save fields to protected properties for descendants.
                 photoFileName = cc.photoFileName;
                 metadata = cc.Metadata;
-                ocrText = ((IDocumentImagingControl)cc).OCRText;
-                countryCode = ((IDocumentImagingControl)cc).CountryCode;
-                confidenceLevel = ((IDocumentImagingControl)cc).ConfidenceLevel;
-                recognitionTime = ((IDocumentImagingControl)cc).RecognitionTime;
+                ocrText = cc.OCRText;
+                countryCode = cc.CountryCode;
+                confidenceLevel = cc.ConfidenceLevel;
+                recognitionTime = cc.RecognitionTime;
                 // When the control gives no file name, its Text is taken to hold the image data
                 // itself.
                 if (String.IsNullOrEmpty(photoFileName))

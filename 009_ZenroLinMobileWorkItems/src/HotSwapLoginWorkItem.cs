@@ -72,7 +72,7 @@ namespace ZenroLin.Mobile.WorkItems
                     }
                     else
                     {
-                        if (loginResult.UserTypeID == 1)
+                        if (loginResult.UserTypeID == (int)enumUserTypes.Driver)
                         {
                             return true;
                         }

@@ -69,9 +69,9 @@ namespace ZenroLin.Mobile.WorkItems
                 {
                     //If VehicleRegNoFromRoute is true, then save into the root workitem, else into the user.
                     if (VehicleRegNoFromRoute)
-                        DataAccess.ExecuteScalar<string>(QueryHelper.RouteVehicleRegNo_Update, DataAccess.GetRootWorkItem(WorkItemGuid), (System.Convert.ToString(((Dictionary<string, object>)xmlRenderControl.Values)["VehicleRegNo"])));
+                        DataAccess.ExecuteScalar<string>(QueryHelper.RouteVehicleRegNo_Update, DataAccess.GetRootWorkItem(WorkItemGuid), (System.Convert.ToString(xmlRenderControl.Values["VehicleRegNo"])));
                     else
-                        GlobalData.CurrentUser.VehicleRegNo = (System.Convert.ToString(((Dictionary<string, object>)xmlRenderControl.Values)["VehicleRegNo"]));
+                        GlobalData.CurrentUser.VehicleRegNo = (System.Convert.ToString(xmlRenderControl.Values["VehicleRegNo"]));
                 }
             }
             catch (Exception ex)

@@ -47,7 +47,7 @@ namespace ZenroLin.Mobile.WorkItems
         public override bool IsValid()
         {
             var result = base.IsValid();
-            if (result && this.ValidateRequired && !((IDirty)cc).IsDirty)
+            if (result && this.ValidateRequired && !cc.IsDirty)
             {
                 this.ValidationError = UIOwner.WorkItem.Name + " is required.";
                 return false;
