@@ -39,7 +39,7 @@ namespace ZenroLin.Mobile.WorkItems
 		/// <summary>
 		/// Whether the completion is successful.
 		/// </summary>
-		private bool completionSucess = default(bool);
+		private bool completionSuccess = default(bool);
 		/// <summary>
 		/// Checkbox: Complete
 		/// </summary>
@@ -150,7 +150,7 @@ namespace ZenroLin.Mobile.WorkItems
 				#region processing
 				// Green and success are the defaults, kept when every answer is ideal.
 				color = "Green"; //assume it's going to be green risk ranking wise
-				completionSucess = true; //assume it will go good 
+				completionSuccess = true; //assume it will go good 
 
 				// Deferred query: it is enumerated again by Count, Sum and the second Count,
 				// always against the same Results list.
@@ -160,7 +160,7 @@ namespace ZenroLin.Mobile.WorkItems
 				{
 					//hmm ok it's all fine - there are no non-ideals at all.
 					riskIndex = "1";
-					completionSucess = true;
+					completionSuccess = true;
 				}
 				else
 				{
@@ -173,7 +173,7 @@ namespace ZenroLin.Mobile.WorkItems
 					foreach (var nonIdeal in Results.Where(p => !p.IsIdeal && p.RiskIndex >= maxRiskIndex))
 					{
 						txtCompletionFailReason.Text += nonIdeal.Question + (nonIdeal.Result == 1 ? " [YES]" : " [NO]") + Environment.NewLine;
-						this.completionSucess = false;
+						this.completionSuccess = false;
 					}
 
 					var sum = nonIdeals.Select(p => (double)p.RiskIndex).Sum();
@@ -195,7 +195,7 @@ namespace ZenroLin.Mobile.WorkItems
 				}
 
 				//if we're still ok - then don't show the operator the completion things to fill in
-				if (completionSucess)
+				if (completionSuccess)
 				{
 					// Only the completion checkbox is shown; IsValid then requires it to be
 					// ticked.
@@ -217,7 +217,7 @@ namespace ZenroLin.Mobile.WorkItems
 
 				UIOwner.InstructionBackColor = color.ColorFromName();
 				UIOwner.InstructionForeColor = UIOwner.InstructionBackColor.GetTextColorContrast_Color();
-				UIOwner.Instruction = completionSucess ? "Is Safe." : "Should be STOPPED.";
+				UIOwner.Instruction = completionSuccess ? "Is Safe." : "Should be STOPPED.";
 
 				UIOwner.InstructionIcon = CheckingDynamicFormWorkItem.DrawText(
 					riskIndex,

@@ -319,7 +319,7 @@ namespace ZenroLin.Mobile.WorkItems
                     }
                 }
                 
-                var documents = (List<object[]>)DataAccess.ExecuteObjectArrayList(
+                var documents = DataAccess.ExecuteObjectArrayList(
                     String.Format(@"select d.[WorkItemGuid], d.[DocumentID], d.[DocumentTypeID], d.[QuantityOrdered], d.[QuantityDelivered], d.[DocumentStatusCode], w.[WorkItemDescription], d.FlagID, d.DocumentBarcode FROM CustomerVisitDocuments d
 	            INNER JOIN WorkItems w  
 		        ON w.WorkItemGuid = d.WorkItemGuid
@@ -527,12 +527,12 @@ namespace ZenroLin.Mobile.WorkItems
                         }
                     }
 
-                    var linesToPartialyCollect = new List<string>();
+                    var fullyCollectedLines = new List<string>();
                     foreach (var p in doc.Products.AllProductLines().Where(p1 => p1.IsDirty && !p1.Added))
                     {
                         if (!doc.UnknownOrder && !p.UnknownOrderQuantity && p.QuantityOrdered == p.TotalCollected && String.IsNullOrEmpty(p.StatusCode))
                         {
-                            linesToPartialyCollect.Add(p.LineNumber.ToString());
+                            fullyCollectedLines.Add(p.LineNumber.ToString());
                             continue;
                         }
 
@@ -546,7 +546,7 @@ namespace ZenroLin.Mobile.WorkItems
                                                     new KeyValuePair<string, object>("DocumentID", doc.CollectionDocumentID),
                                                     new KeyValuePair<string, object>("LineNumber", p.LineNumber));
                     }
-                    linesToPartialyCollect.BatchProcess(500, p => DataAccess.ExecuteNonQueryParams(String.Format("UPDATE CustomerVisitDocumentProducts SET [QuantityDelivered] = [QuantityOrdered] WHERE [LineNumber] in ({0}) AND DocumentID = @DocumentID", p.Join(",")),
+                    fullyCollectedLines.BatchProcess(500, p => DataAccess.ExecuteNonQueryParams(String.Format("UPDATE CustomerVisitDocumentProducts SET [QuantityDelivered] = [QuantityOrdered] WHERE [LineNumber] in ({0}) AND DocumentID = @DocumentID", p.Join(",")),
                         new SqlCeParameter("@DocumentID", doc.CollectionDocumentID ?? string.Empty)));
 
                     var deliveryParentWIS = DataAccess.ExecuteObjectArrayList(@"SELECT DWI.ParentWorkItemGuid FROM WorkItems DWI

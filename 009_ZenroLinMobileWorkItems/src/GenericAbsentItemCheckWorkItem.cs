@@ -237,13 +237,13 @@ namespace ZenroLin.Mobile.WorkItems
             {
                 case "RequiredBootStock":
                     parameter = parameters.FirstOrDefault(p => p.ParameterName == "QuantityUsed");
-                    var boostStockIdParameter = parameters.FirstOrDefault(p => p.ParameterName == "ID");
+                    var bootStockIdParameter = parameters.FirstOrDefault(p => p.ParameterName == "ID");
 
                     // A missing QuantityUsed parameter makes parameter null, and this line throws.
                     quantityUsed = CoreConvert.ChangeType<double?>(parameter.Value);
 
                     //Get the related case product
-                    var caseProductGuid = DataAccess.ExecuteScalarParams<Guid?>("SELECT CaseProductGuid FROM CaseProducts WHERE AllocatedFromBootStockGuid = @ID", boostStockIdParameter);
+                    var caseProductGuid = DataAccess.ExecuteScalarParams<Guid?>("SELECT CaseProductGuid FROM CaseProducts WHERE AllocatedFromBootStockGuid = @ID", bootStockIdParameter);
 
                     //Syncronise the caseProducts and Bootstock entries
                     //IF A CASEPRODUCT EXISTS
@@ -253,7 +253,7 @@ namespace ZenroLin.Mobile.WorkItems
                         if ((quantityUsed == null) || (quantityUsed <= 0))
                         {
                             //Remove the casePRoduct
-                            DataAccess.ExecuteNonQueryParams("DELETE CaseProducts WHERE AllocatedFromBootStockGuid = @ID", boostStockIdParameter);
+                            DataAccess.ExecuteNonQueryParams("DELETE CaseProducts WHERE AllocatedFromBootStockGuid = @ID", bootStockIdParameter);
                         }
                         else
                         {
@@ -262,7 +262,7 @@ namespace ZenroLin.Mobile.WorkItems
                                 @"UPDATE CaseProducts 
                                 SET QuantityAllocated = @QuantityUsed, 
                                     QuantityUsed = @QuantityUsed 
-                                WHERE AllocatedFromBootStockGuid = @ID", boostStockIdParameter, parameter);
+                                WHERE AllocatedFromBootStockGuid = @ID", bootStockIdParameter, parameter);
                         }
                     }
                     else
@@ -294,7 +294,7 @@ namespace ZenroLin.Mobile.WorkItems
                             var values = DataAccess.ExecuteObjectArray(
                                 @"SELECT Name, ProductGuid
                             FROM BootStock
-                            WHERE BootStockGuid = @ID", boostStockIdParameter);
+                            WHERE BootStockGuid = @ID", bootStockIdParameter);
 
                             //Insert the casePRoduct
                             DataAccess.ExecuteNonQueryParams(
@@ -341,7 +341,7 @@ namespace ZenroLin.Mobile.WorkItems
                                 new SqlCeParameter("ProductGuid", values[1]),
                                 parameter, //Quantity
                                 new SqlCeParameter("CreationDate", DateTimeUtil.DateTimeUtcNow.ToString("yyyy/MM/dd HH:mm:ss")),
-                                boostStockIdParameter);
+                                bootStockIdParameter);
                         }
                     }
                     break;

@@ -26,7 +26,7 @@ namespace ZenroLin.Mobile.WorkItems
         private float speedKmph;
         private float heading;
         private float altitude;
-        private int satelites;
+        private int satellites;
 
         #endregion
 
@@ -66,7 +66,7 @@ namespace ZenroLin.Mobile.WorkItems
                 speedKmph = ZenroLin.Mobile.Devices.GPS.GPSUtil.Current.SpeedKmph;
                 heading = ZenroLin.Mobile.Devices.GPS.GPSUtil.Current.Heading;
                 altitude = ZenroLin.Mobile.Devices.GPS.GPSUtil.Current.Altitude;
-                satelites = ZenroLin.Mobile.Devices.GPS.GPSUtil.Current.Satelites;
+                satellites = ZenroLin.Mobile.Devices.GPS.GPSUtil.Current.Satelites;
             }
             catch (System.Exception ex)
             {

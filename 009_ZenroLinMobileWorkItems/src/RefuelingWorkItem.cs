@@ -50,8 +50,8 @@ namespace ZenroLin.Mobile.WorkItems
             // filtering is off.
             if (xmlNode != null)
             {
-                int qtyBin = DataAccess.ExecuteScalar<int>(string.Format(QueryHelper.LookupItems_Select_Count, fuelVendorGroup));
-                if (qtyBin > 0)
+                int vendorLookupCount = DataAccess.ExecuteScalar<int>(string.Format(QueryHelper.LookupItems_Select_Count, fuelVendorGroup));
+                if (vendorLookupCount > 0)
                     xmlNode.Attributes["GroupName"].Value = fuelVendorGroup;
                 else
                     xmlDocument.SelectSingleNode("/Form").RemoveChild(xmlNode);

@@ -24,9 +24,9 @@ namespace ZenroLin.Mobile.WorkItems
         protected string originalInstruction;
         protected Dictionary<string, object> decodedValues;
         protected BarcodeScannerTextBox txtLicenseDiskData;
-        protected bool txtLicenseDiskValid;
+        protected bool licenseDiskValid;
         protected Control helpImage;
-        protected ComboBox dm;
+        protected ComboBox cboVehicleCode;
         protected KeyValueDisplay keyValueDisplay;
         protected System.Windows.Forms.StatusBar statusBar;
 
@@ -97,7 +97,7 @@ namespace ZenroLin.Mobile.WorkItems
                     helpImage.Left = (int)((xmlRenderControl.Width - helpImage.Width) * 0.5);
                 }
 
-                dm = xmlRenderControl.Controls.Find("VehicleCode") as ComboBox;
+                cboVehicleCode = xmlRenderControl.Controls.Find("VehicleCode") as ComboBox;
 
                 this.setOriginalInstructionStyle();
 
@@ -122,7 +122,7 @@ namespace ZenroLin.Mobile.WorkItems
         protected virtual void txtLicenseDiskData_ScannedWithBarcodeReadEventArgs(object sender, BarcodeReadEventArgs e)
         {
             // An ID scan only marks the field as changed and shows "ID ZA"; nothing is decoded,
-            // and txtLicenseDiskValid keeps its earlier value.
+            // and licenseDiskValid keeps its earlier value.
             if ("ID ZA".Equals(e.DocumentType)) {
 
                 xmlRenderControl.AddChanged(txtLicenseDiskData);
@@ -165,7 +165,7 @@ namespace ZenroLin.Mobile.WorkItems
                         UIOwner.InstructionIcon = Mobile.Style.StyleManager.GetImage("ZenroLin.Mobile.Style.Icons.icoWarning-Red-64.png", true);
                         UIOwner.Instruction = "EXPIRED";
                         UIOwner.InstructionSetBigFontAndBold();
-                        txtLicenseDiskValid = false;
+                        licenseDiskValid = false;
                     } else {
 
                         UIOwner.InstructionBackColor = Color.Green;
@@ -173,7 +173,7 @@ namespace ZenroLin.Mobile.WorkItems
                         UIOwner.InstructionIcon = Mobile.Style.StyleManager.GetImage("ZenroLin.Mobile.Style.Icons.icoChecked-Green-64.png", true);
                         UIOwner.Instruction = "VALID";
                         UIOwner.InstructionSetBigFontAndBold();
-                        txtLicenseDiskValid = true;
+                        licenseDiskValid = true;
                     }
 
 
@@ -187,7 +187,7 @@ namespace ZenroLin.Mobile.WorkItems
 
             // This runs for every document type, including ID and payloads that could not be
             // decoded, so DoNextOnAnyLicense moves on even when nothing was shown.
-            if ((DoNextOnValidLicense && txtLicenseDiskValid) || DoNextOnAnyLicense) {
+            if ((DoNextOnValidLicense && licenseDiskValid) || DoNextOnAnyLicense) {
                 UIOwner.Next();
             }
         }
@@ -271,15 +271,15 @@ namespace ZenroLin.Mobile.WorkItems
                                 vehRegNo = decodedValues["RegNo"];
                         }
 
-                        if (dm != null) {
+                        if (cboVehicleCode != null) {
 
                             if (string.IsNullOrEmpty(vehRegNo)) {
                                 // When there is no registration number, the raw text itself is
                                 // tried as the combo value, and the early return skips nothing
                                 // that matters because the finally block still runs.
-                                if (dm.SelectByValue(txtLicenseDiskData.Text)) {
+                                if (cboVehicleCode.SelectByValue(txtLicenseDiskData.Text)) {
                                     xmlRenderControl.AddChanged(txtLicenseDiskData);
-                                    xmlRenderControl.AddChanged(dm);
+                                    xmlRenderControl.AddChanged(cboVehicleCode);
                                     return;
                                 }
 
@@ -289,8 +289,8 @@ namespace ZenroLin.Mobile.WorkItems
 
                                 // use the barcode....
                                 barcode = DataAccess.ExecuteScalar<string>(@"select Barcode from Vehicles where VehicleRegNo = '{0}'", vehRegNo.Replace("'", "''"));
-                                if (!string.IsNullOrEmpty(barcode) && dm.SelectByValue(barcode)) {
-                                    xmlRenderControl.AddChanged(dm);
+                                if (!string.IsNullOrEmpty(barcode) && cboVehicleCode.SelectByValue(barcode)) {
+                                    xmlRenderControl.AddChanged(cboVehicleCode);
                                 }
                             }
                         }
@@ -316,12 +316,12 @@ namespace ZenroLin.Mobile.WorkItems
 
         public override bool IsValid()
         {
-            if (dm == null || this.txtLicenseDiskData == null)
+            if (cboVehicleCode == null || this.txtLicenseDiskData == null)
                 return base.IsValid();
 
 
             // At least one of these is needed: scanned text or a selected vehicle.
-            if (string.IsNullOrEmpty(txtLicenseDiskData.Text) && dm.SelectedComboBoxItem() == null) {
+            if (string.IsNullOrEmpty(txtLicenseDiskData.Text) && cboVehicleCode.SelectedComboBoxItem() == null) {
                 ValidationError = "Either scan a Vehilce License Disc or Select a Vehicle";
                 return false;
             }

@@ -168,19 +168,19 @@ namespace ZenroLin.Mobile.WorkItems
                                             "NotifyOnStatusChanged".ToKeyValuePair(true)
                                         });
 
-                                        var data2 = new Dictionary<string, object>();
-                                        data2["ReferenceID"] = data["ReferenceID"];
+                                        var collectionDocument = new Dictionary<string, object>();
+                                        collectionDocument["ReferenceID"] = data["ReferenceID"];
                                         // The collection document's ID and order number are the
                                         // visit's order number plus "_c".
-                                        data2["DocumentID"] = data2["OrderNumber"] = data["OrderNumber"] + "_c";
-                                        data2["WorkItemGuid"] = workItemGuid;
-                                        data2["NumberOfPages"] = 1;
-                                        data2["PrincipalID"] = data["PrincipalID"];
-                                        data2["CustomerID"] = data["CustomerID"];
-                                        data2["DocumentTypeID"] = 3;
-                                        data2["Collect"] = true;
-                                        data2["COD"] = false;
-                                        DataAccess.Insert(data2, "CustomerVisitDocuments");
+                                        collectionDocument["DocumentID"] = collectionDocument["OrderNumber"] = data["OrderNumber"] + "_c";
+                                        collectionDocument["WorkItemGuid"] = workItemGuid;
+                                        collectionDocument["NumberOfPages"] = 1;
+                                        collectionDocument["PrincipalID"] = data["PrincipalID"];
+                                        collectionDocument["CustomerID"] = data["CustomerID"];
+                                        collectionDocument["DocumentTypeID"] = 3;
+                                        collectionDocument["Collect"] = true;
+                                        collectionDocument["COD"] = false;
+                                        DataAccess.Insert(collectionDocument, "CustomerVisitDocuments");
                                     }
                                     catch (Exception ex)
                                     {

@@ -262,13 +262,13 @@ namespace ZenroLin.Mobile.WorkItems
             StartNavigate();
         }
 
-        private bool pointSetn = false;
+        private bool navigationStarted = false;
         private bool syncDone = false;
         private void StartNavigate()
         {
             // Guards against a second start. Both Load and the sync-complete callback call this
             // method.
-            if (pointSetn)
+            if (navigationStarted)
                 return;
 
             // While a sync is running, only the progress UI is shown. Current_Synchronized calls
@@ -304,7 +304,7 @@ namespace ZenroLin.Mobile.WorkItems
             }
             // Set after any outcome, including when the user declines, so the step always moves
             // forward once.
-            pointSetn = true;
+            navigationStarted = true;
             this.WorkItemForm.Next();
         }
 

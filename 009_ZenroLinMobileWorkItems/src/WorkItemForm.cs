@@ -331,26 +331,26 @@ namespace ZenroLin.Mobile.WorkItems
             mnuBack.Enabled = false;
             Alert.StopActiveAlert();
 
-            bool test = false;
+            bool hasUnsavedChanges = false;
             // A control that does not implement IDirty is treated as dirty, so the user is always
             // asked before leaving.
             if ((MainControl as Controls.IDirty) != null)
             {
-                test = (MainControl as Controls.IDirty).IsDirty;
+                hasUnsavedChanges = (MainControl as Controls.IDirty).IsDirty;
             }
             else
             {
-                test = true;
+                hasUnsavedChanges = true;
             }
 
             // When the work item can save dirty data, its own Save/Undo prompt replaces the
             // generic confirmation.
-            if (test && workItem is ISupportSaveDirty)
+            if (hasUnsavedChanges && workItem is ISupportSaveDirty)
             {
                 SaveDirty();
-                test = false;
+                hasUnsavedChanges = false;
             }
-            if(!test || MessageBox.Show("Back without saving?", "Confirm", MessageBoxButtons.YesNo, MessageBoxIcon.Question,
+            if(!hasUnsavedChanges || MessageBox.Show("Back without saving?", "Confirm", MessageBoxButtons.YesNo, MessageBoxIcon.Question,
                                      MessageBoxDefaultButton.Button1, this) == DialogResult.Yes)
             {
                 // GoBack with Cancel tells the caller to step back rather than discard the whole
@@ -478,22 +478,22 @@ namespace ZenroLin.Mobile.WorkItems
 
                 // The dirty rules are the same as in mnuBack_Click. This path marks the item
                 // cancelled instead of going back.
-                bool test = false;
+                bool hasUnsavedChanges = false;
                 if ((MainControl as Controls.IDirty) != null)
                 {
-                    test = (MainControl as Controls.IDirty).IsDirty;
+                    hasUnsavedChanges = (MainControl as Controls.IDirty).IsDirty;
                 }
                 else
                 {
-                    test = true;
+                    hasUnsavedChanges = true;
                 }
                 
-                if (test && workItem is ISupportSaveDirty)
+                if (hasUnsavedChanges && workItem is ISupportSaveDirty)
                 {
                     SaveDirty();
-                    test = false;
+                    hasUnsavedChanges = false;
                 }
-                if (!test || MessageBox.Show("Close without saving?", "Confirm", MessageBoxButtons.YesNo, MessageBoxIcon.Question,
+                if (!hasUnsavedChanges || MessageBox.Show("Close without saving?", "Confirm", MessageBoxButtons.YesNo, MessageBoxIcon.Question,
                                          MessageBoxDefaultButton.Button1, this) == DialogResult.Yes)
                 {
                     ExitToList = false;

@@ -37,7 +37,7 @@ namespace ZenroLin.Mobile.WorkItems
             // 
             this.mnuReject.Text = "Reject";
             this.mnuAccept.Click +=new EventHandler(mnuAccept_Click);
-            this.mnuReject.Click +=new EventHandler(mnyReject_Click);
+            this.mnuReject.Click +=new EventHandler(mnuReject_Click);
             // 
             // pnlHost 
             // 
@@ -85,7 +85,7 @@ namespace ZenroLin.Mobile.WorkItems
             }
         } 
  
-        private void mnyReject_Click(object sender, EventArgs e) 
+        private void mnuReject_Click(object sender, EventArgs e) 
         {
             try
             {
