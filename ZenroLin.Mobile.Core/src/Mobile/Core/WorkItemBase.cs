@@ -492,14 +492,9 @@ namespace ZenroLin.Mobile.Core
                 {
                     if (RejectWithAuthorization && !authorised)
                     {
-                        // The supervisor form is created by name through reflection, so renaming
-                        // that type or assembly breaks this only at run time.
-                        System.Reflection.Assembly auth = System.Reflection.Assembly.Load("ZenroLin.Mobile.Controls");
-                        Form frm = (Form)auth.GetType("ZenroLin.Mobile.Controls.SupervisorAuthorization").Assembly.CreateInstance("ZenroLin.Mobile.Controls.SupervisorAuthorization");
-
                         // Cancelling the supervisor dialog turns an accepted rejection back into
                         // false.
-                        result = frm.ShowDialog() == DialogResult.OK;
+                        result = SupervisorAuthorised();
                     }
 
                     if (result)
@@ -547,6 +542,8 @@ namespace ZenroLin.Mobile.Core
 
         private bool SupervisorAuthorised()
         {
+            // The supervisor form is created by name through reflection, so renaming that type or
+            // assembly breaks this only at run time.
             System.Reflection.Assembly auth = System.Reflection.Assembly.Load("ZenroLin.Mobile.Controls");
             Form frm = (Form)auth.GetType("ZenroLin.Mobile.Controls.SupervisorAuthorization").Assembly.CreateInstance("ZenroLin.Mobile.Controls.SupervisorAuthorization");
             return frm.ShowDialog() == DialogResult.OK;
