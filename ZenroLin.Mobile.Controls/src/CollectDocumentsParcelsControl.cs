@@ -1260,7 +1260,7 @@ namespace ZenroLin.Mobile.Controls
                 lblParcelCount.Text = string.Format("{0} of {1}", qa, this.txtQuantity.Value);
                 lstParcels.Items.Clear();
                 doc.Products.AllProductLines().ForEach(p => AddParcel(p, false));
-                if (doc.Flag != 0)
+                if (doc.Flag != enumCustomerVisitDocumentFlag.None)
                 {
                     // Stored form values are loaded back before the flag is shown, so a reopened
                     // document keeps its entries.
@@ -1286,7 +1286,7 @@ namespace ZenroLin.Mobile.Controls
         }
         public void ShowFlag (enumCustomerVisitDocumentFlag flag)
         {
-            if (flag != 0)
+            if (flag != enumCustomerVisitDocumentFlag.None)
             {
                 //hide all flags
                 this.Flags.Where(p => p.Key != flag).ForEach(p => p.Value.Visible = false);
@@ -1316,7 +1316,7 @@ namespace ZenroLin.Mobile.Controls
             // Flag forms are built once from the distinct flags on the loaded documents, so this
             // must run after the documents are added. With no flags, the flag tab (index 3) is
             // removed.
-            this.Documents.Where<CollectionDocument>(p => p.Flag != 0).Select(p => p.Flag).Distinct().ForEach(p =>
+            this.Documents.Where<CollectionDocument>(p => p.Flag != enumCustomerVisitDocumentFlag.None).Select(p => p.Flag).Distinct().ForEach(p =>
             {
                 Flags.Add(p, new XmlRenderControl(StyleManager.GetXmlRenderDocument("ZenroLin.Mobile.WorkItems.Flags." + p.ToString() + ".xml"), string.Empty));
             });

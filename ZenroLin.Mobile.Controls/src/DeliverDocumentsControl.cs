@@ -234,8 +234,7 @@ namespace ZenroLin.Mobile.Controls
             {
                 if (this.InvokeRequired)
                 {
-                    var ret = this.Invoke(new Func<bool>(scannerMayScan));
-                    return (bool)ret;
+                    return (bool)this.Invoke(new Func<bool>(scannerMayScan));
                 }
                 else
                     return tabs.TabPages[tabs.SelectedIndex] == tabDocuments;

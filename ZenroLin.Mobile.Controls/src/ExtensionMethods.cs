@@ -58,9 +58,7 @@ namespace ZenroLin.Mobile.Controls
         }
         public static TagInfo GetTagInfo(this Control ctrl)
         {
-            var ti = ctrl.Tag as TagInfo;
-
-            return ti;
+            return ctrl.Tag as TagInfo;
         }
         /// <summary>
         /// A null or empty group adds nothing. New entries are appended to any already present:

@@ -179,7 +179,7 @@ namespace ZenroLin.Mobile.Controls
         private void SetBattery(int level, int perc, bool pluggedIn)
         {
             BatteryLevel currentLevel = (BatteryLevel)level;
-            this.pcbBatery.Image = StyleManager.GetBattery(currentLevel, Convert.ToInt32(perc), pluggedIn);
+            this.pcbBatery.Image = StyleManager.GetBattery(currentLevel, perc, pluggedIn);
             this.pcbBatery.Invalidate();
 
             // Every battery update, in either mode, also sets the app-wide percentage.

@@ -11,8 +11,7 @@ namespace ZenroLin.Mobile.Controls {
         /// </summary>
         public static int CountQuantityCollected(this IEnumerable<CollectionProduct> parcels) {
             if(parcels == null) return 0;
-            int retval = parcels.Sum(p => p.TotalCollected);
-            return retval;
+            return parcels.Sum(p => p.TotalCollected);
         }
 
         public static int CountQuantityOrdered(this IEnumerable<CollectionProduct> parcels) {

@@ -69,7 +69,7 @@ namespace ZenroLin.Mobile.Controls
 		{
 			if (disposing && this.components != null)
 			{
-				((IDisposable)this.components).Dispose();
+				this.components.Dispose();
 			}
 
 			base.Dispose(disposing);

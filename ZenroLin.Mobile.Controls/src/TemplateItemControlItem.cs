@@ -40,7 +40,7 @@ namespace ZenroLin.Mobile.Controls {
             int fontSize = StyleManager.GetBarSafeFontSize(Style.ControlType.Menu);
 
             using(Font font = new Font(FontName, fontSize - 2, FontStyle.Bold)) {
-                float h = (float)graphics.MeasureString(Display, font).Height;
+                float h = graphics.MeasureString(Display, font).Height;
                 // Centres the text vertically. For example, a dRect at Y 100 with height 40 and a
                 // text height of 14 gives y = 113.
                 float y = ((dRect.Height - h) / 2) + dRect.Y;

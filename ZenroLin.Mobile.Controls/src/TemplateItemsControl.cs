@@ -202,7 +202,7 @@ namespace ZenroLin.Mobile.Controls
                 // of the newly created item expects at least one row back.
                 object[] objects = wiResult[0];
 
-                IWorkItem wiItem = WorkItemProvider.GetWorkItem(Convert.ToString(objects[11]), Convert.ToInt32(objects[1]), (Guid)guids[0], Guid.Empty, Convert.ToString(objects[2]), Convert.ToString(objects[3]), Convert.ToBoolean(objects[9]), (ZenroLin.Shared.Enums.enumWorkItemSystemTypes)objects[10], Convert.ToBoolean(objects[8]), (ZenroLin.Shared.Enums.enumWorkItemStatusses)objects[7]);
+                IWorkItem wiItem = WorkItemProvider.GetWorkItem(Convert.ToString(objects[11]), Convert.ToInt32(objects[1]), guids[0], Guid.Empty, Convert.ToString(objects[2]), Convert.ToString(objects[3]), Convert.ToBoolean(objects[9]), (ZenroLin.Shared.Enums.enumWorkItemSystemTypes)objects[10], Convert.ToBoolean(objects[8]), (ZenroLin.Shared.Enums.enumWorkItemStatusses)objects[7]);
                 DataAccess.SetWorkItemProperties(ref wiItem);
                 wiItem.DoWorkItem();
                 // The item is saved and completed only when DoWorkItem was not cancelled.

@@ -45,7 +45,7 @@ namespace ZenroLin.Mobile.Controls
 		{
 			if (disposing && this.components != null)
 			{
-				((IDisposable)this.components).Dispose();
+				this.components.Dispose();
 			}
 
 			base.Dispose(disposing);

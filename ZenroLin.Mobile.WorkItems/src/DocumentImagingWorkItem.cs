@@ -154,8 +154,7 @@ namespace ZenroLin.Mobile.WorkItems
 
             WorkItemForm<Control> _wif = WorkItemForm.GetWIForm<Control>(this, (Control)cc);
 
-            DialogResult _r = _wif.ShowDialog();
-            if (_r == DialogResult.OK)
+            if (_wif.ShowDialog() == DialogResult.OK)
             {
                 //save fields to protected properties for descendants.
                 photoFileName = cc.photoFileName;

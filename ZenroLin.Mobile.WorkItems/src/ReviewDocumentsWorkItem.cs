@@ -22,8 +22,7 @@ namespace ZenroLin.Mobile.WorkItems
             {
                 // A child work item persists under its parent's guid, so documents stay keyed by
                 // the visit that owns them.
-                var guid = this.ParentWorkItemGuid != Guid.Empty ? this.ParentWorkItemGuid : this.WorkItemGuid;
-                return guid;
+                return this.ParentWorkItemGuid != Guid.Empty ? this.ParentWorkItemGuid : this.WorkItemGuid;
             }
         }
 

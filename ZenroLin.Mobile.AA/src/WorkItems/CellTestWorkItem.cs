@@ -70,8 +70,7 @@ namespace ZenroLin.Mobile.WorkItems
 
         public override bool IsValid()
         {
-            bool valid = base.IsValid();
-            return valid;
+            return base.IsValid();
         }
         protected override void DoWork()
         {

@@ -10,9 +10,7 @@ namespace ZenroLin.Mobile.Core.WebCompression
     {
         public WebRequest Create(Uri uri)
         {
-            WebRequest result = new ZHttpWebRequest(uri);
-
-            return result;
+            return new ZHttpWebRequest(uri);
         }
     }
 }
