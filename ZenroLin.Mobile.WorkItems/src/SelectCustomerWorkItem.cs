@@ -104,7 +104,7 @@ namespace ZenroLin.Mobile.WorkItems
                                 {
                                     var orders = DataAccess.ExecuteObjectArrayList(
                                         string.Format(QueryHelper.CustomerVisitsDocuments_By_Route_DocumentTypeID_Select, 
-                                            vehicleRecoveryDeliveryGuid, 3));
+                                            vehicleRecoveryDeliveryGuid, (int)ZenroLin.Shared.Enums.enumCustomerVisitDocumentType.AdHocCollection));
 
                                     // Position of this visit within the route, counting one past
                                     // the type 3 documents already there.
@@ -162,8 +162,8 @@ namespace ZenroLin.Mobile.WorkItems
                                             "UserGuid".ToKeyValuePair(GlobalData.CurrentUser.UserGuid),
                                             "OrderIndex".ToKeyValuePair(100000),
                                             "WorkItemTypeID".ToKeyValuePair((int)ZenroLin.Shared.Enums.enumWorkItemTypes.CustomerVisitCollectSelectProducts),
-                                            "WorkItemStatusID".ToKeyValuePair(1),
-                                            "WorkItemSystemTypeID".ToKeyValuePair(10),
+                                            "WorkItemStatusID".ToKeyValuePair((int)ZenroLin.Shared.Enums.enumWorkItemStatusses.Issued),
+                                            "WorkItemSystemTypeID".ToKeyValuePair((int)ZenroLin.Shared.Enums.enumWorkItemSystemTypes.CustomerVisitDocument),
                                             "IsAdHoc".ToKeyValuePair(true),
                                             "NotifyOnStatusChanged".ToKeyValuePair(true)
                                         });
@@ -177,7 +177,7 @@ namespace ZenroLin.Mobile.WorkItems
                                         collectionDocument["NumberOfPages"] = 1;
                                         collectionDocument["PrincipalID"] = data["PrincipalID"];
                                         collectionDocument["CustomerID"] = data["CustomerID"];
-                                        collectionDocument["DocumentTypeID"] = 3;
+                                        collectionDocument["DocumentTypeID"] = (int)ZenroLin.Shared.Enums.enumCustomerVisitDocumentType.AdHocCollection;
                                         collectionDocument["Collect"] = true;
                                         collectionDocument["COD"] = false;
                                         DataAccess.Insert(collectionDocument, "CustomerVisitDocuments");
