@@ -390,11 +390,7 @@ namespace ZenroLin.Mobile.Controls
         /// </summary>
         private void btnSignatureCancel_Click(object sender, EventArgs e)
         {
-            foreach (int i in lstDocuments.SelectedIndices.ToEnumarable().ToList())
-            {
-                lstDocuments.Items[i].Selected = false;
-
-            }
+            lstDocuments.ClearSelection();
 
             tabs.SelectedIndex = 1;
         }

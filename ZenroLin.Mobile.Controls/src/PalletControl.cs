@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 using System.Drawing;
 using ZenroLin.Mobile;
@@ -278,14 +279,10 @@ namespace ZenroLin.Mobile.Controls
 
 		private	void	mnuItemDelete_Click(object sender, EventArgs e)
 		{
-			List<int> indices = new List<int>();
-			foreach(int index in lstPallets.SelectedIndices)
-				indices.Add(index);
-			indices.Sort();
-			for (int i = indices.Count - 1; i >= 0; i--)
+			foreach(int index in lstPallets.SelectedIndices.Cast<int>().OrderByDescending(i => i).ToList())
 			{
 				IsDirty = true;
-				lstPallets.Items.RemoveAt(indices[i]);
+				lstPallets.Items.RemoveAt(index);
 			}
 		}
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.ComponentModel;
 using System.Windows.Forms;
 using ZenroLin.Mobile.Core;
@@ -284,11 +283,7 @@ namespace ZenroLin.Mobile.Controls
                 
         private void btnSignatureCancel_Click(object sender, EventArgs e)
         {
-            foreach (int i in lstDocuments.SelectedIndices.ToEnumarable().ToList())
-            {
-                ListViewItem item = lstDocuments.Items[i];
-                item.Selected = false;
-            }
+            lstDocuments.ClearSelection();
             ctrlSignature.Visible = false;
         }
 
