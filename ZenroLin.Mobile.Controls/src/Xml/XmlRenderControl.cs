@@ -395,7 +395,6 @@ namespace ZenroLin.Mobile.Controls.Xml
 	    {
             InitializeComponent();
             Init(tableName);
-            this.getSavedControlValueAction = new Action(GetSavedControlValues);
         }
 
         /// <summary>
@@ -408,7 +407,6 @@ namespace ZenroLin.Mobile.Controls.Xml
             LoadXml(xmlSchema);
 
             this.ParentChanged += new EventHandler(XmlRenderControl_ParentChanged);
-            this.getSavedControlValueAction = new Action(GetSavedControlValues);
 
         }
 
@@ -422,7 +420,6 @@ namespace ZenroLin.Mobile.Controls.Xml
             LoadXml(xmlSchema);
 
             this.ParentChanged += new EventHandler(XmlRenderControl_ParentChanged);
-            this.getSavedControlValueAction = new Action(GetSavedControlValues);
         }
 
         /// <summary>
@@ -442,6 +439,7 @@ namespace ZenroLin.Mobile.Controls.Xml
 
             TableName = tableName;
             Tables = new Dictionary<string, List<string>>();
+            this.getSavedControlValueAction = new Action(GetSavedControlValues);
         }
 
         Dictionary<string, object> savedValues = null;
