@@ -523,12 +523,8 @@ namespace ZenroLin.Mobile.Core
                             // Cascade to all child workitems
                             WorkItemProvider.RejectChildWorkItems(this.WorkItemGuid);                            
                         }
-                    }
 
-                    
-                    // The reject template runs only once the rejection has been authorised.
-                    if (result)
-                    {
+                        // The reject template runs only once the rejection has been authorised.
                         DoRejectWorkItemTemplateGuid();
                     }
                 }
