@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
+using System.Data.SqlServerCe;
 
 using ZenroLin.Mobile.Core;
 using ZenroLin.Mobile.Configuration;
@@ -305,7 +306,7 @@ namespace ZenroLin.Mobile.Controls
                 if (!SkipValidation)
                 {
                     // validate pin - this will set user & guid
-                    object[] result = DataAccess.ExecuteObjectArray(QueryHelper.SupervisorLogin, new object[] { txtPin.Text });
+                    object[] result = DataAccess.ExecuteObjectArray(QueryHelper.SupervisorLogin, new SqlCeParameter("Password", txtPin.Text));
 
                     if (result == null)
                     {

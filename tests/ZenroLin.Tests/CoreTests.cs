@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SqlServerCe;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Xunit;
 using ZenroLin.Mobile.Configuration;
 using ZenroLin.Mobile.Controller;
+using ZenroLin.Mobile.Controls;
 using ZenroLin.Mobile.Core;
 using ZenroLin.Mobile.WorkItems;
 using ZenroLin.Shared.Core;
@@ -91,6 +94,20 @@ namespace ZenroLin.Tests
                 }
             }
             Assert.Empty(TestHost.TakeMessages());
+        }
+
+        [Fact]
+        public void TheSupervisorsPinIsCheckedAsTyped()
+        {
+            TestHost.LoggedInDriver1();
+            TestHost.DatabaseChanged();
+            DataAccess.ExecuteNonQueryParams("UPDATE Users SET Password = @Password WHERE UserName = 'super1'", new SqlCeParameter("Password", "43'21"));
+            using (var pin = new SupervisorAuthorization())
+            {
+                WorkItemRunner.Find<BarcodeScannerTextBox>(pin).Text = "43'21";
+                typeof(SupervisorAuthorization).GetMethod("btnOk_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(pin, new object[] { null, EventArgs.Empty });
+                Assert.Equal("Sipho Dlamini", pin.UserName);
+            }
         }
 
         [Fact]

@@ -1609,7 +1609,7 @@ namespace ZenroLin.Mobile.Core
         {
             get
             {
-                return @"SELECT UserGuid, FirstName + ' ' + LastName FROM Users WHERE Password = '{0}' AND UserTypeID = 4";
+                return @"SELECT UserGuid, FirstName + ' ' + LastName FROM Users WHERE Password = @Password AND UserTypeID = 4";
             }
         }
 
