@@ -72,6 +72,18 @@ namespace ZenroLin.Tests
             Assert.True(ClientSyncAgent.Current.SetupPushOrRequestSync());
             Assert.NotNull(ClientSyncAgent.Current.SyncOrInitializeAndSync());
         }
+
+        [Fact]
+        public void TheLocalDatabaseIsRebuiltWhenTheServersStoreChangesBeforeTheSync()
+        {
+            TestHost.LoggedInDriver1();
+            TestHost.DatabaseChanged();
+            TestHost.ServerStore("UPDATE WorkItems SET WorkItemName = WorkItemName WHERE WorkItemGuid = @p0", TestHost.Trip.ToString()); // a change to fetch
+            Assert.True(ClientSyncAgent.Current.SetupPushOrRequestSync());
+            TestHost.ServerStore("UPDATE __Server SET Epoch = @p0", Guid.NewGuid().ToString());
+            Assert.NotNull(ClientSyncAgent.Current.SyncOrInitializeAndSync());
+            Assert.Equal(TestHost.ServerOpenWorkItems(null), QueryHelper.GetCountOpenWorkItems());
+        }
         [Fact]
         public void AnOdometerReadingCarriesTheGPSDistanceTravelled()
         {

@@ -1084,6 +1084,7 @@ namespace ZenroLin.Mobile.Sync
                 // reported.
                 if (e.InnerException != null && e.InnerException.Message == "Not enough storage is available to complete this operation.")
                 {
+                    this.settingUpSync = false;
                     RetryReInitializeDatabase(true, 0);
                 }
                 else
@@ -1360,11 +1361,15 @@ namespace ZenroLin.Mobile.Sync
                 }
                 else
                 {
+                    // SetupSync, which the rebuild's login sync runs, refuses while IsSyncing.
+                    IsSyncing = false;
                     ret = this.ReInitializeDatabase(true);
                 }
             }
             catch (Exception ex)
             {
+                // What SyncOrInitializeAndSync answers with a rebuild goes on to it.
+                if (!reinit && (ex is OutOfMemoryException || ex is SoapException || ex is SqlCeException || ex is SyncException)) throw;
                 ZenroLin.Exceptions.ExceptionHandling.HandleException(ex);
             }
             finally
