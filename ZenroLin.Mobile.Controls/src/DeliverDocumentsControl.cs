@@ -340,7 +340,7 @@ namespace ZenroLin.Mobile.Controls
 
         /// <summary>
         /// Loads the row's saved signature and metadata into the later tabs and moves to Payment.
-        /// Icon 0 is set here already, so the row stops counting as open even before it is signed.
+        /// The row stays open until it is signed.
         /// </summary>
         private void mnuAccept_Click(object sender, EventArgs e)
         {
@@ -353,7 +353,6 @@ namespace ZenroLin.Mobile.Controls
                 signatureControl1.SignatureBy = doc.SignatureBy;
                 signatureControl1.SignatureByControl.TryFocus();
                 signatureControl1.SignatureData = doc.SignatureData;
-                item.ImageIndex = 0;
                 xmlDocumentMetaData.Values = doc.DocumentMetaData;
                 tabs.SelectedIndex = 1;
             }
@@ -396,8 +395,9 @@ namespace ZenroLin.Mobile.Controls
         }
 
         /// <summary>
-        /// Only the first selected row is signed. The row's status becomes the accepted code, and
-        /// DoNext then runs on tab 0 to check whether the work item can close.
+        /// Only the first selected row is signed. The row's status becomes the accepted code, its
+        /// icon stops showing it open, and DoNext then runs on tab 0 to check whether the work item
+        /// can close.
         /// </summary>
         private void btnSignatureOK_Click(object sender, EventArgs e)
         {
@@ -412,6 +412,7 @@ namespace ZenroLin.Mobile.Controls
                 doc.SignatureData = signatureControl1.SignatureData;
                 item.BackColor = SelectedColor;
                 item.SubItems[1].Text = AcceptedDocumentStatusCode;
+                item.ImageIndex = 0;
                 item.Selected = false;
                 tabs.SelectedIndex = 0;
 

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 using static ZenroLin.Tests.WorkItemRunner;
@@ -54,9 +55,18 @@ namespace ZenroLin.Tests
         [Fact]
         public void DeliverDocumentsDeliversEachDocumentAndSigns()
         {
+            bool doneUnsigned = true;
             var r = WorkItemRunner.Run(Item(24), form =>
             {
                 var list = WorkItemRunner.Find<ListView>(form, "lstDocuments");
+                var documents = WorkItemRunner.Find<DeliverDocumentsControl>(form);
+                foreach (ListViewItem document in list.Items) // each delivered, its signature cancelled
+                {
+                    document.Selected = true;
+                    Menu(list, "Deliver");
+                    typeof(DeliverDocumentsControl).GetMethod("btnSignatureCancel_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(documents, new object[] { null, EventArgs.Empty });
+                }
+                doneUnsigned = documents.IsCompleted();
                 for (int i = 0; i < list.Items.Count && !form.IsDisposed; i++) // INV-5001, INV-5002
                 {
                     list.Items[i].Selected = true;
@@ -68,6 +78,7 @@ namespace ZenroLin.Tests
                 return true;
             });
             r.AssertCompleted("Signatures", "CustomerVisitDocuments");
+            Assert.False(doneUnsigned);
         }
 
         [Fact]
