@@ -92,15 +92,15 @@ namespace ZenroLin.Mobile.Controls
             {
                 if (this.IsInitializing == true)
                 {
-                    // The first value assigned is stored but the control stays hidden, so a
-                    // non-null value is kept with no picker shown.
+                    // The first value assigned is stored without raising the change event; a
+                    // non-null value shows the picker, a null one leaves it hidden.
                     this.bSuppressEvent = true;
                     if (value.HasValue == true)
                     {
                         DateTimePicker.Value = value.Value;
                     }
                     dateTime = value;
-                    SetVisible(false);
+                    SetVisible(value.HasValue);
                     this.IsInitializing = false;
                     return;
                 }

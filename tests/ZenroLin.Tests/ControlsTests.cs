@@ -74,6 +74,20 @@ namespace ZenroLin.Tests
         }
 
         [Fact]
+        public void ADateFieldKeepsTheDateItStartsWith()
+        {
+            TestHost.Init();
+            var doc = new XmlDocument();
+            doc.LoadXml(@"<Form><Control Name=""Delivered"" Title=""Delivered"" Type=""ZenroLin.Mobile.Controls.NullableDateTimePicker"" Assembly=""ZenroLin.Mobile.Controls"" Format=""Date"" Default=""2026/01/05"" /></Form>");
+            using (var form = new Form { ClientSize = new Size(240, 300) })
+            {
+                var xml = new XmlRenderControl(doc, new EmptyWorkItem { TableName = "Deliveries" });
+                form.Controls.Add(xml);
+                Assert.Equal(new DateTime(2026, 1, 5), xml.Values["Delivered"]);
+            }
+        }
+
+        [Fact]
         public void ValidateStopsAtAnEmptyRequiredFieldAndAtANonNumber()
         {
             TestHost.Init();
