@@ -423,10 +423,11 @@ namespace ZenroLin.Mobile.WorkItems
 
                                 if (!string.IsNullOrEmpty(errMsg))
                                 {
-                                    // While retries remain, each failure uses one, shows the
-                                    // message and rejects. For example, with a counter of 2, the
-                                    // third failure moves on to supervisor approval.
-                                    if (this.ValidateWorkItemSQLRetryCounter != null && this.ValidateWorkItemSQLRetryCounter > 0)
+                                    // Without a retry counter every failure shows the message
+                                    // and rejects. While retries remain, each failure uses one,
+                                    // shows the message and rejects. For example, with a counter
+                                    // of 2, the third failure moves on to supervisor approval.
+                                    if (this.ValidateWorkItemSQLRetryCounter == null || this.ValidateWorkItemSQLRetryCounter > 0)
                                     {
                                         if (this.ValidateWorkItemSQLRetryCounter != null)
                                         {

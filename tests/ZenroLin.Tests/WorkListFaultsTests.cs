@@ -14,7 +14,7 @@ using static ZenroLin.Tests.WorkItemRunner;
 namespace ZenroLin.Tests
 {
     // The work list's menu on a container with no steps yet, a tap whose item leaves fewer rows,
-    // and a validation the driver confirms.
+    // a validation the driver confirms, a form's check query, and the list's load notice.
     public class WorkListFaultsTests
     {
         [Fact]
@@ -72,6 +72,53 @@ namespace ZenroLin.Tests
             });
             Assert.Contains("Not all the Consignment has been collected and Signed for.", r.Messages);
             r.AssertCompleted();
+        }
+
+        [Fact]
+        public void AFormsCheckQueryWithNoRetryCountKeepsTheFormUntilItPasses()
+        {
+            string property = Guid.NewGuid().ToString();
+            TestHost.ServerStore("INSERT INTO WorkItemProperties (WorkItemPropertyGuid, WorkItemGuid, WorkItemPropertyName, WorkItemPropertyValue) VALUES (@p0, @p1, 'ValidateWorkItemSQL', @p2)",
+                property, Item(31).ToString(), "SELECT CASE WHEN @Varchar1 = 'ok' THEN NULL ELSE 'Describe the damage.' END");
+            TestHost.DatabaseChanged();
+            try
+            {
+                int tries = 0;
+                var r = Run(Item(31), form =>
+                {
+                    Find<TextBox>(form, "Varchar1").Text = tries++ == 0 ? "1" : "ok";
+                    ((IWorkItemForm)form).Next();
+                    return tries > 1;
+                });
+                Assert.Contains("Describe the damage.", r.Messages);
+                r.AssertCompleted("WorkItemValues");
+            }
+            finally
+            {
+                TestHost.ServerStore("DELETE FROM WorkItemProperties WHERE WorkItemPropertyGuid = @p0", property);
+                TestHost.DatabaseChanged();
+            }
+        }
+
+        [Fact]
+        public void EveryWorkListLoadIsAnnouncedAfterTheListBeforeItIsDisposed()
+        {
+            TestHost.LoggedInDriver1();
+            int loads = 0;
+            EventHandler<WorkItemsDataLoadedEventArgs> counted = (s, e) => loads++;
+            WorkItemsData.WorkItemsDataLoaded += counted;
+            try
+            {
+                WIController.Current.Reload(null, true, false, Guid.Empty);
+                WIController.Current.Reload(); // the list before it is disposed
+                int before = loads;
+                WIController.Current.Reload();
+                Assert.True(before > 0 && loads > before);
+            }
+            finally
+            {
+                WorkItemsData.WorkItemsDataLoaded -= counted;
+            }
         }
     }
 }

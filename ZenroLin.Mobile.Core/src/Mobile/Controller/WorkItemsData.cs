@@ -401,7 +401,6 @@ namespace ZenroLin.Mobile.Controller
 
             _currentWorkItemDataIndexChanging = null;
             _currentWorkItemDataIndexChanged = null;
-            _workItemsDataLoaded = null;
         }
         #endregion
 
