@@ -82,14 +82,14 @@ namespace ZenroLin.Mobile.Style
                     File.Exists(
                         AppConfig.ApplicationStartupPath + "\\" + StyleConfig.ClientStyleAssembly))
                 {
-                    clientStyleAssembly = Assembly.LoadFrom(StyleConfig.ClientStyleAssembly);
+                    clientStyleAssembly = Assembly.LoadFrom(AppConfig.ApplicationStartupPath + "\\" + StyleConfig.ClientStyleAssembly);
                     loadedAssembly = StyleConfig.ClientStyleAssembly;
                 }
                 else if (
                     !string.IsNullOrEmpty(loadedAssembly) &&
                      loadedAssembly!=StyleConfig.ClientStyleAssembly)
                 {
-                    clientStyleAssembly = Assembly.LoadFrom(StyleConfig.ClientStyleAssembly);
+                    clientStyleAssembly = Assembly.LoadFrom(AppConfig.ApplicationStartupPath + "\\" + StyleConfig.ClientStyleAssembly);
                     loadedAssembly = StyleConfig.ClientStyleAssembly;
                 }
                 return clientStyleAssembly;
@@ -222,7 +222,7 @@ namespace ZenroLin.Mobile.Style
                 return CurrentAssembly.GetManifestResourceStream(resourceName);
             }
 
-            if (WorkItemsResources.Contains(resourceName))
+            if (WorkItemsAssembly != null && WorkItemsResources.Contains(resourceName))
             {
                 return WorkItemsAssembly.GetManifestResourceStream(resourceName);
             }
@@ -790,16 +790,16 @@ namespace ZenroLin.Mobile.Style
                 }
                 else if (level == BatteryLevel.Medium)
                 {
-                    if (!string.IsNullOrEmpty(StyleConfig.GetBatteryIcon(enumBatteryLevel.Quater)))
+                    if (!string.IsNullOrEmpty(StyleConfig.GetBatteryIcon(enumBatteryLevel.ThreeQuaters)))
                     {
-                        image = GetImage(StyleConfig.GetBatteryIcon(enumBatteryLevel.Quater), true);
+                        image = GetImage(StyleConfig.GetBatteryIcon(enumBatteryLevel.ThreeQuaters), true);
                     }
                 }
                 else
                 {
-                    if (!string.IsNullOrEmpty(StyleConfig.GetBatteryIcon(enumBatteryLevel.ThreeQuaters)))
+                    if (!string.IsNullOrEmpty(StyleConfig.GetBatteryIcon(enumBatteryLevel.Quater)))
                     {
-                        image = GetImage(StyleConfig.GetBatteryIcon(enumBatteryLevel.ThreeQuaters), true);
+                        image = GetImage(StyleConfig.GetBatteryIcon(enumBatteryLevel.Quater), true);
                     }
                 }
             }

@@ -72,7 +72,7 @@ namespace ZenroLin.Mobile.Core
                 // reload the assembly and reset the lookup
                 if (!string.IsNullOrEmpty(clientWIAssemblyPath) && clientWIAssemblyPath != AppConfig.ClientWorkItemAssembly)
                 {
-                    clientWIAssembly = Assembly.LoadFrom(AppConfig.ClientWorkItemAssembly);
+                    clientWIAssembly = Assembly.LoadFrom(AppConfig.ApplicationStartupPath + "\\" + AppConfig.ClientWorkItemAssembly);
                     clientWIAssemblyPath = AppConfig.ClientWorkItemAssembly;
                     // The cached lookup holds types from the previous assembly, so it is cleared
                     // and rebuilt on next access.
@@ -99,13 +99,13 @@ namespace ZenroLin.Mobile.Core
                     && clientWIAssembly == null
                     && File.Exists(AppConfig.ApplicationStartupPath + "\\" + AppConfig.ClientWorkItemAssembly))
             {
-                clientWIAssembly = Assembly.LoadFrom(AppConfig.ClientWorkItemAssembly);
+                clientWIAssembly = Assembly.LoadFrom(AppConfig.ApplicationStartupPath + "\\" + AppConfig.ClientWorkItemAssembly);
                 clientWIAssemblyPath = AppConfig.ClientWorkItemAssembly;                
             }
 
             if (coreWIAssebly == null)
             {
-                coreWIAssebly = Assembly.LoadFrom(WorkItemsCoreAssembly);
+                coreWIAssebly = Assembly.LoadFrom(AppConfig.ApplicationStartupPath + "\\" + WorkItemsCoreAssembly);
             }
         }
 
