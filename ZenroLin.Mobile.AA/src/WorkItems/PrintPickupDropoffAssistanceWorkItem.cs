@@ -128,15 +128,15 @@ namespace ZenroLin.Mobile.WorkItems
 
                 //calculate also the CollectedCod and CododOutstanding 
                 if((((Dictionary<string, object>)printVars.CustomData)["CODAmountAtCollection"] != null && ((Dictionary<string, object>)printVars.CustomData)["CODAmountAtCollection"] != DBNull.Value) || (((Dictionary<string, object>)printVars.CustomData)["CODAmountAtDelivery"] != null && ((Dictionary<string, object>)printVars.CustomData)["CODAmountAtDelivery"] != DBNull.Value)) {
-                    // A COD amount of -1 counts as nothing collected. CODOutstanding below
-                    // converts Amount as well, so Amount must not be DBNull when either COD figure
-                    // is set.
+                    // A COD amount of -1 counts as nothing collected. CODOutstanding below is
+                    // taken from Amount, or from TotalPrice when Amount is null, as VAT is above.
                     decimal CODAmountAtDelivery = (((Dictionary<string, object>)printVars.CustomData)["CODAmountAtDelivery"] != null && ((Dictionary<string, object>)printVars.CustomData)["CODAmountAtDelivery"] != DBNull.Value) ? Convert.ToDecimal(((Dictionary<string, object>)printVars.CustomData)["CODAmountAtDelivery"]) : (decimal)0;
                     if(CODAmountAtDelivery == -1) CODAmountAtDelivery = (decimal)0;
                     decimal CODAmountAtCollection = (((Dictionary<string, object>)printVars.CustomData)["CODAmountAtCollection"] != null && ((Dictionary<string, object>)printVars.CustomData)["CODAmountAtCollection"] != DBNull.Value) ? Convert.ToDecimal(((Dictionary<string, object>)printVars.CustomData)["CODAmountAtCollection"]) : (decimal)0;
                     if(CODAmountAtCollection == -1) CODAmountAtCollection = (decimal)0;
                     ((Dictionary<string, object>)printVars.CustomData).Add("CODCollected", CODAmountAtDelivery + CODAmountAtCollection);
-                    ((Dictionary<string, object>)printVars.CustomData).Add("CODOutstanding", Convert.ToDecimal(((Dictionary<string, object>)printVars.CustomData)["Amount"]) - (CODAmountAtDelivery + CODAmountAtCollection));
+                    object amount = ((Dictionary<string, object>)printVars.CustomData)["Amount"] != null && ((Dictionary<string, object>)printVars.CustomData)["Amount"] != DBNull.Value ? ((Dictionary<string, object>)printVars.CustomData)["Amount"] : ((Dictionary<string, object>)printVars.CustomData)["TotalPrice"];
+                    ((Dictionary<string, object>)printVars.CustomData).Add("CODOutstanding", Convert.ToDecimal(amount) - (CODAmountAtDelivery + CODAmountAtCollection));
                 }
 
 

@@ -237,9 +237,9 @@ namespace ZenroLin.Mobile.Devices.Printers
             base.OnKeyDown(e);
             if (this.ControlBox)
             {
-                // Escape as well as Enter gives OK, so both keys confirm without checking a
-                // printer was chosen.
-                if ((e.KeyCode == Keys.Escape) || (e.KeyCode == Keys.Enter)) this.DialogResult = DialogResult.OK;
+                // Escape cancels as the Cancel button does; Enter confirms as OK does.
+                if (e.KeyCode == Keys.Escape) btnCancel_Click(this, e);
+                else if (e.KeyCode == Keys.Enter) btnOk_Click(this, e);
             }
         }
 
