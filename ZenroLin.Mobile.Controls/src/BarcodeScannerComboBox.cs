@@ -137,12 +137,12 @@ namespace ZenroLin.Mobile.Controls
                 {
                     //Check whether ValueMember specified or not
                     bool isValueMemberEmpty = ValueMember == null || string.IsNullOrEmpty(ValueMember);
-                    // With no ValueMember the item's ToString() is compared; otherwise the named
-                    // property is read by reflection, so every item must expose that property or
-                    // GetProperty returns null and the call throws.
+                    // With no ValueMember the item's ToString() is compared; otherwise the value
+                    // the combo box binds under ValueMember, an item's property or a bound row's
+                    // column.
                     if (isValueMemberEmpty && item.ToString() == text ||
                         (!isValueMemberEmpty &&
-                        Convert.ToString(item.GetType().GetProperty(ValueMember).GetValue(this.Items[i], null)) == text))
+                        Convert.ToString(FilterItemOnProperty(item, ValueMember)) == text))
                     {
                         found = true;
                         //Select barcode based item.

@@ -47,7 +47,7 @@ namespace ZenroLin.Tests
         public void SyncBringsDownWorkIssuedOnTheServerAndTakesUpItsStatus()
         {
             TestHost.Provision("driver1", "pass1");
-            TestHost.DatabaseChanged();
+            Guid added = TestHost.AddLocalWorkItem("Added on the device", null, 61);
             int open = QueryHelper.GetCountOpenWorkItems();
             Guid issued = Guid.NewGuid();
             TestHost.ServerStore(@"INSERT INTO WorkItems (WorkItemGuid, WorkItemName, WorkItemTypeID, WorkItemSystemTypeID, OrderIndex,
@@ -56,6 +56,12 @@ namespace ZenroLin.Tests
                 issued.ToString(), "Return the keys", TestHost.Driver1.ToString(), DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss"));
             try
             {
+                // the logoff sync takes the device's work up and brings nothing down
+                Assert.True(ClientSyncAgent.Current.SetupLogoffSync());
+                Assert.NotNull(ClientSyncAgent.Current.SyncOrInitializeAndSync());
+                Assert.Equal(1L, Convert.ToInt64(TestHost.ServerStore("SELECT count(*) FROM WorkItems WHERE WorkItemGuid = @p0", added.ToString())));
+                Assert.Equal(open, QueryHelper.GetCountOpenWorkItems());
+
                 Assert.True(ClientSyncAgent.Current.SetupPushOrRequestSync());
                 Assert.NotNull(ClientSyncAgent.Current.SyncOrInitializeAndSync());
                 Assert.Equal("Return the keys", DataAccess.ExecuteScalarParams<string>(
@@ -69,7 +75,7 @@ namespace ZenroLin.Tests
             }
             finally
             {
-                TestHost.ServerStore("DELETE FROM WorkItems WHERE WorkItemGuid = @p0", issued.ToString());
+                TestHost.ServerStore("DELETE FROM WorkItems WHERE WorkItemGuid IN (@p0, @p1)", issued.ToString(), added.ToString());
             }
         }
     }

@@ -924,7 +924,8 @@ namespace ZenroLin.Mobile.Sync
 
         public bool SetupLogoffSync()
         {
-            // Logoff passes UpOnly. The table list is still built from server and client changes.
+            // Logoff passes UpOnly. The table list is still built from server and client changes,
+            // but every table is set to upload only, so nothing is downloaded.
             return SetupSync(
                 UpDownNormal.UpOnly,
                 enumSyncEvents.OnLoginAndSync,
@@ -1036,7 +1037,7 @@ namespace ZenroLin.Mobile.Sync
                 foreach (ZenroLin.Shared.Core.SyncTableDefinition t in DataAccess.GetSyncTables().Where(t => syncTables.Contains(t.TableName)))
                 {
                     this.Configuration.SyncTables.Add(t.TableName);
-                    this.Configuration.SyncTables[t.TableName].SyncDirection = (SyncDirection)t.SyncDirection;
+                    this.Configuration.SyncTables[t.TableName].SyncDirection = upDownNormal == UpDownNormal.UpOnly ? SyncDirection.UploadOnly : (SyncDirection)t.SyncDirection;
 
                     // Download-only tables are dropped and recreated from the server. All others
                     // keep their local rows so pending changes can still be uploaded.
